@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class ChangeLanguageFont : MonoBehaviour {
+	
+	public SpriteText[] texts;
+	
+	public void Awake () {
+		useGUILayout = false;
+	}
+	
+}

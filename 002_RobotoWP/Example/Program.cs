@@ -1,0 +1,27 @@
+using System;
+using System.Collections.Generic;
+using RobotoWP.IAP;
+using RobotoWP.Input;
+using RobotoWP.Tasks;
+
+// A caller's short use of RobotoWP: set up in-app purchases, ask for a purchase and the keyboard, open a task.
+class Program
+{
+	static void Main()
+	{
+		IAPManager.IAPInitialized += (s, e) => Console.WriteLine("IAPInitialized: Successful=" + e.Successful);
+		IAPManager.Initialize(new List<PurchasableItem> {
+			new PurchasableItem("points25k", "25000 points", "A pack of points", "$0.99", PurchasableType.Consumable),
+			new PurchasableItem("lifetime", "Lifetime", "Play without limits", "$9.99", PurchasableType.Durable)
+		});
+		foreach (PurchasableItem item in IAPManager.PurchasableItems)
+			Console.WriteLine("item " + item.ProductID + ": " + item.Name + " " + item.FormattedPrice + " (" + item.PurchasableType + ")");
+
+		IAPManager.PurchaseItem(IAPManager.PurchasableItems[0]);
+		Console.WriteLine("PurchaseItem asked for " + IAPManager.PurchasableItems[0].ProductID);
+		Keyboard.ShowKeyboard("Pilot name", "Enter your pilot name", "Red Baron");
+		Console.WriteLine("ShowKeyboard asked for the keyboard window");
+		WebBrowser.Show("http://localhost/");
+		Console.WriteLine("WebBrowser.Show done (does nothing on this platform)");
+	}
+}

@@ -136,8 +136,8 @@ public class ServerList : MonoBehaviour
         InputManager.OnVideoWatched -= InputManager_OnVideoWatched;
         chatLines.Clear();
         clanChatLines.Clear();
-        scrollList.ClearList();
-        clanScrollList.ClearList();
+        scrollList.ClearList(true);
+        clanScrollList.ClearList(true);
         formMessage.RemoveFocusDelegate(MyFocusDelegate);
         formMessage.RemoveCommitDelegate(MyCommitDelegate);
         formClanMessage.RemoveFocusDelegate(MyFocusDelegate);

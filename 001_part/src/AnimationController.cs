@@ -1,0 +1,14 @@
+// The game's own soldier animation (on parachuterPre): tilts the upper body as the player looks up and down, written from its callers.
+using UnityEngine;
+
+public class AnimationController : MonoBehaviour {
+	public MovingCharacterFPS controller;
+	public Transform toppart;
+	public new Rigidbody rigidbody;
+
+	void LateUpdate() {
+		if (controller != null && toppart != null) {
+			toppart.Rotate(controller.rotationUpAmount * 57.29578f, 0, 0);
+		}
+	}
+}

@@ -1,0 +1,3 @@
+// The game's own description of a multiplayer mode, shown once, written from its callers.
+public class BombCarriersDescription : TutorialDescription {
+}

@@ -1,0 +1,8 @@
+// The game's own interface of everything bullets and bombs can hit, written from its callers.
+public interface Colisionable {
+	string getName();
+	string getId();
+	void gotHit(float power);
+	void gotHit(float power, string where);
+	void gotBombed(string byWho, float damage);
+}

@@ -1,0 +1,19 @@
+// The game's own terrain manager: the weather shown over the terrain and the sky's lights, written from its callers.
+using UnityEngine;
+
+public class TerrainManager : MonoBehaviour {
+	public WeatherType weather = WeatherType.Sun;
+	public GameObject rain;
+	public GameObject snow;
+	public Light[] uniStormLights = new Light[0];
+
+	public void ChangeWeather(WeatherType weather) {
+		this.weather = weather;
+		if (rain != null) rain.SetActive(weather == WeatherType.Rain);
+		if (snow != null) snow.SetActive(weather == WeatherType.Snow);
+	}
+
+	public Light[] getUniStormLights() {
+		return uniStormLights;
+	}
+}

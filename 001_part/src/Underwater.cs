@@ -1,0 +1,5 @@
+// The game's own underwater effect; the game only holds references to it (MovingAirplane.underWater, MovingCharacter.underwater).
+using UnityEngine;
+
+public class Underwater : MonoBehaviour {
+}

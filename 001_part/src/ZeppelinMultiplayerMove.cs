@@ -1,0 +1,7 @@
+// The game's own zeppelin of the zeppelin modes: its life and its two rotors, set from the room variables, written from its callers.
+using UnityEngine;
+
+public class ZeppelinMultiplayerMove : MonoBehaviour {
+	public RotorSmoke[] rotorSmokes;
+	public float hitsLeft = 1;
+}

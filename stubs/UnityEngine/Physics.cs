@@ -13,7 +13,7 @@ namespace UnityEngine
         static LayerMask()
         {
             names[0] = "Default"; names[1] = "TransparentFX"; names[2] = "Ignore Raycast"; names[4] = "Water"; names[5] = "UI";
-            names[8] = "terrain cast"; names[9] = "myself"; names[10] = "enemy";
+            names[8] = "terrain cast"; names[10] = "myself"; names[11] = "enemy";
         }
         public int value;
         public static implicit operator int(LayerMask m) { return m.value; }

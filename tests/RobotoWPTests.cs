@@ -1,3 +1,5 @@
+namespace RobotoWPTests;
+
 using System;
 using System.Collections.Generic;
 using RobotoWP.IAP;

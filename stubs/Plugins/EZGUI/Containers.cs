@@ -22,8 +22,8 @@ public class UIPanelManager : MonoBehaviour
 		if (next == null) { Debug.Log("UIPanelManager: no panel " + panelName); return; }
 		for (int i = 0; i < transform.childCount; i++)
 			if (transform.GetChild(i) != next) transform.GetChild(i).gameObject.SetActive(false);
-		next.gameObject.SetActive(true);
 		CurrentPanel = next;
+		next.gameObject.SetActive(true);
 	}
 }
 

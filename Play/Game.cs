@@ -16,6 +16,7 @@ public static class Game
 	{
 		PlayerLoop.Reset();
 		PlayerPrefs.Reload();
+		typeof(QualityManager).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null); // re-read from the prefs
 		EtceteraAndroid.OpenAlert = null;
 		EtceteraAndroidManager.alertButtonClickedEvent = null;
 		EtceteraAndroidManager.alertCancelledEvent = null;
@@ -58,6 +59,19 @@ public static class Game
 					if (field == null) return "no active text field " + two[0];
 					field.Type(two.Length > 1 ? two[1] : "");
 					break;
+				case "slide":
+					UISlider slider = Find<UISlider>(two[0]);
+					if (slider == null) return "no active slider " + two[0];
+					slider.Value = float.Parse(two[1], CultureInfo.InvariantCulture);
+					slider.Press();
+					break;
+				case "osk":
+					OnScreenKeyboard osk = null;
+					foreach (GameObject go in PlayerLoop.Objects)
+						if (go.activeInHierarchy && go.GetComponent<OnScreenKeyboard>() != null && go.GetComponent<OnScreenKeyboard>().enabled) osk = go.GetComponent<OnScreenKeyboard>();
+					if (osk == null) return "the on-screen keyboard is not shown (tap a text field)";
+					osk.Feed(arg);
+					break;
 				case "click": GUI.Click(arg); break;
 				case "key": Input.PressKey(arg); break;
 				case "axis": Input.SetAxis(two[0], float.Parse(two[1], CultureInfo.InvariantCulture)); break;
@@ -72,7 +86,7 @@ public static class Game
 					EtceteraAndroid.Answer(button);
 					break;
 				case "wait": PlayerLoop.Run(float.Parse(arg, CultureInfo.InvariantCulture)); break;
-				default: return "unknown command " + cmd + " (press, type, click, key, axis, alert, wait, show, quit)";
+				default: return "unknown command " + cmd + " (press, type, slide, osk, click, key, axis, alert, wait, show, quit)";
 			}
 		}
 		catch (Exception e)

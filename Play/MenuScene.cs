@@ -19,14 +19,14 @@ public static class MenuScene
 	}
 
 	static readonly Panel[] Panels = {
-		new Panel("Menu", typeof(MenuScript), typeof(MainMenu), "PlayButton MultiplayerButton StoreBt SettingsButton AboutButton GameCenterBt FacebookFromMenuBt ForumButton showReplays"),
+		new Panel("Menu", typeof(MenuScript), typeof(MainMenu), "PlayButton MultiplayerButton StoreBt SettingsButton AboutButton GameCenterBt FacebookFromMenuBt ForumButton showReplays UpgradeButton >OrcsAds"),
 		new Panel("LanguageScreen", typeof(LanguageMenu), null, "langEnglish langSpanish langPortugues langItalian langGerman langJapanese langRussian langKorean langChinese langFrench langDutch"),
 		new Panel("Controls", typeof(ControlsMenu), null, ""),
 		new Panel("KeyboardScreen", typeof(KeyboardScreen), null, ""),
 		new Panel("Movement", typeof(MovementScript), null, ""),
 		new Panel("ControlsWithNoMovement", typeof(ControlsWithNoMovementScript), null, ""),
 		new Panel("Joystick", null, typeof(ControlsMenu), "SaveJoystick"),
-		new Panel("AmazonControl", null, typeof(ControlsMenu), "SaveSimpleCockpit SaveRealisticCockpit"),
+		new Panel("AmazonControl", typeof(KeyboardScreen), typeof(ControlsMenu), "SaveSimpleCockpit SaveRealisticCockpit"),
 		new Panel("Settings", typeof(SettingsMenu), null, "Save Language >Graphics >Sound"),
 		new Panel("Graphics", typeof(GraphicsMenu), null, "Save"),
 		new Panel("Sound", typeof(SoundMenu), null, "Save"),
@@ -43,8 +43,8 @@ public static class MenuScene
 		new Panel("PurchasePoints", typeof(PurchasePointsMenu), null, "Buy25k Buy125k Buy250k Buy1000k Buy5000k BuySubscription BuyOneMonth InviteFacebook"),
 		new Panel("PurchaseSubscription", typeof(PurchaseSubscriptionMenu), null, "BuyMonthly Back"),
 		new Panel("InviteOrPurchase", typeof(InviteOrPurchaseScript), null, "PurchaseBt FacebookBt BackBt"),
-		new Panel("ChallengeInvitePoints", null, null, ""),
-		new Panel("Achievements", null, null, ""),
+		new Panel("ChallengeInvitePoints", null, null, ">InviteOrPurchase"),
+		new Panel("Achievements", null, null, ">Menu"),
 		new Panel("OrcsAds", typeof(OrcsAds), null, "Download HideMe"),
 		new Panel("Empty", null, null, ""),
 	};
@@ -60,6 +60,7 @@ public static class MenuScene
 		GameObject hangar = Build.Obj("AirplaneSelection", gm.transform, false);
 		manager.airplaneSelection = hangar.AddComponent<AirplaneSelectionMenu>();
 		hangar.AddComponent<GUIBackground>();
+		Hangar(manager.airplaneSelection);
 
 		// "MissionManager": the single-player missions, their intro (inactive until Play) with one banner per mission, and the intro camera.
 		GameObject mm = Build.Obj("MissionManager");
@@ -115,12 +116,7 @@ public static class MenuScene
 		random.circle = Build.Button(random.transform, "SelectServer", random);
 		random.watchAd = (UIButton)Build.Named(list.gameObject, "WatchAd", typeof(UIButton));
 		list.serversPanel = Build.Obj("serversPanel", list.transform);
-		ServerInfo zone = Build.Obj<ServerInfo>("zone1", list.serversPanel.transform);
-		zone.zone = 1;
-		zone.circle = Build.Button(zone.transform, "SelectServer", zone);
-		zone.capacity = Build.Obj<CapacityScript>("capacity", zone.transform);
-		zone.speed = Build.Obj<CapacityScript>("speed", zone.transform);
-		list.servers = new ServerInfo[] { zone };
+		list.servers = new ServerInfo[] { Zone(list, 1), Zone(list, 2) };
 
 		// the prefabs the panels fill their lists and dialogs with (a chat line's text is its button "BgBt")
 		ChatItem chat = PlayerLoop.Prefab("chatItem").AddComponent<ChatItem>();
@@ -137,10 +133,177 @@ public static class MenuScene
 		squadrons.squadronItem = Build.Prefab<SquadronItem>("squadronItem").gameObject;
 		squadrons.mySquadronItem = Build.Prefab<SquadronMyItem>("mySquadronItem").gameObject;
 
+		// trial: the upgrade button (hidden once a purchase lifts the trial) and the house ad's two language versions (J33)
+		gm.GetComponent<PurchaseManager>().upgrade = panels.transform.Find("Menu/UpgradeButton").gameObject;
+		Transform orcs = panels.transform.Find("OrcsAds");
+		Build.Obj<SpriteText>("english", orcs).Text = "Orcs, our next game: back it on Kickstarter!";
+		Build.Obj<SpriteText>("spanish", orcs).Text = "Orcs, nuestro próximo juego: ¡apóyalo en Kickstarter!";
+		// the main menu's buttons that MenuScript shows by platform (J4)
+		MenuScript menu = panels.transform.Find("Menu").GetComponent<MenuScript>();
+		menu.facebookBt = panels.transform.Find("Menu/FacebookFromMenuBt").gameObject;
+		menu.forumBt = panels.transform.Find("Menu/ForumButton").gameObject;
+		menu.viewReplaysBt = panels.transform.Find("Menu/showReplays").gameObject;
 		UnityEngine.Object[] joins = { manager, language, missions, intro, main, panels, controls, search, list };
+		Accounts(panels.transform, joins);
 		Build.Wire(gm, joins);
 		Build.Wire(mm, joins);
 		Build.Wire(menus, joins);
+		// the remote's tab order on the account forms runs through their fields first (J32)
+		Tabs(menus.GetComponentsInChildren<LoginScript>(true)[0], "emailTxt passwordTxt rememberPassword LoginBt ForgotBt BackBt");
+		Tabs(menus.GetComponentsInChildren<RegisterScript>(true)[0], "usernameTxt emailTxt passwordTxt passwordTxt2 RegisterBt BackBt");
+		// the label size slider reports its moves to the Graphics panel (J3)
+		GraphicsMenu graphics = menus.GetComponentsInChildren<GraphicsMenu>(true)[0];
+		graphics.labelSizeSlider.scriptWithMethodToInvoke = graphics;
+		graphics.labelSizeSlider.methodToInvoke = "labelSizeChanged";
+		// the TV's on-screen keyboard opens for the text field that takes the focus; its Done commits that field (J32)
+		KeyboardManager keyboard = Build.Obj<KeyboardManager>("Keyboard", menus.transform);
+		keyboard.osk = keyboard.gameObject.AddComponent<OnScreenKeyboard>();
+		keyboard.osk.enabled = false;
+		UITextField typing = null;
+		foreach (UITextField f in menus.GetComponentsInChildren<UITextField>(true)) f.AddFocusDelegate(x => { typing = x; keyboard.ShowKeyboard(x); });
+		keyboard.OnKeyboardDone += () => { keyboard.HideKeyboard(); typing.Type(typing.Text); };
+	}
+
+	// A zone row: its circle, its load ("zoneNload") and ping ("zoneNping") bars. Zone 1's address (the inspector's, which the
+	// row pings) is the stand-in's; the stand-in lists no server in zone 2, so that row shows down.
+	static ServerInfo Zone(ServerList list, int n)
+	{
+		ServerInfo zone = Build.Obj<ServerInfo>("zone" + n, list.serversPanel.transform);
+		zone.zone = n;
+		if (n == 1) zone.ip = Environment.GetEnvironmentVariable("DOGFIGHT_SFS_HOST") ?? "localhost";
+		zone.circle = Build.Button(zone.transform, "SelectServer", zone);
+		zone.capacity = Build.Obj<CapacityScript>(zone.name + "load", zone.transform);
+		zone.capacity.bars = Bars(zone.capacity.transform, zone.name + "load", 3);
+		zone.speed = Build.Obj<CapacityScript>(zone.name + "ping", zone.transform);
+		zone.speed.bars = Bars(zone.speed.transform, zone.name + "ping", 3);
+		return zone;
+	}
+
+	// n bars below parent, "|" labels named name1..n
+	static GameObject[] Bars(Transform parent, string name, int n)
+	{
+		GameObject[] bars = new GameObject[n];
+		for (int i = 0; i < n; i++)
+		{
+			SpriteText bar = Build.Obj<SpriteText>(name + (i + 1), parent);
+			bar.Text = "|";
+			bars[i] = bar.gameObject;
+		}
+		return bars;
+	}
+
+	// The hangar template: side panels for planes (with the paint panel), tanks and the pilot, each characteristic a button
+	// (UpgradePressed) beside its bars in a row; buttons named after the methods they call; the models it shows are the prefabs.
+	// Wire joins the rest by field name (labels, tutorials, bars).
+	static void Hangar(AirplaneSelectionMenu h)
+	{
+		Transform t = h.transform;
+		Prefabs.FillGameManager();
+		for (int i = 1; i <= 3; i++) Build.Obj<TutorialScript>("tutorial" + i, t, false);
+		Build.Obj<SpriteText>("lockedLabel", t).Text = "Locked";
+		h.airplaneTopRightPanel = Build.Obj("airplaneTopRightPanel", t);
+		h.tankTopRightPanel = Build.Obj("tankTopRightPanel", t);
+		h.pilotTopRightPanel = Build.Obj("pilotTopRightPanel", t);
+		GameObject paint = h.airplaneTopRightPaintPanel = Build.Obj("airplaneTopRightPaintPanel", t, false);
+		foreach (string n in new string[] { "painttitle", "painttype", "paintprice", "paintyouhavelb", "paintpricelb", "paintrequires", "paintrequireslb", "paintrequireslbbg" })
+			Build.Obj<SpriteText>(n, paint.transform);
+		h.left = Build.Button(t, "PrevButton", h);
+		h.right = Build.Button(t, "NextButton", h);
+		h.buyAirplaneButton = Build.Button(t, "BuyAirplane", h);
+		h.continueButton = Build.Button(t, "ContinueButtonPressed", h);
+		h.purchaseButton = Build.Button(t, "BuyPointsButton", h);
+		h.unlockGameButton = Build.Button(t, "UnlockLevelOne", h);
+		h.leftPaint = Build.Button(paint.transform, "PrevPaintButton", h);
+		h.rightPaint = Build.Button(paint.transform, "NextPaintButton", h);
+		h.buyPaintButton = Build.Button(paint.transform, "BuyPaint", h);
+		h.insertionButton = Build.Button(t, "ShowPilots", h);
+		h.buttons = new AutoSpriteControlBase[] { Build.Button(t, "GoBackToServerList", h), Build.Button(t, "ShowAirplanes", h),
+			Build.Button(t, "ShowTanks", h), h.insertionButton, h.continueButton, h.purchaseButton, h.unlockGameButton };
+		h.airplaneButtons = Characteristics(h, h.airplaneTopRightPanel, "speed speed arm arm man man bomb bomb fuel fuel", h.left, h.right, h.buyAirplaneButton,
+			Build.Button(h.airplaneTopRightPanel.transform, "DisplayPaint", h));
+		h.tankButtons = Characteristics(h, h.tankTopRightPanel, "tankSpeed speed tankDamage damage tankMan man tankDistance distance tankReload reload tankFuel fuel",
+			h.left, h.right, h.buyAirplaneButton);
+		h.parachuterButtons = Characteristics(h, h.pilotTopRightPanel, "pilotParachute parachute pilotWeapon weapon pilotArmament arm");
+		h.paintingButtons = new AutoSpriteControlBase[] { h.leftPaint, h.rightPaint, h.buyPaintButton, Build.Button(paint.transform, "CancelPaint", h) };
+	}
+
+	// first the given buttons, then per "field key" pair a row holding the CharacteristicsBars button named field and its six bars
+	static AutoSpriteControlBase[] Characteristics(AirplaneSelectionMenu h, GameObject panel, string pairs, params AutoSpriteControlBase[] first)
+	{
+		string[] p = pairs.Split(' ');
+		AutoSpriteControlBase[] made = new AutoSpriteControlBase[first.Length + p.Length / 2];
+		first.CopyTo(made, 0);
+		for (int i = 0; i < p.Length; i += 2)
+		{
+			Transform row = Build.Obj(p[i] + "Row", panel.transform).transform;
+			UIButton b = Build.Control<UIButton>(row, p[i]);
+			CharacteristicsBars bars = b.gameObject.AddComponent<CharacteristicsBars>();
+			b.scriptWithMethodToInvoke = bars;
+			b.methodToInvoke = "UpgradePressed";
+			bars.menu = h;
+			bars.characteristic = p[i + 1];
+			bars.bars = Bars(row, p[i], 6);
+			made[first.Length + i / 2] = b;
+		}
+		return made;
+	}
+
+	// The account and social panels (J5-J11). Fields the scripts show, hide and relabel are the panel's buttons named after
+	// the methods they call (an officer's Leave beside Edit leaves at once); list rows' buttons are named after the method
+	// their tap runs; a chat line's accept/reject buttons are hidden until used. After wiring, the controls go into the
+	// sub-panels and tabs the scripts toggle.
+	static void Accounts(Transform panels, UnityEngine.Object[] joins)
+	{
+		ProfileSearch search = panels.GetComponentsInChildren<ProfileSearch>(true)[0];
+		SquadronEntry squadrons = panels.GetComponentsInChildren<SquadronEntry>(true)[0];
+		ProfileEnter profile = panels.GetComponentsInChildren<ProfileEnter>(true)[0];
+		search.editButton = (UIButton)Build.Named(search.gameObject, "Edit", typeof(UIButton));
+		search.kickButton = (UIButton)Build.Named(search.gameObject, "Kick", typeof(UIButton));
+		squadrons.newBt = (UIButton)Build.Named(squadrons.gameObject, "CreateSquadronPressed", typeof(UIButton));
+		squadrons.joinBt = (UIButton)Build.Named(squadrons.gameObject, "JoinSquadronPressed", typeof(UIButton));
+		squadrons.createSquadronBt = (UIButton)Build.Named(squadrons.gameObject, "CreateSquadronYesPressed", typeof(UIButton));
+		foreach (UIButton b in new UIButton[] { squadrons.joinBt, squadrons.createSquadronBt }) // their captions are the script's
+			UnityEngine.Object.DestroyImmediate(b.GetComponent<LanguageScript>());
+		squadrons.leaveBt = Build.Button(squadrons.transform, "JoinSquadronYesPressed", squadrons);
+		squadrons.leaveBt.name = squadrons.leaveBt.text = "LeaveBt";
+		search.profileItem.GetComponent<ProfileInfoItem>().button.name = "pilotSelectedBt";
+		squadrons.squadronItem.GetComponent<SquadronItem>().button.name = "squadronSelectedBt";
+		squadrons.mySquadronItem.GetComponent<SquadronMyItem>().button.name = "pilotSelectedBt";
+		ChatItem chat = profile.chatItem.GetComponent<ChatItem>();
+		chat.acceptBt.methodToInvoke = "acceptPressed";
+		chat.rejectBt.methodToInvoke = "rejectPressed";
+		foreach (UIButton b in new UIButton[] { chat.acceptBt, chat.rejectBt })
+		{
+			b.scriptWithMethodToInvoke = chat;
+			b.gameObject.SetActive(false);
+		}
+		Build.Wire(panels.gameObject, joins);
+
+		MonoBehaviour login = panels.GetComponentsInChildren<LoginScript>(true)[0], register = panels.GetComponentsInChildren<RegisterScript>(true)[0];
+		Into(login, "parentAll", "LoginBt ForgotBt BackBt emailTxt passwordTxt rememberPassword rememberTxt rememberCb");
+		Into(register, "parentAll", "RegisterBt BackBt usernameTxt emailTxt passwordTxt passwordTxt2");
+		Into(profile, "pilotPanel", "EditName");
+		Into(profile, "editPanel", "pilotName lbEmail SaveName");
+		Into(profile, "globalTab", "scrollList formMessage sendBt");
+		Into(profile, "squadronTab", "clanScrollList formClanMessage sendClanBt");
+		Into(search, "profileInfoTab", "lbRanking2 lbSquadronRanking2 lbKills2 lbHangars2 lbDeaths2 lbWon2");
+		Into(search, "header", "lbName lbRankName lbSquadronName lbLastSeen AddFriend Edit profileInfoTab");
+		Into(search, "buttonsPanel", "SaveRank CancelRank Kick");
+		Into(search, "kickPanel", "ConfirmedKick CancelKick");
+		Into(search, "switchOwnerPanel", "SwitchSquadronOwner CancelSwitchOwner");
+		Into(search, "editPanel", "rankAspirant rankWingCommander rankGroupCaptain rankAirMarshal rankMoraf cbAcceptReject cbExpelMember cbModifySquadron lbRankSquadron lbName2 lbRankName2 buttonsPanel kickPanel switchOwnerPanel");
+		Into(squadrons, "squadronTab", "squadronMyTitle clanScrollList JoinSquadronPressed LeaveBt");
+		Into(squadrons, "joinTab", "lbJoinQuestion JoinSquadronYesPressed JoinSquadronNoPressed");
+		Into(squadrons, "alertTab", "lbAlert AlertOkPressed BuyPoints");
+		Into(squadrons, "createTab", "txtSquadronName txtRankLimit txtDescription isOpenBt CreateSquadronYesPressed");
+	}
+
+	// Moves the objects of those names below a panel's script into its group object (a sub-panel or tab).
+	static void Into(MonoBehaviour script, string group, string names)
+	{
+		Transform g = ((GameObject)Build.Named(script.gameObject, group, typeof(GameObject))).transform;
+		foreach (string n in names.Split(' '))
+			((GameObject)Build.Named(script.gameObject, n, typeof(GameObject))).transform.parent = g;
 	}
 
 	static UIButton Button(Transform panel, string spec, MonoBehaviour target, UIPanelManager panels)
@@ -150,6 +313,11 @@ public static class MenuScene
 		UIButton b = Build.Button(panel, next, null);
 		b.AddValueChangedDelegate(o => panels.BringIn(next));
 		return b;
+	}
+
+	static void Tabs(MonoBehaviour script, string names)
+	{
+		Set(script, "buttons", Array.ConvertAll(names.Split(' '), n => (AutoSpriteControlBase)Build.Named(script.gameObject, n, typeof(AutoSpriteControlBase))));
 	}
 
 	static void Set(MonoBehaviour script, string field, object value)

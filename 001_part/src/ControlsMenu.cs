@@ -18,6 +18,7 @@ public class ControlsMenu : MonoBehaviour {
 	}
 	
 	private void OnEnable(){
+		ycoordinate.SetToggleState(SmartFoxManager.Instance.switchYCoordinate ? 0 : 1);
 		if (!InputManager.Instance.supportsAccelerometer()){
 			if(SmartFoxManager.isTV){
 				panel.BringIn("AmazonControl");

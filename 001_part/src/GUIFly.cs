@@ -16,6 +16,7 @@ public class GUIFly : MonoBehaviour {
 
 	public void ManualStart()
 	{
+		gameObject.SetActive(true);
 		flying = true;
 		hideAt = Time.time+duration;
 	}
@@ -40,6 +41,9 @@ public class GUIFly : MonoBehaviour {
 
 	void OnGUI()
 	{
+		// flown out, it is gone (MovingAirplane.DisplayNotification waits for that)
+		if (flying && Time.time > hideAt)
+			gameObject.SetActive(false);
 		if (!flying || Time.time > hideAt)
 			return;
 		Color old = GUI.color;

@@ -121,6 +121,8 @@ public class GameManager : MonoBehaviour {
 		UnityEngine.Object o;
 		if (!cache.TryGetValue(name, out o) || o == null) {
 			o = type == null ? Resources.Load(name) : Resources.Load(name, type);
+			// untyped loads are the game's pictures: missing art is a blank texture named after it
+			if (o == null && type == null) o = Resources.Load(name, typeof(Texture2D));
 			cache[name] = o;
 		}
 		return o;
@@ -134,7 +136,8 @@ public class GameManager : MonoBehaviour {
 	public void unlockAchievement(string id, string text, int points)
 	{
 		SmartFoxManager.Log("achievement "+id+": "+text);
-		if (mmanager != null && mmanager.warnings != null)
-			mmanager.warnings.setText(text, Color.yellow, 3);
+		// a banner of its own, so the warning line (e.g. "Mission accomplished") stays
+		if (mmanager != null && mmanager.centeredText != null)
+			mmanager.centeredText.SetTextAndBegin(text, Color.yellow);
 	}
 }

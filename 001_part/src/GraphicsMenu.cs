@@ -33,7 +33,7 @@ public class GraphicsMenu : MonoBehaviour
 
     void Start()
     {
-        labelSizeSlider.Value = SmartFoxManager.Instance.LabelSizes;
+        labelSizeSlider.Value = (SmartFoxManager.Instance.LabelSizes - 0.2f) / 0.8f;
         labelSample.localScale = Vector3.one * SmartFoxManager.Instance.LabelSizes;
 
         shadow.SetToggleState((int)QualityManager.Instance.qualityLevel.shadows == 0 ? 1 : 0);

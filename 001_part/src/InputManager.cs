@@ -1,6 +1,7 @@
 // The game's own input: menu presses fire once per key press, game controls read keys and axes, written from its callers.
 using UnityEngine;
 using System;
+using System.Collections.Generic;
 
 public class InputManager {
 	public static readonly InputManager Instance = new InputManager();
@@ -11,23 +12,33 @@ public class InputManager {
 	public static bool usingHardwareJoystick() { return canHaveHardwareJoystick; }
 	public static bool supportsVibration() { return false; }
 
-	// menus (edge-triggered)
-	public static bool IsBackPressed() { return Input.GetKeyDown(KeyCode.Escape); }
-	public static bool IsOnGUIBackPressed() { return Input.GetKeyDown(KeyCode.Escape); }
-	public static bool selectOnGUIPressed() { return Input.GetKeyDown(KeyCode.Return); }
-	public static bool nextPressed() { return Input.GetKeyDown(KeyCode.PageDown); }
-	public static bool prevPressed() { return Input.GetKeyDown(KeyCode.PageUp); }
-	public static bool leftPressed() { return Input.GetKeyDown(KeyCode.LeftArrow); }
-	public static bool rightPressed() { return Input.GetKeyDown(KeyCode.RightArrow); }
-	public static bool upPressed() { return Input.GetKeyDown(KeyCode.UpArrow); }
-	public static bool downPressed() { return Input.GetKeyDown(KeyCode.DownArrow); }
-	public static bool leftAirplaneMenuPressed() { return Input.GetKeyDown(KeyCode.Q); }
-	public static bool rightAirplaneMenuPressed() { return Input.GetKeyDown(KeyCode.E); }
-	public static bool isOnGUIMenuPressed() { return Input.GetKeyDown(KeyCode.M); }
+	// menus: a press answers true once, to the first menu that asks (a panel brought in by it doesn't see it again)
+	static int frame = -1;
+	static readonly HashSet<KeyCode> used = new HashSet<KeyCode>();
+	static bool Pressed(KeyCode key)
+	{
+		if (Time.frameCount != frame) { frame = Time.frameCount; used.Clear(); }
+		return Input.GetKeyDown(key) && used.Add(key);
+	}
+
+	public static bool IsBackPressed() { return Pressed(KeyCode.Escape); }
+	public static bool IsOnGUIBackPressed() { return Pressed(KeyCode.Escape); }
+	public static bool selectOnGUIPressed() { return Pressed(KeyCode.Return); }
+	public static bool nextPressed() { return Pressed(KeyCode.PageDown); }
+	public static bool prevPressed() { return Pressed(KeyCode.PageUp); }
+	public static bool leftPressed() { return Pressed(KeyCode.LeftArrow); }
+	public static bool rightPressed() { return Pressed(KeyCode.RightArrow); }
+	public static bool upPressed() { return Pressed(KeyCode.UpArrow); }
+	public static bool downPressed() { return Pressed(KeyCode.DownArrow); }
+	public static bool leftAirplaneMenuPressed() { return Pressed(KeyCode.Q); }
+	public static bool rightAirplaneMenuPressed() { return Pressed(KeyCode.E); }
+	// one press of the menu key opens the in-game menu (isMenuPressed, in Update) or closes it (here, in OnGUI), not both
+	static int menuOpenedFrame = -1;
+	public static bool isOnGUIMenuPressed() { return Time.frameCount != menuOpenedFrame && Pressed(KeyCode.M); }
 	public static float scroll() { return -Input.GetAxis("Vertical")*10f; }
 
 	// game
-	public static bool isMenuPressed() { return Input.GetKeyDown(KeyCode.M); }
+	public static bool isMenuPressed() { if (!Input.GetKeyDown(KeyCode.M)) return false; menuOpenedFrame = Time.frameCount; return true; }
 	public static bool isCameraPressed() { return Input.GetKeyDown(KeyCode.C); }
 	public static bool isChatDisplayPressed() { return Input.GetKeyDown(KeyCode.T); }
 	public static bool isBrakePressed() { return Input.GetKeyDown(KeyCode.X); }

@@ -464,6 +464,7 @@ public class LoginScript : MonoBehaviour
 			mainMenu.showMultiplayer = false;
 			mainMenu.loginWithEmailAccount = false;
 			SmartFoxManager.Instance.savePassword = rememberPassword.StateNum == 0;
+			waitMessage = null;
             panel.BringIn("About");
         }
         else

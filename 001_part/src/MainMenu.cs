@@ -300,6 +300,7 @@ public class MainMenu : MonoBehaviour {
 	}
 
 	public void doMultiplayer(){
+		showMultiplayer = true;
 		DisplayElite();
 	}
 	public void MultiplayerButton()

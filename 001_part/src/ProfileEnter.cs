@@ -146,6 +146,7 @@ public class ProfileEnter : MonoBehaviour
 		pilotPanel.SetActive(true);
 		
 		LoadServers();
+		Invoke("LoadingChat", 1f);
 		
 		tabIndex = 0;
 		SelectButton();

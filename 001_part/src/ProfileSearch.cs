@@ -700,6 +700,7 @@ public class ProfileSearch : MonoBehaviour {
 				selectedRankId = int.Parse(item.rankId);
 			}
 			activateEditButton(canEdit(selectedUserId, selectedClanId));
+			StartCoroutine(loadPilotInfo(item.userid));
 		}
 		else
 		{

@@ -478,6 +478,7 @@ public class RegisterScript : MonoBehaviour {
 			mainMenu.beginListeningToEvents();
 			mainMenu.showMultiplayer = false;
 			mainMenu.createWithEmailAccount = false;
+			waitMessage = null;
 			panel.BringIn("About");
 		}
 		else

@@ -330,7 +330,7 @@ public class SeekProtection : MonoBehaviour , Colisionable{
 	}
 	
 	public bool IsProtected(){
-		bool protect=targetwaypoint >= waypoints.Count-1;
+		bool protect=targetwaypoint >= waypoints.Count-1 && waypoints.Count>0 && sqrDis(xform.position,waypoints[targetwaypoint].position) <= waypointRadius;
 		return protect;
 	}
 	

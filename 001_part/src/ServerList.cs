@@ -123,6 +123,7 @@ public class ServerList : MonoBehaviour
 
 		LoadServers();
         Invoke("SelectButton",0.5f);
+        Invoke("LoadingChat", 1f);
 
         if (SmartFoxManager.isTV)
         {
@@ -379,7 +380,7 @@ public class ServerList : MonoBehaviour
                     serverRandom.ClearIps();
 
                     int expires = 0;
-                    while (i < list.Length - 7)
+                    while (i <= list.Length - 7)
                     {
                         string servername = list[i++];
                         string ip = list[i++];

@@ -18,7 +18,8 @@ public class SmartFoxManager : MonoBehaviour {
 	public static string versionString = "2.5.0";
 	public const string zone = "Dogfight";
 
-	public static bool amazon, isOuya, isSamsungApp, isAndroid, isTV, isOculus, isAmazonAFTB, isAndroidTV;
+	public static bool amazon, isOuya, isSamsungApp, isAndroid, isOculus, isAmazonAFTB, isAndroidTV;
+	public static bool isTV = Setting("DOGFIGHT_TV", "0") == "1"; // a TV build: the remote and the on-screen keyboard
 	public static bool isForumAllowed = true, allowFacebook, allowGameCenter, allowPurchases = true;
 	public static bool trialMode = true, hideAds, askDisclaimer, registering, forgotPassword;
 	public static bool upgradePurchasesCalled, purchase25kCalled, autoBot, ignoreOculus = true, displayKeyboard;

@@ -131,6 +131,13 @@ namespace DogfightServer
 					break;
 				case "pong":
 					break;
+				case "mcmd":
+				{
+					// a game master's kick drops that user; reports and the rest are only noted
+					Session target = sessions.FirstOrDefault(u => u.Acc.Id == Int(p, "u"));
+					if (Str(p, "c") == "kick" && Int(s.Vars, "gm") == 1 && target != null) { Leave(target); target.Client.Dispose(); }
+					break;
+				}
 				case "ef":
 				{
 					Session victim = s.Room?.Users.FirstOrDefault(u => u.Acc.Id == Int(p, "n"));
@@ -157,6 +164,29 @@ namespace DogfightServer
 					break;
 			}
 		}
+
+		// For the host (tests): a game room variable, a pilot's user variable, or the server's own message to the game room
+		// (e.g. `game` at a match's end), each an int, long, double, bool or string, set and told as the server's rules would.
+		public void SetRoomVariable(string name, object value)
+		{
+			lock (gate)
+			{
+				game.Vars[name] = Value(value);
+				SendAll(game.Users, new JsonObject { ["e"] = "roomVariablesUpdate", ["room"] = game.Id, ["vars"] = new JsonObject { [name] = Value(value) } });
+			}
+		}
+
+		public void SetUserVariable(string pilot, string name, object value)
+		{
+			lock (gate) foreach (Session s in sessions.Where(o => o.Acc.Name == pilot).ToList()) SetVar(s, name, Value(value));
+		}
+
+		public void TellRoom(string cmd, string key, object value)
+		{
+			lock (gate) SendAll(game.Users, Ext(cmd, new JsonObject { [key] = Value(value) }));
+		}
+
+		static JsonArray Value(object v) { return v is string t ? S(t) : v is double d ? new JsonArray("d", d) : v is bool b ? B(b) : v is long l ? new JsonArray("l", l) : I((int)v); }
 
 		JsonObject TeamReply(Account a, string team)
 		{

@@ -45,6 +45,8 @@ namespace DogfightServer
 		readonly List<Account> accounts = new List<Account>();
 		readonly List<Clan> clans = new List<Clan>();
 		readonly List<ChatLine> chat = new List<ChatLine>();
+		readonly Dictionary<string, DateTime> freeWaitUntil = new Dictionary<string, DateTime>();
+		readonly Dictionary<string, string> invitedBy = new Dictionary<string, string>(), joined = new Dictionary<string, string>(); // by facebook id
 		readonly List<TcpListener> listeners = new List<TcpListener>();
 		readonly List<TcpClient> clients = new List<TcpClient>();
 		volatile bool stopped;
@@ -57,6 +59,8 @@ namespace DogfightServer
 			lobby = new SfsRoom { Id = 1, Name = "Lobby" };
 			game = new SfsRoom { Id = 2, Name = (string)catalogue["gameRoom"]["name"], Game = true };
 			foreach (var kv in catalogue["gameRoom"]["vars"].AsObject()) game.Vars[kv.Key] = Typed(kv.Value);
+			// a veteran pilot with the points a squadron costs (a player cannot buy points here)
+			foreach (JsonNode p in catalogue["seedPilots"].AsArray()) NewAccount((string)p["email"], (string)p["password"], (string)p["name"]).Savings = (int)p["savings"];
 		}
 
 		// Starts both sides on loopback (port 0 = a free port); the chosen ports are in WebPort and SfsPort.

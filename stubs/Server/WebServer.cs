@@ -76,8 +76,16 @@ namespace DogfightServer
 			switch (path)
 			{
 				case "/server/dogfightEliteInfo.php": return (string)catalogue["eliteInfo"];
-				case "/server/achievementlist.php": return "0\n";
-				case "/management/challenges/challengeone.php": return "";
+				case "/server/achievementlist.php": return me == null ? "0\n" : Lines((int)catalogue["unclaimedAchievements"], (string)catalogue["discount"]);
+				case "/management/challenges/challengeone.php":
+				{
+					// add: fbid invited the friendlist's ids; update: fbid (fullname) started the game; findname: who of fbid's invitees did
+					string fb = F("fbid");
+					if (F("operation") == "add") foreach (string id in F("friendlist").Split(',')) invitedBy[id.Trim()] = fb;
+					if (F("operation") == "update") joined[fb] = F("fullname");
+					if (F("operation") != "findname") return "";
+					return string.Join("\n", invitedBy.Where(kv => kv.Value == fb && joined.ContainsKey(kv.Key)).Select(kv => joined[kv.Key]));
+				}
 				case "/server/getfromfb.php": return me == null ? "0\n" : me.Id + "\n" + me.Name;
 				case "/server/pilotInfo.php":
 				{
@@ -104,7 +112,8 @@ namespace DogfightServer
 				case "/management/chat/getStartChat.php":
 				{
 					if (me == null) return Lines(0, 0, 0, 0, 0, 0, 0, 0, -1, 0, "", 0);
-					return Lines(me.Id, Cursor(-1), Cursor(me.ClanId), 0, 1, 0, 0, me.RankId, me.ClanId, me.Savings, ClanOf(me)?.Name ?? "", 0);
+					return Lines(me.Id, Cursor(-1), Cursor(me.ClanId), 0, 1, 0, 0, me.RankId, me.ClanId, me.Savings, ClanOf(me)?.Name ?? "",
+						me.SubscribedUntil > DateTime.Now ? 0 : FreeWait(me.Id.ToString()));
 				}
 				case "/management/chat/getChat.php":
 				{
@@ -125,8 +134,7 @@ namespace DogfightServer
 					Account a = FindId(F("iduser"));
 					int expires = a != null && a.SubscribedUntil > DateTime.Now ? (int)(a.SubscribedUntil - DateTime.Now).TotalDays : -1;
 					int percent = Math.Min(100, sessions.Count * 100 / 32);
-					// The list reader skips the last record (ServerList.cs reads while i < length-7), so a down copy follows.
-					return Lines("Dogfight", SfsHost, percent, 1, 1, 0, expires, "Dogfight", SfsHost, percent, 0, 1, 0, expires);
+					return Lines("Dogfight", SfsHost, percent, 1, 1, expires >= 0 ? 0 : FreeWait(F("iduser")), expires);
 				}
 				case "/server/updatepoints.php":
 				{
@@ -186,6 +194,14 @@ namespace DogfightServer
 				case "/server/joinsquadron.php": return me == null ? "error\nLog in first." : Squadron(me, F, N);
 			}
 			return null;
+		}
+
+		// A free pilot (or guest, "0") waits freeWaitSeconds from their first look at the server list.
+		int FreeWait(string user)
+		{
+			DateTime until;
+			if (!freeWaitUntil.TryGetValue(user, out until)) freeWaitUntil[user] = until = DateTime.Now.AddSeconds((int)catalogue["freeWaitSeconds"]);
+			return Math.Max(0, (int)Math.Ceiling((until - DateTime.Now).TotalSeconds));
 		}
 
 		static string Lines(params object[] values)

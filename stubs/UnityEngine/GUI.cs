@@ -64,7 +64,8 @@ namespace UnityEngine
         }
         internal static void Record(string kind, string text) { drawing.Add(kind + ": " + text); }
         static string Name(Texture t) { return t == null ? "" : t.name; }
-        static string Norm(string s) { return (s ?? "").Trim().ToLowerInvariant(); }
+        // case-blind, line breaks (also as typed from `show`, "\\n") and runs of spaces as one space
+        static string Norm(string s) { return string.Join(" ", (s ?? "").Replace("\\n", " ").Split((char[])null, System.StringSplitOptions.RemoveEmptyEntries)).ToLowerInvariant(); }
         internal static bool Clicked(string caption)
         {
             Record("Button", caption);

@@ -422,11 +422,14 @@ namespace UnityEngine
             pushes[rb] = p;
         }
 
+        // Each grounded wheel holds the body up at its own place (a stiff, damped spring along the ground's normal, so the body
+        // settles on all its wheels); its motor pushes and its brake slows the body (at most as the tyres grip) along the wheel;
+        // the wheels grip sideways.
         static void Wheels(Rigidbody rb, float dt)
         {
             WheelCollider[] wheels = rb.GetComponentsInChildren<WheelCollider>();
             if (wheels.Length == 0) return;
-            int grounded = 0; float yaw = 0; int steered = 0; float lift = 0;
+            int grounded = 0; float yaw = 0; int steered = 0;
             Transform t = rb.transform;
             foreach (WheelCollider w in wheels)
             {
@@ -439,7 +442,7 @@ namespace UnityEngine
                 float fs = Vector3.Dot(rb.velocity, f);
                 if (w.brakeTorque > 0)
                 {
-                    float dv = Math.Min(Math.Abs(fs), w.brakeTorque / Math.Max(w.radius, 1e-3f) / rb.mass * dt / wheels.Length);
+                    float dv = Math.Min(Math.Abs(fs), Math.Min(w.brakeTorque / Math.Max(w.radius, 1e-3f) / rb.mass, 8f) * dt / wheels.Length);
                     rb.velocity -= f * Math.Sign(fs) * dv;
                 }
                 if (Math.Abs(w.steerAngle) > 0.01f)
@@ -449,24 +452,17 @@ namespace UnityEngine
                     yaw += sgn * fs * Mathf.Tan(w.steerAngle * Mathf.Deg2Rad) / arm;
                     steered++;
                 }
-                lift += w.radius + w.suspensionDistance * 0.5f - w.ground.distance;
+                Vector3 at = w.transform.TransformPoint(w.center), up = w.ground.normal;
+                float squeeze = w.radius + w.suspensionDistance * 0.5f - w.ground.distance;
+                float push = Math.Max(0f, 400f * squeeze - 60f * Vector3.Dot(rb.GetPointVelocity(at), up));
+                rb.AddForceAtPosition(up * push * rb.mass / wheels.Length, at, ForceMode.Force);
             }
             if (grounded == 0) return;
-            Vector3 up = t.up;
-            // Sideways grip: the wheels keep the body from sliding sideways.
             Vector3 side = t.right;
             float lat = Vector3.Dot(rb.velocity, side);
             rb.velocity -= side * lat * Math.Min(1f, 10f * dt * grounded / wheels.Length);
-            if (steered > 0) rb.angularVelocity = rb.angularVelocity - up * Vector3.Dot(rb.angularVelocity, up) + up * (yaw / steered);
-            // Suspension: the wheels hold the body above the ground.
-            lift /= grounded;
-            if (lift > 0)
-            {
-                t.position += up * lift * 0.5f;
-                float down = Vector3.Dot(rb.velocity, up);
-                if (down < 0) rb.velocity -= up * down;
-                if (rb.useGravity) rb.velocity -= Physics.gravity * dt * grounded / wheels.Length;
-            }
+            Vector3 u = t.up;
+            if (steered > 0) rb.angularVelocity = rb.angularVelocity - u * Vector3.Dot(rb.angularVelocity, u) + u * (yaw / steered);
         }
     }
 }

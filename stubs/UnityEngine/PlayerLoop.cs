@@ -229,14 +229,14 @@ namespace UnityEngine
         }
         static void Forget(Component c)
         {
-            c.destroyed = true;
             MonoBehaviour b = c as MonoBehaviour;
-            if (b != null)
+            if (b != null) // before it is marked destroyed: a destroyed object equals every other destroyed one
             {
                 behaviours.Remove(b);
                 invokes.RemoveAll(i => i.owner == b);
                 StopCoroutines(co => co.owner == b);
             }
+            c.destroyed = true;
             if (c is Collider || c is Rigidbody) Physics.Unregister(c);
         }
 

@@ -1,5 +1,6 @@
 // Plain stand-in for the Game Center / Google Play games sign-in and achievements: sign-in always fails.
 using System;
+using UnityEngine;
 
 public static class Achievements
 {
@@ -10,11 +11,10 @@ public static class Achievements
 	public static event Action<string> loginSucceededEvent, loginFailedEvent;
 	public static string GameCenterPlayerId = "0";
 	public static bool isDisplayingAchievement;
-	static bool supported, asked;
 
-	// Set once the player has answered the sign-in question.
-	public static bool IsGameCenterSupported { get { return supported; } set { supported = value; asked = true; } }
-	public static bool DidWeAskPermission() { return asked; }
+	// The player's answer to the sign-in question, kept in PlayerPrefs as the real plugin keeps it (a new install asks again).
+	public static bool IsGameCenterSupported { get { return PlayerPrefs.GetInt("gameServices", 0) == 1; } set { PlayerPrefs.SetInt("gameServices", value ? 1 : 0); PlayerPrefs.Save(); } }
+	public static bool DidWeAskPermission() { return PlayerPrefs.HasKey("gameServices"); }
 
 	public static void InitGameCenter()
 	{

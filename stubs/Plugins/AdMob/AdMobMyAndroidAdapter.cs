@@ -1,4 +1,4 @@
-// Plain stand-in for the AdMob adapter: no banners, no loading ads, a video ad is never available.
+// Plain stand-in for the AdMob adapter: no banners, a loading ad is only logged and counted, a video ad is never available.
 using UnityEngine;
 
 public class AdMobMyAndroidAdapter
@@ -8,7 +8,8 @@ public class AdMobMyAndroidAdapter
 
 	public float timeOutInSeconds = 0;
 	public void destroyBanner() { }
-	public void DisplayLoadingAd(GUIText text) { }
+	public int loadingAdsShown; // host: the loading ads the game asked for
+	public void DisplayLoadingAd(GUIText text) { loadingAdsShown++; Debug.Log("AdMob: loading ad"); }
 	public bool IsVideoAvailable() { return false; }
 	public void CheckVideoAvailable() { }
 	public void PlayVideoAd() { }

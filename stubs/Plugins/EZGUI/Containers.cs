@@ -5,7 +5,13 @@ using UnityEngine;
 public class UIManager
 {
 	public static readonly UIManager instance = new UIManager();
-	public IUIObject FocusObject;
+	IUIObject focus;
+	// A text field that gets the focus runs its focus delegates (its keyboard opens).
+	public IUIObject FocusObject
+	{
+		get { return focus; }
+		set { if (value == focus) return; focus = value; if (value is UITextField) ((UITextField)value).GotFocus(); }
+	}
 	public List<Camera> uiCameras = new List<Camera>();
 	public void AddCamera(Camera cam) { uiCameras.Add(cam); }
 	public void RemoveCamera(int index) { if (index < uiCameras.Count) uiCameras.RemoveAt(index); }

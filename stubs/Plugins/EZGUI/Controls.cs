@@ -93,7 +93,8 @@ public class UIStateToggleBtn : AutoSpriteControlBase
 
 public class UISlider : AutoSpriteControlBase
 {
-	public float Value;  // the host sets it, then Press() reports the change
+	float value;
+	public float Value { get { return value; } set { this.value = Mathf.Clamp01(value); } }  // 0..1; the host sets it, then Press() reports the change
 }
 
 public class UITextField : AutoSpriteControlBase, IKeyFocusable
@@ -111,11 +112,12 @@ public class UITextField : AutoSpriteControlBase, IKeyFocusable
 	public void SetCommitDelegate(EZKeyboardCommitDelegate d) { commitDelegate = d; }
 	public bool HasFocus() { return ReferenceEquals(UIManager.instance.FocusObject, this); }
 
-	// Host: a tap gives the field the keyboard focus and runs the focus delegates.
+	internal void GotFocus() { if (focusDelegate != null) focusDelegate(this); }
+
+	// Host: a tap gives the field the keyboard focus (its focus delegates run).
 	public override void Press()
 	{
 		UIManager.instance.FocusObject = this;
-		if (focusDelegate != null) focusDelegate(this);
 		base.Press();
 	}
 

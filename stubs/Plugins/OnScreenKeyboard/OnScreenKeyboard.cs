@@ -11,7 +11,15 @@ public class OnScreenKeyboard : MonoBehaviour
 
 	// Host: press a key (a character, or Backspace, Space, Enter, Done, Caps, Shift).
 	public void Feed(string key) { keys.Enqueue(key); }
-	public string GetKeyPressed() { return keys.Count > 0 ? keys.Dequeue() : null; }
+	// A letter comes in capitals under Caps or Shift; Shift lasts one letter.
+	public string GetKeyPressed()
+	{
+		if (keys.Count == 0) return null;
+		string k = keys.Dequeue();
+		if (k.Length != 1 || shift == ShiftState.Normal) return k;
+		if (shift == ShiftState.Shift) shift = ShiftState.Normal;
+		return k.ToUpperInvariant();
+	}
 	public ShiftState GetShiftState() { return shift; }
 	public void SetShiftState(ShiftState s) { shift = s; }
 }

@@ -33,7 +33,9 @@ public static class Unibiller
 		new PurchasableItem("com.solmevik.dogfight.1000k", "1,000,000 points", 19.99m),
 		new PurchasableItem("com.solmevik.dogfight.5000k", "5,000,000 points", 79.99m),
 		new PurchasableItem("com.solmevik.dogfight.1month", "One month", 2.99m),
-		new PurchasableItem("com.solmevik.dogfight.allaccess", "All access", 4.99m) };
+		new PurchasableItem("com.solmevik.dogfight.allaccess", "All access", 4.99m),
+		new PurchasableItem("lifetime", "Full game", 4.99m),
+		new PurchasableItem("unlocklevelone", "Unlock level one", 0.99m) };
 
 	public static void Initialise(object runtimeProducts)
 	{
@@ -59,7 +61,11 @@ public static class Unibiller
 	// For tests only: nothing in the game or the start calls it.
 	public static void CompletePurchaseForTest(string id)
 	{
-		if (onPurchaseCompleteEvent != null) onPurchaseCompleteEvent(new PurchaseEvent(GetPurchasableItemById(id), "test-receipt"));
+		if (onPurchaseCompleteEvent == null) return;
+		// only live listeners: a test boots the game many times in one process, and each boot is a fresh run
+		foreach (Action<PurchaseEvent> listener in onPurchaseCompleteEvent.GetInvocationList())
+			if (!(listener.Target is UnityEngine.Object) || (UnityEngine.Object)listener.Target != null)
+				listener(new PurchaseEvent(GetPurchasableItemById(id), "test-receipt"));
 	}
 }
 

@@ -42,7 +42,7 @@ public static class BaseScene
 		GameObject follow = Build.Obj("targetToFollow", plane.transform);
 		follow.transform.localPosition = new Vector3(0, 0.8f, 0.5f);
 		holder.targetTransform = Build.Obj("parachuterTarget", plane.transform).transform;
-		holder.targetTransform.localPosition = new Vector3(0, 3, -1);
+		holder.targetTransform.localPosition = new Vector3(0, 0.5f, 0);
 		holder.spawns = new Transform[] { friend, enemy };
 		holder.parachuterPre = Prefabs.Parachuter();
 		holder.tankplayer = new GameObject[] { Prefabs.Tank(1), Prefabs.Tank(2) };
@@ -56,7 +56,7 @@ public static class BaseScene
 		moving.enemyInMap = Prefabs.Icon("enemyInMap");
 		moving.friendInMap = Prefabs.Icon("friendInMap");
 		moving.targetArrow = Prefabs.Icon("targetArrow");
-		moving.carriersLoadOnEnable = new LoadOnEnable[0];
+		MultiplayerScene.Modes(root.transform, moving, network); // the carriers and flags of the match modes
 		moving.audioSource = Sounds(plane, 2);
 		moving.bombCamera = Build.Obj<BombCamera>("bombCamera", root.transform);
 		moving.bombCamera.gameObject.AddComponent<Camera>().enabled = false;

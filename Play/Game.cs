@@ -74,7 +74,7 @@ public static class Game
 					break;
 				case "click": GUI.Click(arg); break;
 				case "key": Input.PressKey(arg); break;
-				case "axis": Input.SetAxis(two[0], float.Parse(two[1], CultureInfo.InvariantCulture)); break;
+				case "axis": Input.SetAxis(arg.Substring(0, Math.Max(0, arg.LastIndexOf(' '))), float.Parse(arg.Substring(arg.LastIndexOf(' ') + 1), CultureInfo.InvariantCulture)); break;
 				case "alert":
 					EtceteraAndroid.Alert a = EtceteraAndroid.OpenAlert;
 					if (a == null) return "no alert open";

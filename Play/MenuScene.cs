@@ -65,6 +65,7 @@ public static class MenuScene
 		// "MissionManager": the single-player missions, their intro (inactive until Play) with one banner per mission, and the intro camera.
 		GameObject mm = Build.Obj("MissionManager");
 		MissionManager missions = mm.AddComponent<MissionManager>();
+		mm.AddComponent<AudioSource>(); // the win/lose sound of a match
 		missions.introcamera = Build.Obj("introcamera", mm.transform);
 		missions.introcamera.tag = "MainCamera";
 		manager.introCamera = missions.introcamera.AddComponent<Camera>();
@@ -80,6 +81,7 @@ public static class MenuScene
 		{
 			intro.other[i] = Build.Obj<GUIFly>("Mission" + (i + 1), missions.missionIntro.transform);
 			intro.other[i].text = "Mission " + (i + 1);
+			intro.other[i].duration = float.PositiveInfinity; // a briefing's banner stays until its Continue/Back flies it out
 		}
 
 		// "Menus": its child MainMenu holds the UIPanelManager ("Panels", MainMenu.panelGO), whose children are the panels, all hidden at first.

@@ -1,7 +1,6 @@
 // The start's builders of the single-player mission scenes "DM1".."DM7", loaded on top of BaseScene: the root "M<n>" with its
 // mission script, the rings of mission 1, the AI planes with their circuits, the ally of mission 6 and "hangarsWaypoint".
 using System;
-using System.Collections.Generic;
 using UnityEngine;
 
 public static class MissionScenes
@@ -24,7 +23,7 @@ public static class MissionScenes
 	static Vector3 Home { get { return GameObject.Find("airport").transform.position; } }
 	static Vector3 EnemyBase { get { return GameObject.Find("airportenemy").transform.position; } }
 
-	// Mission 1: the ring course ahead of the runway, climbing gently, then a wide turn back; the first ring active.
+	// Mission 1: the ring course straight ahead of the runway, climbing gently; the first ring active.
 	static void M1()
 	{
 		M1Script m = Build.Obj<M1Script>("M1");
@@ -34,7 +33,7 @@ public static class MissionScenes
 		for (int i = 0; i < Rings; i++)
 		{
 			GameObject ring = Build.Obj("ring" + (i + 1), m.transform, i == 0);
-			ring.transform.position = runway.position + runway.forward * (800 + 250 * i) + runway.right * (60 * Mathf.Sin(i * 0.6f)) + Vector3.up * Mathf.Min(40 + 10 * i, 120);
+			ring.transform.position = runway.position + runway.forward * (800 + 250 * i) + Vector3.up * (25 + 2 * i);
 			ring.transform.rotation = runway.rotation;
 			ring.AddComponent<BoxCollider>().size = new Vector3(40, 40, 6);
 			ring.GetComponent<BoxCollider>().isTrigger = true;
@@ -44,7 +43,7 @@ public static class MissionScenes
 		m.entryText = Build.Obj<GUIFly>("entryText", m.transform);
 		m.arrow = Build.Obj("arrow", m.transform);
 		m.guitext = Build.Obj<SpriteText>("guitext", m.transform);
-		m.s1 = Plane(m.transform, "s1", EnemyBase + new Vector3(0, 150, -500), true);
+		m.s1 = Plane(m.transform, "s1", EnemyBase + new Vector3(0, 150, -500));
 		Common(m.gameObject);
 	}
 
@@ -52,7 +51,7 @@ public static class MissionScenes
 	static void M3()
 	{
 		M3Script m = Build.Obj<M3Script>("M3");
-		m.s1 = Plane(m.transform, "s1", EnemyBase + new Vector3(300, 150, 0), true, Around(EnemyBase, 400, 150));
+		m.s1 = Plane(m.transform, "s1", EnemyBase + new Vector3(300, 150, 0), Around(EnemyBase, 400, 150));
 		Common(m.gameObject);
 	}
 
@@ -60,8 +59,8 @@ public static class MissionScenes
 	static void Raiders(MonoBehaviour m, string a, string b)
 	{
 		Vector3 start = Home + new Vector3(0, 150, 1500);
-		Set(m, a, Plane(m.transform, a, start, true));
-		Set(m, b, Plane(m.transform, b, start + new Vector3(200, 0, 0), true));
+		Set(m, a, Plane(m.transform, a, start));
+		Set(m, b, Plane(m.transform, b, start + new Vector3(200, 0, 0)));
 		Transform targets = Build.Obj("hangarsWaypoint", m.transform).transform;
 		foreach (HangarCollider h in GameObject.Find("airport").GetComponentsInChildren<HangarCollider>(true))
 			Build.Obj(h.name, targets).transform.position = h.transform.position + Vector3.up * 40;
@@ -73,8 +72,8 @@ public static class MissionScenes
 	{
 		M5Script m = Build.Obj<M5Script>("M5");
 		Raiders(m, "s1", "s2");
-		m.s3 = Plane(m.transform, "s3", EnemyBase + new Vector3(400, 200, 0), true, Around(EnemyBase, 500, 200));
-		m.s4 = Plane(m.transform, "s4", EnemyBase + new Vector3(-400, 200, 0), true, Around(EnemyBase, 600, 250));
+		m.s3 = Plane(m.transform, "s3", EnemyBase + new Vector3(400, 200, 0), Around(EnemyBase, 500, 200));
+		m.s4 = Plane(m.transform, "s4", EnemyBase + new Vector3(-400, 200, 0), Around(EnemyBase, 600, 250));
 		Common(m.gameObject);
 	}
 
@@ -111,10 +110,10 @@ public static class MissionScenes
 		body.AddComponent<BoxCollider>().size = new Vector3(12, 3, 10);
 		body.AddComponent<SeekProtectionCollider>().protection = ally;
 		m.allied = ally;
-		m.s1 = Plane(m.transform, "s1", home + new Vector3(0, 200, 2500), true);
-		m.s2 = Plane(m.transform, "s2", home + new Vector3(0, 220, 2700), true);
-		m.s3 = Plane(m.transform, "s3", home + new Vector3(800, 200, 3300), true);
-		m.s4 = Plane(m.transform, "s4", home + new Vector3(-800, 200, 3300), true);
+		m.s1 = Plane(m.transform, "s1", home + new Vector3(0, 200, 2500));
+		m.s2 = Plane(m.transform, "s2", home + new Vector3(0, 220, 2700));
+		m.s3 = Plane(m.transform, "s3", home + new Vector3(800, 200, 3300));
+		m.s4 = Plane(m.transform, "s4", home + new Vector3(-800, 200, 3300));
 		ally.enemies = new GameObject[] { m.s1.gameObject, m.s2.gameObject, m.s3.gameObject, m.s4.gameObject };
 		Common(m.gameObject);
 	}
@@ -127,21 +126,21 @@ public static class MissionScenes
 		Build.Obj<AudioSource>("gunSound", root.transform);
 	}
 
-	/// <summary>An AI plane (SeekSteer): tagged and layered "enemy" when it fires, chasing the player, its circuit then a way back.</summary>
-	static SeekSteer Plane(Transform parent, string name, Vector3 position, bool enemy, params Vector3[] circuit)
+	/// <summary>An enemy AI plane (SeekSteer, tag and layer "enemy"): its circuit, then the player when near, else back where it started.</summary>
+	static SeekSteer Plane(Transform parent, string name, Vector3 position, params Vector3[] circuit)
 	{
 		GameObject go = Build.Obj(name, parent);
 		go.transform.position = position;
-		if (enemy) { go.tag = "enemy"; go.layer = LayerMask.NameToLayer("enemy"); }
+		go.tag = "enemy";
+		go.layer = LayerMask.NameToLayer("enemy");
 		go.AddComponent<Rigidbody>().useGravity = false;
 		go.AddComponent<BoxCollider>().size = new Vector3(10, 3, 8);
 		go.AddComponent<ParticleEmitter>().emit = false;
 		SeekSteer s = go.AddComponent<SeekSteer>();
-		s.fireEnabled = enemy;
 		s.hitsToDie = 4;
 		s.waypointRadius = 20;
 		s.smoke = Emitter("smoke", go.transform);
-		s.title = Title(go.transform, enemy ? "Enemy" : "Ally");
+		s.title = Title(go.transform, "Enemy");
 		s.splineFrontal = Spline();
 		s.bomb = Bomb();
 		foreach (Vector3 p in circuit) s.waypoints.Add(Point(parent, name + "circuit", p));
@@ -176,7 +175,7 @@ public static class MissionScenes
 		return t;
 	}
 
-	// The loop an AI plane flies around its target (its points in name order): a vertical circle of 80 u through the target.
+	// The loop an AI plane flies around its target (its points in name order): a vertical circle of 80 u, from 120 u ahead of it.
 	static GameObject spline, bomb;
 	static GameObject Spline()
 	{

@@ -1448,7 +1448,7 @@ public class NetworkAirplane : MonoBehaviour {
 					Sfs2X.Entities.User user = smartFox.UserManager.GetUserById(userid);
 					if(user==null)
 					{
-						return;
+						continue;
 					}
 					player=new State();
 					player.playerName = user.Name;

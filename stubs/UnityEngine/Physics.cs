@@ -32,8 +32,9 @@ namespace UnityEngine
     {
         public Collider collider;
         public Vector3 relativeVelocity;
-        public GameObject gameObject { get { return collider.gameObject; } }
-        public Transform transform { get { return collider.transform; } }
+        // Like Unity: the other body's object when the collider belongs to a rigidbody.
+        public GameObject gameObject { get { return rigidbody != null ? rigidbody.gameObject : collider.gameObject; } }
+        public Transform transform { get { return gameObject.transform; } }
         public Rigidbody rigidbody { get { return collider.attachedRigidbody; } }
     }
 
@@ -95,6 +96,14 @@ namespace UnityEngine
             AddForce(d.normalized * explosionForce * k, mode);
         }
         internal Vector3 GetPointVelocity(Vector3 p) { return velocity + Vector3.Cross(angularVelocity, p - worldCenterOfMass); }
+        // How much the velocity at p along n changes for a unit impulse along n at p.
+        internal float Response(Vector3 p, Vector3 n)
+        {
+            if (freezeRotation) return 1f / mass;
+            Vector3 r = p - worldCenterOfMass, it = Inertia(), l = Quaternion.Inverse(transform.rotation) * Vector3.Cross(r, n);
+            Vector3 w = transform.rotation * new Vector3(l.x / it.x, l.y / it.y, l.z / it.z);
+            return 1f / mass + Vector3.Dot(Vector3.Cross(w, r), n);
+        }
 
         // Inertia of a solid box around this body's colliders, in its local frame.
         Vector3 Inertia()
@@ -422,9 +431,9 @@ namespace UnityEngine
             pushes[rb] = p;
         }
 
-        // Each grounded wheel holds the body up at its own place (a stiff, damped spring along the ground's normal, so the body
-        // settles on all its wheels); its motor pushes and its brake slows the body (at most as the tyres grip) along the wheel;
-        // the wheels grip sideways.
+        // The grounded wheels hold the body up where they are (an inelastic contact at each wheel, solved on velocities, so the
+        // body settles on all its wheels); a wheel's motor pushes and its brake slows the body (at most as the tyres grip) along
+        // the wheel; the wheels grip sideways.
         static void Wheels(Rigidbody rb, float dt)
         {
             WheelCollider[] wheels = rb.GetComponentsInChildren<WheelCollider>();
@@ -452,12 +461,22 @@ namespace UnityEngine
                     yaw += sgn * fs * Mathf.Tan(w.steerAngle * Mathf.Deg2Rad) / arm;
                     steered++;
                 }
-                Vector3 at = w.transform.TransformPoint(w.center), up = w.ground.normal;
-                float squeeze = w.radius + w.suspensionDistance * 0.5f - w.ground.distance;
-                float push = Math.Max(0f, 400f * squeeze - 60f * Vector3.Dot(rb.GetPointVelocity(at), up));
-                rb.AddForceAtPosition(up * push * rb.mass / wheels.Length, at, ForceMode.Force);
             }
             if (grounded == 0) return;
+            float[] push = new float[wheels.Length];
+            for (int pass = 0; pass < 8; pass++)
+            {
+                for (int i = 0; i < wheels.Length; i++)
+                {
+                    WheelCollider w = wheels[i];
+                    if (!w.grounded) continue;
+                    Vector3 at = w.transform.TransformPoint(w.center), n = w.ground.normal;
+                    float sink = w.radius + w.suspensionDistance * 0.5f - w.ground.distance;
+                    push[i] = Math.Max(0f, (Math.Max(0f, sink) * 10f - Vector3.Dot(rb.GetPointVelocity(at), n)) / rb.Response(at, n) / grounded);
+                }
+                for (int i = 0; i < wheels.Length; i++)
+                    if (push[i] > 0) rb.AddForceAtPosition(wheels[i].ground.normal * push[i], wheels[i].transform.TransformPoint(wheels[i].center), ForceMode.Impulse);
+            }
             Vector3 side = t.right;
             float lat = Vector3.Dot(rb.velocity, side);
             rb.velocity -= side * lat * Math.Min(1f, 10f * dt * grounded / wheels.Length);

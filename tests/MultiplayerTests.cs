@@ -109,7 +109,6 @@ public class MultiplayerTests
 	[Fact]
 	public void J28JoinSpawnsThePlaneWhichSendsRestartThenMovement()
 	{
-		var log = new System.IO.StreamWriter("/tmp/multi-test.log") { AutoFlush = true }; Console.SetOut(log);
 		using (Pilot other = new Pilot(game, "Baron"))
 		{
 			Join("Jay", other);
@@ -123,7 +122,6 @@ public class MultiplayerTests
 	[Fact]
 	public void J29TheOtherPlaneFliesHereAndTheFightRunsBothWays()
 	{
-		var log = new System.IO.StreamWriter("/tmp/multi-test.log") { AutoFlush = true }; Console.SetOut(log);
 		using (Pilot red = new Pilot(game, "Red"))
 		{
 			Join("Blue", red);
@@ -156,7 +154,6 @@ public class MultiplayerTests
 	[Fact]
 	public void OtherPlayersVehiclesShotsAndRespawnShowHere()
 	{
-		var log = new System.IO.StreamWriter("/tmp/multi-test.log") { AutoFlush = true }; Console.SetOut(log);
 		using (Pilot rose = new Pilot(game, "Rose"))
 		{
 			Join("Sky", rose);
@@ -209,7 +206,6 @@ public class MultiplayerTests
 	[Fact]
 	public void J31InGameMenuScoreboardCardSelfDestructAndPlayAgain()
 	{
-		var log = new System.IO.StreamWriter("/tmp/multi-test.log") { AutoFlush = true }; Console.SetOut(log);
 		using (Pilot hawk = new Pilot(game, "Hawk"))
 		{
 			Join("Kit", hawk);
@@ -218,24 +214,20 @@ public class MultiplayerTests
 			Game.Execute("key M");
 			Until(() => Game.Show().Contains("Cadet Kit"), hawk);
 			string table = Game.Show();
-			Console.WriteLine("DBG " + table);
 			Assert.True(table.IndexOf("Cadet Hawk") < table.IndexOf("Cadet Kit"));
 
 			Game.Execute("click Cadet Hawk");
 			Game.Execute("click Report");
 			Game.Execute("click Send Report");
 			Until(() => Game.Show().Contains("Hawk has been reported."), hawk);
-			Console.WriteLine("DBG " + Game.Show());
 
 			Game.Execute("key M");
 			Game.Execute("click " + Text("Autodestroy"));
 			Game.Execute("click " + Text("Autodestroy"));
 			Until(() => hawk.Got.Contains("c"), hawk);
-			Console.WriteLine("DBG " + Game.Show());
 
 			game.Server.TellRoom("game", "game", "a");
 			Until(() => Game.Show().Contains(Text("Play Again")), hawk);
-			Console.WriteLine("DBG " + Game.Show());
 			Game.Execute("click " + Text("Play Again"));
 			Until(() => Game.Show().Contains("ContinueButtonPressed"), hawk);
 			Assert.Empty(PlayerLoop.Exceptions);
@@ -247,7 +239,6 @@ public class MultiplayerTests
 	[Fact]
 	public void AdminCommandsOnlyForGameMastersAndConnectionLost()
 	{
-		var log = new System.IO.StreamWriter("/tmp/multi-test.log") { AutoFlush = true }; Console.SetOut(log);
 		using (Pilot fox = new Pilot(game, "Fox"))
 		using (Pilot owl = new Pilot(game, "Owl"))
 		{
@@ -271,7 +262,6 @@ public class MultiplayerTests
 			Until(() => Game.Show().Contains("Connection lost"));
 			Game.Execute("click " + Text("Ok"));
 			Until(() => Game.Show().StartsWith("panel: Menu"));
-			Console.WriteLine("DBG " + Game.Show());
 			Assert.Empty(PlayerLoop.Exceptions);
 		}
 	}
@@ -282,7 +272,6 @@ public class MultiplayerTests
 	[Fact]
 	public void J30GameModesFollowTheRoomVariables()
 	{
-		var log = new System.IO.StreamWriter("/tmp/multi-test.log") { AutoFlush = true }; Console.SetOut(log);
 		DogfightServer.StandInServer server = game.Server;
 		server.SetRoomVariable("flagBegins", 0);
 		try
@@ -320,7 +309,6 @@ public class MultiplayerTests
 				Until(() => SmartFoxManager.tanksEnabled && Game.Show().Contains("Tanks are on!"), red);
 				server.SetRoomVariable("walkEnabled", 1);
 				Until(() => Game.Show().Contains("Walking soldier is on!"), red);
-				Console.WriteLine("DBG " + Game.Show());
 				Assert.Empty(PlayerLoop.Exceptions);
 			}
 		}
@@ -336,7 +324,6 @@ public class MultiplayerTests
 	[Fact]
 	public void HangarsFromTheRoomAndFlagsMovedByTheOthers()
 	{
-		var log = new System.IO.StreamWriter("/tmp/multi-test.log") { AutoFlush = true }; Console.SetOut(log);
 		DogfightServer.StandInServer server = game.Server;
 		server.SetRoomVariable("hangar2", "0");
 		try

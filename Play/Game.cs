@@ -56,6 +56,8 @@ public static class Game
 					break;
 				case "type":
 					UITextField field = Find<UITextField>(two[0]);
+					int guiField;
+					if (field == null && two[0].StartsWith("#") && int.TryParse(two[0].Substring(1), out guiField)) { GUI.Type(guiField, two.Length > 1 ? two[1] : ""); break; }
 					if (field == null) return "no active text field " + two[0];
 					field.Type(two.Length > 1 ? two[1] : "");
 					break;

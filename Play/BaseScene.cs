@@ -5,7 +5,7 @@ using UnityEngine;
 public static class BaseScene
 {
 	public const string Name = "BaseScene";
-	/// <summary>Where the runways start (the spawn points): the friendly airport at the origin, the enemy one 4 km north, facing it.</summary>
+	/// <summary>Where the runways start: the friendly airport at the origin, the enemy one 4 km north, facing it.</summary>
 	public static readonly Vector3 FriendSpawn = new Vector3(0, 0.1f, 0), EnemySpawn = new Vector3(0, 0.1f, 4000);
 
 	public static void RegisterScenes() { PlayerLoop.RegisterScene(Name, Create); }
@@ -27,7 +27,6 @@ public static class BaseScene
 		Transform enemy = Airport(root.transform, "airportenemy", "takeoffenemy", EnemySpawn, 180, terrain);
 		manager.objectList["airport"] = friend.parent.gameObject;
 		manager.objectList["airportenemy"] = enemy.parent.gameObject;
-		Build.Obj("God", root.transform);
 		GameObject light = Build.Obj("lightSource", root.transform);
 		light.AddComponent<Light>();
 		light.AddComponent<CharacterShadow>().enabled = false;
@@ -39,11 +38,12 @@ public static class BaseScene
 		MovingAirplane moving = plane.AddComponent<MovingAirplane>();
 		NetworkAirplane network = plane.AddComponent<NetworkAirplane>();
 		ShowHideAirplane holder = Build.Obj<ShowHideAirplane>("planeHolder", plane.transform);
+		Build.Obj("God", plane.transform);
 		GameObject follow = Build.Obj("targetToFollow", plane.transform);
 		follow.transform.localPosition = new Vector3(0, 0.8f, 0.5f);
 		holder.targetTransform = Build.Obj("parachuterTarget", plane.transform).transform;
 		holder.targetTransform.localPosition = new Vector3(0, 0.5f, 0);
-		holder.spawns = new Transform[] { friend, enemy };
+		holder.spawns = new Transform[] { friend.parent.Find("spawn"), enemy.parent.Find("spawn") };
 		holder.parachuterPre = Prefabs.Parachuter();
 		holder.tankplayer = new GameObject[] { Prefabs.Tank(1), Prefabs.Tank(2) };
 		holder.bigBombPrefab = Prefabs.Bomb(true);
@@ -108,6 +108,7 @@ public static class BaseScene
 		fps.screenManager = screen;
 		fps.terrainManager = network.terrainManager = world;
 		fps.clouds = Build.Obj<CloudC>("Cloud_Generator", root.transform, false).gameObject;
+		Build.Obj<SurroundClouds>("clouds", fps.clouds.transform).transform.position = new Vector3(0, 400, 0);
 		fps.trees = Build.Obj("trees", world.transform, false);
 		fps.shadows = Build.Obj("shadows", light.transform);
 		fps.lights = new Light[] { light.GetComponent<Light>() };
@@ -171,7 +172,7 @@ public static class BaseScene
 		network.myairplane = null;
 	}
 
-	// An airport: its root (HangarStatus, three hangars beside the runway) and the runway, whose start is the returned spawn point.
+	// An airport: its root (HangarStatus, three hangars beside the runway), the runway (returned) and, a metre above its start, the spawn point.
 	static Transform Airport(Transform parent, string name, string runway, Vector3 start, float heading, int layer)
 	{
 		GameObject airport = Build.Obj(name, parent);
@@ -182,6 +183,7 @@ public static class BaseScene
 		Box(strip, new Vector3(0, -0.1f, 250), new Vector3(40, 0.2f, 600), layer);
 		strip.transform.localPosition = Vector3.zero;
 		strip.transform.localRotation = Quaternion.identity;
+		Build.Obj("spawn", airport.transform).transform.localPosition = Vector3.up;
 		for (int i = 0; i < 3; i++)
 		{
 			GameObject hangar = Build.Obj("hangar" + (i + 1), airport.transform);

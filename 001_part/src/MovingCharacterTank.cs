@@ -550,7 +550,7 @@ public class MovingCharacterTank : MovingCharacter {
         {
             if (InputManager.usingHardwareJoystick())
             {
-                if (originalRotation == Quaternion.identity) originalRotation = torret.localRotation;
+                if (originalRotation == Quaternion.identity) originalRotation = canon.localRotation;
 
                     Vector3 euler = torret.localEulerAngles;
                     euler.y += InputManager.GetHorizontalView(false) * 3 * delta;
@@ -567,7 +567,7 @@ public class MovingCharacterTank : MovingCharacter {
             else 
             {
             	if (SmartFoxManager.Instance.displayScreenJoystickForNonAirplane) {
-            		if (originalRotation == Quaternion.identity) originalRotation = torret.localRotation;
+            		if (originalRotation == Quaternion.identity) originalRotation = canon.localRotation;
 
                     Vector3 euler = torret.localEulerAngles;
                     euler.y += rightJoystick.position.x * 3 * delta;
@@ -583,7 +583,7 @@ public class MovingCharacterTank : MovingCharacter {
             	} else {
             		//keyboard code
                 
-            		if (originalRotation == Quaternion.identity) originalRotation = torret.localRotation;
+            		if (originalRotation == Quaternion.identity) originalRotation = canon.localRotation;
 
                 	Vector3 euler = torret.localEulerAngles;
                 	euler.y += InputManager.GetHorizontalView(false) * 3 * delta;

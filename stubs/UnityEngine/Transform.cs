@@ -114,7 +114,8 @@ namespace UnityEngine
             position = point + q * (position - point);
             rotation = q * rotation;
         }
-        public void RotateAround(Vector3 axis, float angle) { Rotate(axis, angle, Space.World); }
+        // The old overload: about its own position, the angle in radians.
+        public void RotateAround(Vector3 axis, float angle) { Rotate(axis, angle * Mathf.Rad2Deg, Space.World); }
 
         public void LookAt(Transform target) { LookAt(target.position, Vector3.up); }
         public void LookAt(Transform target, Vector3 worldUp) { LookAt(target.position, worldUp); }

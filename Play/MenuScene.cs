@@ -322,7 +322,7 @@ public static class MenuScene
 		Set(script, "buttons", Array.ConvertAll(names.Split(' '), n => (AutoSpriteControlBase)Build.Named(script.gameObject, n, typeof(AutoSpriteControlBase))));
 	}
 
-	static void Set(MonoBehaviour script, string field, object value)
+	public static void Set(MonoBehaviour script, string field, object value)
 	{
 		System.Reflection.FieldInfo f = script.GetType().GetField(field);
 		if (f == null) return;

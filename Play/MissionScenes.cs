@@ -59,8 +59,8 @@ public static class MissionScenes
 	static void Raiders(MonoBehaviour m, string a, string b)
 	{
 		Vector3 start = Home + new Vector3(0, 150, 1500);
-		Set(m, a, Plane(m.transform, a, start));
-		Set(m, b, Plane(m.transform, b, start + new Vector3(200, 0, 0)));
+		MenuScene.Set(m, a, Plane(m.transform, a, start));
+		MenuScene.Set(m, b, Plane(m.transform, b, start + new Vector3(200, 0, 0)));
 		Transform targets = Build.Obj("hangarsWaypoint", m.transform).transform;
 		foreach (HangarCollider h in GameObject.Find("airport").GetComponentsInChildren<HangarCollider>(true))
 			Build.Obj(h.name, targets).transform.position = h.transform.position + Vector3.up * 40;
@@ -198,6 +198,4 @@ public static class MissionScenes
 		bomb.AddComponent<BombTrajectory>().damage = 1.5f;
 		return bomb;
 	}
-
-	static void Set(MonoBehaviour m, string field, object value) { m.GetType().GetField(field).SetValue(m, value); }
 }

@@ -99,6 +99,8 @@ public class StoreTests : IDisposable
 	[Fact]
 	public void ServerListWaitsForFreeUsersAndShowsZonesToSubscribers()
 	{
+		// the free wait runs in real time from a user's first look: start the guest's afresh, whatever looked before
+		((Dictionary<string, DateTime>)typeof(DogfightServer.StandInServer).GetField("freeWaitUntil", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(game.Server)).Clear();
 		Menu();
 		Run("press MultiplayerButton", "press Yes");
 		Assert.StartsWith("panel: ServersScreen", Game.Execute("show"));

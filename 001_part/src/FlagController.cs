@@ -7,7 +7,6 @@ public class FlagController : MonoBehaviour {
 	private int currentUser = -1;
 	private int lastUser = -1;
 	private bool atBase = true;
-	public bool fastTrail;
 	private MovingAirplane privAirplane;
 	private NetworkAirplane privNetwork;
 
@@ -46,11 +45,9 @@ public class FlagController : MonoBehaviour {
 	}
 
 	public void FastTrail() {
-		fastTrail = true;
 	}
 
 	public void SlowTrail() {
-		fastTrail = false;
 	}
 
 	private void SetUser(int user) {

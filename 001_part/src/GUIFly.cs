@@ -28,7 +28,6 @@ public class GUIFly : MonoBehaviour {
 
 	public void SetTextAndBegin(string text, Color color)
 	{
-		gameObject.SetActive(true);
 		this.text = text;
 		this.color = color;
 		ManualStart();

@@ -41,7 +41,6 @@ public abstract class MovingCharacter : MonoBehaviour {
 			}
 			return privMap;
 		}
-		set { privMap = value; }
 	}
 
 	public abstract int dropBomb();

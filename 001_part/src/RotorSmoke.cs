@@ -2,13 +2,7 @@
 using UnityEngine;
 
 public class RotorSmoke : MonoBehaviour {
-	private float hits = 1;
-
 	public float hitsLeft {
-		get { return hits; }
-		set {
-			hits = value;
-			if (particleEmitter != null) particleEmitter.emit = hits <= 0;
-		}
+		set { if (particleEmitter != null) particleEmitter.emit = value <= 0; }
 	}
 }

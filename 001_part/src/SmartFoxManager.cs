@@ -227,8 +227,6 @@ public class SmartFoxManager : MonoBehaviour {
 			return;
 		ISFSObject data = new SFSObject();
 		data.PutUtfString("mode", registering ? "register" : forgotPassword ? "forgot" : "login");
-		data.PutBool("register", registering);
-		data.PutBool("forgot", forgotPassword);
 		data.PutUtfString("name", gamePlayer);
 		data.PutUtfString("fbid", fbId);
 		Connection.Send(new LoginRequest(email, password, zone, data));

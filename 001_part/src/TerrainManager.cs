@@ -2,18 +2,15 @@
 using UnityEngine;
 
 public class TerrainManager : MonoBehaviour {
-	public WeatherType weather = WeatherType.Sun;
 	public GameObject rain;
 	public GameObject snow;
-	public Light[] uniStormLights = new Light[0];
 
 	public void ChangeWeather(WeatherType weather) {
-		this.weather = weather;
 		if (rain != null) rain.SetActive(weather == WeatherType.Rain);
 		if (snow != null) snow.SetActive(weather == WeatherType.Snow);
 	}
 
 	public Light[] getUniStormLights() {
-		return uniStormLights;
+		return new Light[0];
 	}
 }

@@ -61,7 +61,6 @@ namespace DogfightServer
 			string t = (string)m["t"];
 			if (t == "login") Login(s, (string)m["user"], (string)m["pass"], m["params"] as JsonObject);
 			else if (s.Acc == null) return;
-			else if (t == "logout") { Leave(s); Send(s, new JsonObject { ["e"] = "logout" }); }
 			else if (t == "pub" && s.Room != null)
 				SendAll(s.Room.Users, new JsonObject { ["e"] = "publicMessage", ["sender"] = s.Acc.Id, ["msg"] = (string)m["msg"], ["params"] = m["params"]?.DeepClone() });
 			else if (t == "ext") Extension(s, (string)m["cmd"], m["params"] == null ? new JsonObject() : m["params"].DeepClone().AsObject());

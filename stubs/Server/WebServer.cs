@@ -35,7 +35,6 @@ namespace DogfightServer
 				headers[h[0].Trim().ToLowerInvariant()] = h[1].Trim();
 			string length;
 			int count = headers.TryGetValue("content-length", out length) ? int.Parse(length) : 0;
-			if (headers.ContainsKey("expect")) Write(stream, "HTTP/1.1 100 Continue\r\n\r\n");
 			var body = new byte[count];
 			for (int read = 0, n; read < count; read += n)
 				if ((n = stream.Read(body, read, count - read)) == 0) return;

@@ -3,17 +3,15 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3, Nothing = 4 }
+    public enum CameraClearFlags { Skybox = 1, SolidColor = 2 }
     public enum FogMode { Linear = 1, Exponential, ExponentialSquared }
     public enum LightShadows { None, Hard, Soft }
-    public enum WrapMode { Default = 0, Once = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
-    public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
-    public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
+    public enum WrapMode { Once = 1, Loop = 2 }
+    public enum FontStyle { Normal, Bold, BoldAndItalic }
+    public enum TextAnchor { UpperLeft, MiddleLeft, MiddleCenter }
     public enum SystemLanguage
     {
-        Afrikaans, Arabic, Basque, Belarusian, Bulgarian, Catalan, Chinese, Czech, Danish, Dutch, English, Estonian, Faroese, Finnish, French, German,
-        Greek, Hebrew, Hungarian, Icelandic, Indonesian, Italian, Japanese, Korean, Latvian, Lithuanian, Norwegian, Polish, Portuguese, Romanian, Russian,
-        SerboCroatian, Slovak, Slovenian, Spanish, Swedish, Thai, Turkish, Ukrainian, Vietnamese, Unknown = 42
+        Chinese, Dutch, English, French, German, Italian, Japanese, Korean, Portuguese, Russian, Spanish, Unknown = 42
     }
 
     public class Texture : Object { public int width = 64, height = 64; }
@@ -21,7 +19,6 @@ namespace UnityEngine
     {
         public Texture2D() { }
         public Texture2D(int w, int h) { width = w; height = h; }
-        public void Apply() { }
     }
     public class Font : Object { }
     public class Material : Object
@@ -84,7 +81,6 @@ namespace UnityEngine
     public class AudioSource : Behaviour
     {
         public float pitch = 1f;
-        public bool loop;
         bool playing;
         public bool isPlaying { get { return playing && isActiveAndEnabled; } }
         public void Play() { playing = true; }
@@ -113,14 +109,10 @@ namespace UnityEngine
         public Font font;
         public Material material = new Material();
         public Vector2 pixelOffset;
-        public int fontSize;
-        public Color color = Color.white;
         public bool active { get { return gameObject.active; } set { gameObject.active = value; } }
     }
     public class GUITexture : Behaviour
     {
-        public Texture texture;
-        public Color color = new Color(0.5f, 0.5f, 0.5f, 1f);
         public Rect pixelInset;
     }
 

@@ -14,12 +14,6 @@ namespace UnityEngine
         public TextAnchor alignment;
         public bool wordWrap;
         public RectOffset padding = new RectOffset();
-        public GUIStyle() { }
-        public GUIStyle(GUIStyle o)
-        {
-            normal = o.normal; active = o.active; font = o.font; fontSize = o.fontSize; fontStyle = o.fontStyle;
-            alignment = o.alignment; wordWrap = o.wordWrap; padding = o.padding;
-        }
     }
 
     public class GUISkin : Object
@@ -48,8 +42,6 @@ namespace UnityEngine
         public static void Click(string caption) { clicks.Add(caption); }
         /// <summary>In the next frame's OnGUI, the text field (TextField or TextArea) numbered index in drawing order, from 0, returns text.</summary>
         public static void Type(int index, string text) { typing.Add(new KeyValuePair<object, string>(index, text)); }
-        /// <summary>In the next frame's OnGUI, the first text field now showing current returns text.</summary>
-        public static void Type(string current, string text) { typing.Add(new KeyValuePair<object, string>(current ?? "", text)); }
         internal static void BeginFrame()
         {
             drawing = new List<string>(); fieldIndex = 0;
@@ -81,7 +73,6 @@ namespace UnityEngine
             Record(kind, text);
             int idx = fieldIndex++;
             int i = liveTyping.FindIndex(p => p.Key is int && (int)p.Key == idx);
-            if (i < 0) i = liveTyping.FindIndex(p => p.Key is string && (string)p.Key == text);
             if (i < 0) return text;
             string r = liveTyping[i].Value;
             liveTyping.RemoveAt(i);
@@ -90,22 +81,13 @@ namespace UnityEngine
 
         // ---- drawing calls ----
         public static void Label(Rect r, string text) { Record("Label", text); }
-        public static void Label(Rect r, string text, GUIStyle s) { Record("Label", text); }
-        public static void Label(Rect r, Texture image) { Record("Label", Name(image)); }
         public static void Box(Rect r, string text) { Record("Box", text); }
         public static void Box(Rect r, string text, GUIStyle s) { Record("Box", text); }
-        public static void Box(Rect r, Texture image) { Record("Box", Name(image)); }
-        public static void Box(Rect r, Texture image, GUIStyle s) { Record("Box", Name(image)); }
         public static bool Button(Rect r, string text) { return Clicked(text); }
-        public static bool Button(Rect r, string text, GUIStyle s) { return Clicked(text); }
         public static bool Button(Rect r, Texture image) { return Clicked(Name(image)); }
-        public static bool Button(Rect r, Texture image, GUIStyle s) { return Clicked(Name(image)); }
         public static string TextField(Rect r, string text) { return Field("TextField", text); }
-        public static string TextField(Rect r, string text, int maxLength) { return Cut(Field("TextField", text), maxLength); }
-        public static string TextField(Rect r, string text, GUIStyle s) { return Field("TextField", text); }
         internal static string Cut(string s, int max) { return max > 0 && s.Length > max ? s.Substring(0, max) : s; }
         public static void DrawTexture(Rect r, Texture t) { }
-        public static Vector2 BeginScrollView(Rect r, Vector2 scroll, Rect view) { return scroll; }
         public static Vector2 BeginScrollView(Rect r, Vector2 scroll, Rect view, bool alwaysH, bool alwaysV) { return scroll; }
         public static void EndScrollView() { }
     }
@@ -120,17 +102,12 @@ namespace UnityEngine
         public static void Label(Texture image, GUIStyle s, params GUILayoutOption[] o) { GUI.Record("Label", image == null ? "" : image.name); }
         public static bool Button(string text, params GUILayoutOption[] o) { return GUI.Clicked(text); }
         public static bool Button(string text, GUIStyle s, params GUILayoutOption[] o) { return GUI.Clicked(text); }
-        public static string TextArea(string text, params GUILayoutOption[] o) { return GUI.Field("TextArea", text); }
         public static string TextArea(string text, int maxLength, params GUILayoutOption[] o) { return GUI.Cut(GUI.Field("TextArea", text), maxLength); }
-        public static string TextArea(string text, GUIStyle s, params GUILayoutOption[] o) { return GUI.Field("TextArea", text); }
         public static void Space(float pixels) { }
         public static void BeginHorizontal(params GUILayoutOption[] o) { }
-        public static void BeginHorizontal(GUIStyle s, params GUILayoutOption[] o) { }
         public static void EndHorizontal() { }
         public static void BeginArea(Rect r) { }
-        public static void BeginArea(Rect r, GUIStyle s) { }
         public static void EndArea() { }
-        public static Vector2 BeginScrollView(Vector2 scroll, params GUILayoutOption[] o) { return scroll; }
         public static Vector2 BeginScrollView(Vector2 scroll, bool alwaysH, bool alwaysV, params GUILayoutOption[] o) { return scroll; }
         public static void EndScrollView() { }
     }

@@ -30,7 +30,6 @@ namespace UnityEngine
         public static void PressKey(string name) { PressKey(KeyFromName(name)); }
         public static void SetAxis(string name, float value) { axes[name] = value; }
         public static void SetMouseButton(int button, bool down) { mouse[button] = down; }
-        public static void SetTouches(params Touch[] t) { touchList = t ?? new Touch[0]; }
         internal static void Reset()
         {
             keys.Clear(); prevKeys.Clear(); frameKeys.Clear(); pulses.Clear(); axes.Clear();
@@ -72,9 +71,7 @@ namespace UnityEngine
 
         // ---- game side ----
         public static bool GetKey(KeyCode k) { return frameKeys.Contains(k); }
-        public static bool GetKey(string name) { return GetKey(KeyFromName(name)); }
         public static bool GetKeyDown(KeyCode k) { return frameKeys.Contains(k) && !prevKeys.Contains(k); }
-        public static bool GetKeyDown(string name) { return GetKeyDown(KeyFromName(name)); }
         public static float GetAxis(string name) { float v; return axes.TryGetValue(name, out v) ? v : 0f; }
         public static bool GetMouseButton(int b) { return frameMouse[b]; }
         public static bool GetMouseButtonDown(int b) { return frameMouse[b] && !prevMouse[b]; }

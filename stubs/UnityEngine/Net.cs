@@ -24,7 +24,6 @@ namespace UnityEngine
         byte[] body = new byte[0];
         string err;
 
-        public WWW(string url) : this(url, null) { }
         public WWW(string url, WWWForm form)
         {
             try
@@ -61,7 +60,6 @@ namespace UnityEngine
             }
         }
         public string error { get { Wait(); return task.IsCompleted ? err : "timeout"; } }
-        public byte[] bytes { get { Wait(); return body; } }
         public string text { get { Wait(); return new UTF8Encoding(false).GetString(body).TrimStart('\uFEFF'); } }
         public void Dispose() { }
     }

@@ -49,20 +49,14 @@ namespace UnityEngine
         public string tag { get { return go.tag; } set { go.tag = value; } }
         public bool CompareTag(string t) { return go.CompareTag(t); }
         public Component GetComponent(Type t) { return go.GetComponent(t); }
-        public Component GetComponent(string t) { return go.GetComponent(t); }
         public T GetComponent<T>() { return go.GetComponent<T>(); }
-        public T[] GetComponents<T>() { return go.GetComponents<T>(); }
-        public T GetComponentInChildren<T>() { return go.GetComponentInChildren<T>(); }
-        public Component[] GetComponentsInChildren(Type t, bool includeInactive = false) { return go.GetComponentsInChildren(t, includeInactive); }
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return go.GetComponentsInChildren<T>(includeInactive); }
         public void SendMessage(string m, object v = null) { go.SendMessage(m, v); }
         public Rigidbody rigidbody { get { return go.rigidbody; } }
         public AudioSource audio { get { return go.audio; } }
         public Renderer renderer { get { return go.renderer; } }
         public Camera camera { get { return go.camera; } }
-        public Light light { get { return go.light; } }
         public Animation animation { get { return go.animation; } }
-        public Collider collider { get { return go.collider; } }
         public GUIText guiText { get { return go.guiText; } }
         public ParticleEmitter particleEmitter { get { return go.particleEmitter; } }
     }
@@ -92,15 +86,8 @@ namespace UnityEngine
 
         public void Invoke(string methodName, float time) { PlayerLoop.AddInvoke(this, methodName, time, -1); }
         public void InvokeRepeating(string methodName, float time, float repeatRate) { PlayerLoop.AddInvoke(this, methodName, time, repeatRate); }
-        public void CancelInvoke() { PlayerLoop.invokes.RemoveAll(i => i.owner == this); }
         public void CancelInvoke(string methodName) { PlayerLoop.invokes.RemoveAll(i => i.owner == this && i.method == methodName); }
         public Coroutine StartCoroutine(IEnumerator routine) { return PlayerLoop.StartCoroutine(this, routine); }
-        public Coroutine StartCoroutine(string methodName, object value = null)
-        {
-            MethodInfo m = PlayerLoop.FindMethod(GetType(), methodName, value != null);
-            if (m == null) { Debug.LogError("Coroutine '" + methodName + "' couldn't be started!"); return null; }
-            return StartCoroutine(m.Invoke(this, m.GetParameters().Length == 1 ? new object[] { value } : null) as IEnumerator);
-        }
     }
 
     public class GameObject : Object
@@ -123,7 +110,6 @@ namespace UnityEngine
             if (!isAsset) PlayerLoop.objects.Add(this);
         }
 
-        public GameObject gameObject { get { return this; } }
         public Transform transform { get { return (Transform)comps[0]; } }
         public string tag { get { return tagName; } set { tagName = value; } }
         public bool CompareTag(string t) { return tagName == t; }
@@ -178,11 +164,6 @@ namespace UnityEngine
             foreach (Component c in comps) if (t.IsInstanceOfType(c)) return c;
             return null;
         }
-        public Component GetComponent(string typeName)
-        {
-            foreach (Component c in comps) if (c.GetType().Name == typeName) return c;
-            return null;
-        }
         public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
         public T[] GetComponents<T>() { List<T> r = new List<T>(); foreach (Component c in comps) if (c is T) r.Add((T)(object)c); return r.ToArray(); }
         // This object, then its children, skipping inactive children unless asked.
@@ -223,9 +204,7 @@ namespace UnityEngine
         public AudioSource audio { get { return GetComponent<AudioSource>(); } }
         public Renderer renderer { get { return GetComponent<Renderer>(); } }
         public Camera camera { get { return GetComponent<Camera>(); } }
-        public Light light { get { return GetComponent<Light>(); } }
         public Animation animation { get { return GetComponent<Animation>(); } }
-        public Collider collider { get { return GetComponent<Collider>(); } }
         public GUIText guiText { get { return GetComponent<GUIText>(); } }
         public ParticleEmitter particleEmitter { get { return GetComponent<ParticleEmitter>(); } }
 

@@ -130,9 +130,6 @@ namespace UnityEngine
             Application.loadedLevelName = ""; Application.OpenedURLs.Clear();
         }
 
-        /// <summary>Sends OnApplicationPause(paused) to every active script.</summary>
-        public static void Pause(bool paused) { foreach (MonoBehaviour b in behaviours.ToArray()) if (b.isActiveAndEnabled) Call(b, "OnApplicationPause", paused); }
-
         // Like Unity: OnApplicationQuit to every active script, then the prefs are written.
         internal static void Quit()
         {

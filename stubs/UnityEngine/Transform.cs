@@ -89,11 +89,8 @@ namespace UnityEngine
             Vector3 s = lossyScale, l = Quaternion.Inverse(rotation) * (p - position);
             return new Vector3(Div(l.x, s.x), Div(l.y, s.y), Div(l.z, s.z));
         }
-        public Vector3 InverseTransformPoint(float x, float y, float z) { return InverseTransformPoint(new Vector3(x, y, z)); }
         public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
-        public Vector3 TransformDirection(float x, float y, float z) { return rotation * new Vector3(x, y, z); }
 
-        public void Rotate(Vector3 eulers) { Rotate(eulers, Space.Self); }
         public void Rotate(Vector3 eulers, Space relativeTo)
         {
             Quaternion q = Quaternion.Euler(eulers);
@@ -101,8 +98,6 @@ namespace UnityEngine
             else rotation = q * rotation;
         }
         public void Rotate(float x, float y, float z) { Rotate(new Vector3(x, y, z), Space.Self); }
-        public void Rotate(float x, float y, float z, Space relativeTo) { Rotate(new Vector3(x, y, z), relativeTo); }
-        public void Rotate(Vector3 axis, float angle) { Rotate(axis, angle, Space.Self); }
         public void Rotate(Vector3 axis, float angle, Space relativeTo)
         {
             if (relativeTo == Space.Self) localRot = localRot * Quaternion.AngleAxis(angle, axis);
@@ -118,7 +113,6 @@ namespace UnityEngine
         public void RotateAround(Vector3 axis, float angle) { Rotate(axis, angle * Mathf.Rad2Deg, Space.World); }
 
         public void LookAt(Transform target) { LookAt(target.position, Vector3.up); }
-        public void LookAt(Transform target, Vector3 worldUp) { LookAt(target.position, worldUp); }
         public void LookAt(Vector3 worldPosition) { LookAt(worldPosition, Vector3.up); }
         public void LookAt(Vector3 worldPosition, Vector3 worldUp)
         {

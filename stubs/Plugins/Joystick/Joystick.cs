@@ -1,4 +1,4 @@
-// Working replacement of Unity's mobile Joystick (standard assets): the host holds and releases it.
+// Plain stand-in for Unity's mobile Joystick (standard assets): no finger touches it here.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -10,8 +10,6 @@ public class Joystick : MonoBehaviour
 
 	public bool IsFingerDown() { return fingerDown; }
 
-	// Host: a finger on the joystick at this position, or lifted.
-	public void Hold(Vector2 pos) { position = pos; fingerDown = true; }
 	public void Release() { position = Vector2.zero; fingerDown = false; }
 
 	void OnEnable() { joysticks.Add(this); }

@@ -12,7 +12,6 @@ namespace Sfs2X.Entities.Data
 		int GetInt(string key);
 		long GetLong(string key);
 		float GetFloat(string key);
-		double GetDouble(string key);
 		string GetUtfString(string key);
 		int[] GetIntArray(string key);
 		ISFSObject GetSFSObject(string key);
@@ -21,18 +20,13 @@ namespace Sfs2X.Entities.Data
 		void PutInt(string key, int val);
 		void PutLong(string key, long val);
 		void PutFloat(string key, float val);
-		void PutDouble(string key, double val);
 		void PutUtfString(string key, string val);
-		void PutIntArray(string key, int[] val);
-		void PutSFSObject(string key, ISFSObject val);
-		void PutSFSArray(string key, ISFSArray val);
 	}
 
 	public interface ISFSArray
 	{
 		int Size();
 		ISFSObject GetSFSObject(int index);
-		void AddSFSObject(ISFSObject val);
 	}
 
 	// Values keep their types; a getter of the wrong type or a missing key throws as the original did.
@@ -46,7 +40,6 @@ namespace Sfs2X.Entities.Data
 		public int GetInt(string key) { return (int)Get(key); }
 		public long GetLong(string key) { return (long)Get(key); }
 		public float GetFloat(string key) { return (float)Get(key); }
-		public double GetDouble(string key) { return (double)Get(key); }
 		public string GetUtfString(string key) { return (string)Get(key); }
 		public int[] GetIntArray(string key) { return (int[])Get(key); }
 		public ISFSObject GetSFSObject(string key) { return (ISFSObject)Get(key); }
@@ -55,11 +48,7 @@ namespace Sfs2X.Entities.Data
 		public void PutInt(string key, int val) { data[key] = val; }
 		public void PutLong(string key, long val) { data[key] = val; }
 		public void PutFloat(string key, float val) { data[key] = val; }
-		public void PutDouble(string key, double val) { data[key] = val; }
 		public void PutUtfString(string key, string val) { data[key] = val; }
-		public void PutIntArray(string key, int[] val) { data[key] = val; }
-		public void PutSFSObject(string key, ISFSObject val) { data[key] = val; }
-		public void PutSFSArray(string key, ISFSArray val) { data[key] = val; }
 
 		internal JsonObject ToJson()
 		{
@@ -82,7 +71,6 @@ namespace Sfs2X.Entities.Data
 
 		public int Size() { return items.Count; }
 		public ISFSObject GetSFSObject(int index) { return (ISFSObject)items[index]; }
-		public void AddSFSObject(ISFSObject val) { items.Add(val); }
 	}
 
 	// The wire form of a typed value: [tag, value]; tags b i l f d s ia o a.

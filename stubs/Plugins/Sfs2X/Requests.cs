@@ -20,16 +20,10 @@ namespace Sfs2X.Requests
 		{
 			this.userName = userName; this.password = password; this.zoneName = zoneName; this.parameters = parameters;
 		}
-		public LoginRequest(string userName, string password, string zoneName) : this(userName, password, zoneName, null) { }
 		internal override JsonObject ToJson()
 		{
 			return new JsonObject { ["t"] = "login", ["user"] = userName, ["pass"] = password, ["zone"] = zoneName, ["params"] = Obj(parameters) };
 		}
-	}
-
-	public class LogoutRequest : BaseRequest
-	{
-		internal override JsonObject ToJson() { return new JsonObject { ["t"] = "logout" }; }
 	}
 
 	public class ExtensionRequest : BaseRequest
@@ -52,8 +46,6 @@ namespace Sfs2X.Requests
 		readonly ISFSObject parameters;
 		readonly Room room;
 		public PublicMessageRequest(string message, ISFSObject parameters, Room room) { this.message = message; this.parameters = parameters; this.room = room; }
-		public PublicMessageRequest(string message, ISFSObject parameters) : this(message, parameters, null) { }
-		public PublicMessageRequest(string message) : this(message, null, null) { }
 		internal override JsonObject ToJson()
 		{
 			return new JsonObject { ["t"] = "pub", ["msg"] = message, ["params"] = Obj(parameters), ["room"] = room == null ? -1 : room.Id };

@@ -14,7 +14,6 @@ using Sfs2X.Core;
 using Sfs2X.Entities;
 using Sfs2X.Entities.Data;
 using Sfs2X.Requests;
-using Sfs2X.Util;
 
 namespace Sfs2X.Core
 {
@@ -49,20 +48,9 @@ namespace Sfs2X.Core
 	}
 }
 
-namespace Sfs2X.Util
-{
-	public class ConfigData
-	{
-		public string Host = "localhost";
-		public int Port = 9933;
-		public string Zone;
-	}
-}
-
-namespace Sfs2X.Logging
-{
-	public enum LogLevel { DEBUG, INFO, WARN, ERROR }
-}
+// The game's files name these namespaces in using lines only.
+namespace Sfs2X.Util { public class ConfigData { } }
+namespace Sfs2X.Logging { public enum LogLevel { } }
 
 namespace Sfs2X
 {
@@ -78,9 +66,6 @@ namespace Sfs2X
 		volatile bool connected;
 
 		public SmartFox() { }
-		public SmartFox(bool debug) { Debug = debug; }
-
-		public bool Debug { get; set; }
 		public bool IsConnected { get { return connected; } }
 		public User MySelf { get; private set; }
 		public SFSUserManager UserManager { get { return userManager; } }
@@ -98,10 +83,6 @@ namespace Sfs2X
 			List<EventListenerDelegate> list;
 			if (listeners.TryGetValue(type, out list)) list.Remove(listener);
 		}
-
-		public void RemoveAllEventListeners() { listeners.Clear(); }
-
-		public void Connect(ConfigData cfg) { Connect(cfg.Host, cfg.Port); }
 
 		// Connects at once (trying each address of the host); the CONNECTION event follows on the next ProcessEvents().
 		public void Connect(string host, int port)
@@ -174,10 +155,7 @@ namespace Sfs2X
 				string line = request.ToJson().ToJsonString();
 				lock (sendLock) { writer.WriteLine(line); writer.Flush(); }
 			}
-			catch (Exception e)
-			{
-				if (Debug) Console.WriteLine("[SFS] send failed: " + e.Message);
-			}
+			catch (Exception) { }
 		}
 
 		public void ProcessEvents()
@@ -186,7 +164,6 @@ namespace Sfs2X
 			while (inbox.TryDequeue(out item))
 			{
 				if (item.Key != generation) continue;
-				if (Debug) Console.WriteLine("[SFS] " + item.Value);
 				JsonObject m = JsonNode.Parse(item.Value).AsObject();
 				string type = (string)m["e"];
 				Hashtable p = Apply(type, m);

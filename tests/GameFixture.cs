@@ -3,7 +3,9 @@
 using System;
 using System.IO;
 using System.Runtime.CompilerServices;
+using System.Threading;
 using DogfightServer;
+using UnityEngine;
 using Xunit;
 
 public sealed class GameFixture : IDisposable
@@ -43,3 +45,31 @@ public sealed class GameFixture : IDisposable
 
 [CollectionDefinition(GameFixture.Collection)]
 public class GameCollection : ICollectionFixture<GameFixture> { }
+
+// Driving the game as a player, shared by the job tests.
+public static class Driver
+{
+	public static void Run(params string[] commands) { foreach (string c in commands) Game.Execute(c); }
+
+	// Runs frames (in real time too: the servers answer on their own threads) until done holds.
+	public static void Until(Func<bool> done)
+	{
+		for (int i = 0; i < 300 && !done(); i++) { Thread.Sleep(10); Game.Execute("wait 0.1"); }
+		Assert.True(done());
+	}
+
+	// From the menu, a new pilot: registered (a server's choice offers it), then, as one who only registered has his password
+	// forgotten once in the lobby (and the web pages no longer know him), logged in again with it remembered. Each time the
+	// lobby asks for a team and the reply opens the hangar; its tutorial notes are read.
+	public static AirplaneSelectionMenu NewPilot(string name)
+	{
+		Run("press MultiplayerButton", "press Yes", "press SelectServer", "click Create account", "type usernameTxt " + name,
+			"type emailTxt " + name + "@example.org", "type passwordTxt secret", "type passwordTxt2 secret", "press RegisterBt");
+		Until(() => GameObject.Find("AirplaneSelection(Clone)") != null);
+		Run("press GoBackToServerList", "press MultiplayerButton", "press Play", "press SelectServer", "click I have an account",
+			"click Log in with email", "type emailTxt " + name + "@example.org", "type passwordTxt secret", "press rememberPassword", "press LoginBt");
+		Until(() => GameObject.Find("AirplaneSelection(Clone)") != null);
+		Run("click Next", "click Next", "click Next");
+		return GameObject.Find("AirplaneSelection(Clone)").GetComponent<AirplaneSelectionMenu>();
+	}
+}

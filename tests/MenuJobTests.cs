@@ -3,6 +3,7 @@ using System.Threading;
 using Unibill;
 using UnityEngine;
 using Xunit;
+using static Driver;
 
 // J3 settings, J4 main menu buttons, J33 trial and ads, J32 TV and controllers.
 [Collection(GameFixture.Collection)]
@@ -20,13 +21,6 @@ public class MenuJobTests
 	static string Screen() { return Game.Execute("show"); }
 
 	static T Find<T>(string name) where T : Component { return GameObject.Find(name).GetComponent<T>(); }
-
-	// Runs the game until done, in real time as the network needs.
-	static void Until(Func<bool> done)
-	{
-		for (int i = 0; i < 300 && !done(); i++) { Thread.Sleep(10); Game.Execute("wait 0.1"); }
-		Assert.True(done());
-	}
 
 	// A first run (the statics as a fresh process has them) through the language and controls screens to the main menu.
 	void FirstRunToMenu()

@@ -5,6 +5,7 @@ using System.Threading;
 using Unibill;
 using UnityEngine;
 using Xunit;
+using static Driver;
 
 // J12 servers, J13 store, J14 unlocking level one, J15 hangar.
 [Collection(GameFixture.Collection)]
@@ -30,30 +31,6 @@ public class StoreTests : IDisposable
 		Unibiller.onPurchaseFailed += Unpaid;
 	}
 
-	// Runs frames until the game's state says so (the game server answers on its own thread).
-	static void Until(Func<bool> done)
-	{
-		for (int i = 0; i < 200 && !done(); i++) { Thread.Sleep(10); Game.Execute("wait 0.1"); }
-		Assert.True(done());
-	}
-
-	static void Run(params string[] commands) { foreach (string c in commands) Game.Execute(c); }
-
-	// From the menu, a new pilot: registered (a server's choice offers it), then, as one who only registered has his password
-	// forgotten once in the lobby (and the web pages no longer know him), logged in again with it remembered. Each time the
-	// lobby asks for a team and the reply opens the hangar; its tutorial notes are read.
-	static AirplaneSelectionMenu Pilot(string name)
-	{
-		Run("press MultiplayerButton", "press Yes", "press SelectServer", "click Create account", "type usernameTxt " + name,
-			"type emailTxt " + name + "@example.org", "type passwordTxt secret", "type passwordTxt2 secret", "press RegisterBt");
-		Until(() => GameObject.Find("AirplaneSelection(Clone)") != null);
-		Run("press GoBackToServerList", "press MultiplayerButton", "press Play", "press SelectServer", "click I have an account",
-			"click Log in with email", "type emailTxt " + name + "@example.org", "type passwordTxt secret", "press rememberPassword", "press LoginBt");
-		Until(() => GameObject.Find("AirplaneSelection(Clone)") != null);
-		Run("click Next", "click Next", "click Next");
-		return GameObject.Find("AirplaneSelection(Clone)").GetComponent<AirplaneSelectionMenu>();
-	}
-
 	static string Label(string name) { return GameObject.Find(name).GetComponent<SpriteText>().Text; }
 
 	[Fact]
@@ -77,7 +54,7 @@ public class StoreTests : IDisposable
 	public void CompletedPurchasesApplyAndTheServerEchoClearsBoughtPoints()
 	{
 		Menu();
-		Pilot("Buyer");
+		NewPilot("Buyer");
 		SmartFoxManager fox = SmartFoxManager.Instance;
 		Unibiller.CompletePurchaseForTest("com.solmevik.dogfight.25k");
 		Assert.Equal(new[] { 45000, 25000 }, new[] { fox.savings, fox.boughtPoints });
@@ -111,7 +88,7 @@ public class StoreTests : IDisposable
 		Assert.Contains("alert: Dogfight is discontinued.", Game.Execute("show"));
 		Game.Execute("press Back");
 
-		Pilot("Subscriber");
+		NewPilot("Subscriber");
 		Unibiller.CompletePurchaseForTest("com.solmevik.dogfight.allaccess");
 		Run("wait 0.1", "press GoBackToServerList", "press MultiplayerButton", "press Play");
 		ServerInfo[] zones = GameObject.Find("ServersScreen").GetComponent<ServerList>().servers;
@@ -146,7 +123,7 @@ public class StoreTests : IDisposable
 	public void HangarBuysPlaneCharacteristicPaintAndTank()
 	{
 		Menu();
-		AirplaneSelectionMenu hangar = Pilot("Hangarpilot");
+		AirplaneSelectionMenu hangar = NewPilot("Hangarpilot");
 		Assert.Equal(new[] { "Airco DH2", "In hangar", "$20,000", "Cadet (1)" }, new[] { Label("title"), Label("pricelb"), Label("youhavelb"), Label("lbRank") });
 		Game.Execute("press NextButton");
 		Assert.Equal(new[] { "Nieport XI", "5,000" }, new[] { Label("title"), Label("pricelb") });
@@ -172,7 +149,7 @@ public class StoreTests : IDisposable
 	public void HangarGatesRankOwnershipAndSinglePlayerPlanes()
 	{
 		Menu();
-		AirplaneSelectionMenu hangar = Pilot("Gatedpilot");
+		AirplaneSelectionMenu hangar = NewPilot("Gatedpilot");
 		Run("press NextButton", "press DisplayPaint");
 		Assert.DoesNotContain("BuyPaint", Game.Execute("show"));
 		Game.Execute("press CancelPaint");

@@ -5,6 +5,7 @@ using Sfs2X.Entities.Data;
 using Sfs2X.Requests;
 using UnityEngine;
 using Xunit;
+using static Driver;
 
 // J24-J27: flying, bailing out and walking, the tank, the camera and the HUD, in a match on the stand-in server (where the
 // online rules hold: ammunition counts, repairs at base, jumping and vehicles); the other team's pilot is the test's own client.
@@ -18,15 +19,6 @@ public class VehicleTests : IDisposable
 	// How far apart two headings are, in degrees.
 	static float Turn(float from, float to) { return Math.Abs((to - from + 540) % 360 - 180); }
 
-	static void Run(params string[] commands) { foreach (string c in commands) Game.Execute(c); }
-
-	// Runs frames (in real time too: the servers answer on their own threads) until done.
-	static void Until(Func<bool> done)
-	{
-		for (int i = 0; i < 300 && !done(); i++) { Thread.Sleep(5); Game.Execute("wait 0.1"); }
-		Assert.True(done());
-	}
-
 	// A new pilot from the menu: registers, logs in again, buys a parachute and a tank in the hangar if asked, and joins the match.
 	MovingAirplane Join(string name, bool gear = true)
 	{
@@ -35,13 +27,8 @@ public class VehicleTests : IDisposable
 		PlayerPrefs.SetInt("askForSettings", 0);
 		PlayerPrefs.Save();
 		Game.Boot();
-		Run("alert 2", "press MultiplayerButton", "press Yes", "press SelectServer", "click Create account", "type usernameTxt " + name,
-			"type emailTxt " + name + "@example.org", "type passwordTxt secret", "type passwordTxt2 secret", "press RegisterBt");
-		Until(() => GameObject.Find("AirplaneSelection(Clone)") != null);
-		Run("press GoBackToServerList", "press MultiplayerButton", "press Play", "press SelectServer", "click I have an account",
-			"click Log in with email", "type emailTxt " + name + "@example.org", "type passwordTxt secret", "press rememberPassword", "press LoginBt");
-		Until(() => GameObject.Find("AirplaneSelection(Clone)") != null);
-		Run("click Next", "click Next", "click Next");
+		Run("alert 2");
+		NewPilot(name);
 		if (gear)
 		{
 			Run("press ShowTanks", "press BuyAirplane", "press OkPressed", "press OkPressed", "press OkPressed");

@@ -50,7 +50,8 @@ public static class Game
 				case "show": return Show();
 				case "quit": Application.Quit(); return "";
 				case "press":
-					AutoSpriteControlBase c = Find<AutoSpriteControlBase>(arg);
+					int nth;
+					AutoSpriteControlBase c = two.Length > 1 && int.TryParse(two[1], out nth) ? Find<AutoSpriteControlBase>(two[0], nth) : Find<AutoSpriteControlBase>(arg);
 					if (c == null) return "no active control " + arg;
 					c.Press();
 					break;
@@ -76,6 +77,13 @@ public static class Game
 					break;
 				case "click": GUI.Click(arg); break;
 				case "key": Input.PressKey(arg); break;
+				case "hold": Input.SetKey(arg, true); break;
+				case "release": Input.SetKey(arg, false); break;
+				case "mouse":
+					string[] m = arg.Split(' ');
+					Input.mousePosition = new Vector3(float.Parse(m[0], CultureInfo.InvariantCulture), float.Parse(m[1], CultureInfo.InvariantCulture), 0);
+					if (m.Length > 2) Input.SetMouseButton(0, m[2] == "down");
+					break;
 				case "axis": Input.SetAxis(arg.Substring(0, Math.Max(0, arg.LastIndexOf(' '))), float.Parse(arg.Substring(arg.LastIndexOf(' ') + 1), CultureInfo.InvariantCulture)); break;
 				case "alert":
 					EtceteraAndroid.Alert a = EtceteraAndroid.OpenAlert;
@@ -88,7 +96,7 @@ public static class Game
 					EtceteraAndroid.Answer(button);
 					break;
 				case "wait": PlayerLoop.Run(float.Parse(arg, CultureInfo.InvariantCulture)); break;
-				default: return "unknown command " + cmd + " (press, type, slide, osk, click, key, axis, alert, wait, show, quit)";
+				default: return "unknown command " + cmd + " (press, type, slide, osk, click, key, hold, release, mouse, axis, alert, wait, show, quit)";
 			}
 		}
 		catch (Exception e)
@@ -106,21 +114,23 @@ public static class Game
 		for (int i = 0; i < FramesPerCommand && !PlayerLoop.QuitRequested; i++) PlayerLoop.Frame();
 	}
 
-	// The active EZ GUI control of that name (exact, else case-blind).
-	static T Find<T>(string name) where T : AutoSpriteControlBase
+	// The n-th (from 1, in the order `show` lists them) active EZ GUI control of that name (exact, else case-blind).
+	static T Find<T>(string name, int n = 1) where T : AutoSpriteControlBase
 	{
 		T loose = null;
+		int exact = 0, blind = 0;
 		foreach (GameObject go in PlayerLoop.Objects)
 		{
 			T c = go.activeInHierarchy ? go.GetComponent<T>() : null;
 			if (c == null) continue;
-			if (go.name == name) return c;
-			if (loose == null && string.Equals(go.name, name, StringComparison.OrdinalIgnoreCase)) loose = c;
+			if (go.name == name && ++exact == n) return c;
+			if (string.Equals(go.name, name, StringComparison.OrdinalIgnoreCase) && ++blind == n) loose = c;
 		}
 		return loose;
 	}
 
-	/// <summary>The screen: the panel each panel manager shows, the visible controls (kind, name: text) and labels, the open alert, what OnGUI drew.</summary>
+	/// <summary>The screen: the panel each panel manager shows, the visible controls (kind, name: text), labels and GUITexts, the open
+	/// alert, what OnGUI drew, and the player's vehicle (kind, position, speed).</summary>
 	public static string Show()
 	{
 		StringBuilder s = new StringBuilder();
@@ -147,10 +157,16 @@ public static class Game
 			Transform up = go.transform.parent;
 			if (label != null && label.Text != "" && (up == null || up.GetComponent<AutoSpriteControlBase>() == null))
 				s.AppendLine("  label " + go.name + ": " + OneLine(label.Text));
+			GUIText text = go.GetComponent<GUIText>();
+			if (text != null && text.enabled && text.text != "") s.AppendLine("  GUIText " + go.name + ": " + OneLine(text.text));
 		}
 		EtceteraAndroid.Alert a = EtceteraAndroid.OpenAlert;
 		if (a != null) s.AppendLine("alert: " + OneLine(a.title) + " | " + OneLine(a.message) + " | buttons: " + string.Join(", ", a.buttons));
 		foreach (string d in GUI.Drawn) s.AppendLine("  gui " + OneLine(d));
+		GameObject player = GameObject.Find("airplane");
+		MovingAirplane me = player == null ? null : player.GetComponent<MovingAirplane>();
+		if (me != null && me.movingCharacter != null)
+			s.AppendLine("vehicle: " + me.movingCharacter.GetType().Name.Replace("MovingCharacter", "") + " at " + me.transform.position + ", speed " + me.getSpeed().ToString("0.0", CultureInfo.InvariantCulture));
 		return s.ToString().TrimEnd();
 	}
 

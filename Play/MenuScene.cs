@@ -157,13 +157,20 @@ public static class MenuScene
 		GraphicsMenu graphics = menus.GetComponentsInChildren<GraphicsMenu>(true)[0];
 		graphics.labelSizeSlider.scriptWithMethodToInvoke = graphics;
 		graphics.labelSizeSlider.methodToInvoke = "labelSizeChanged";
-		// the TV's on-screen keyboard opens for the text field that takes the focus; its Done commits that field (J32)
+		// the TV's on-screen keyboard opens for the text field that takes the focus, after the game's own focus delegates
+		// (a chat field's clears its placeholder); its Done commits that field (J32)
 		KeyboardManager keyboard = Build.Obj<KeyboardManager>("Keyboard", menus.transform);
 		keyboard.osk = keyboard.gameObject.AddComponent<OnScreenKeyboard>();
 		keyboard.osk.enabled = false;
 		UITextField typing = null;
-		foreach (UITextField f in menus.GetComponentsInChildren<UITextField>(true)) f.AddFocusDelegate(x => { typing = x; keyboard.ShowKeyboard(x); });
+		foreach (UITextField f in menus.GetComponentsInChildren<UITextField>(true)) f.AddFocusDelegate(x => keyboard.StartCoroutine(Open(keyboard, typing = x)));
 		keyboard.OnKeyboardDone += () => { keyboard.HideKeyboard(); typing.Type(typing.Text); };
+	}
+
+	static System.Collections.IEnumerator Open(KeyboardManager keyboard, UITextField field)
+	{
+		yield return null;
+		keyboard.ShowKeyboard(field);
 	}
 
 	// A zone row: its circle, its load ("zoneNload") and ping ("zoneNping") bars. Zone 1's address (the inspector's, which the

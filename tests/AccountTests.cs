@@ -1,14 +1,13 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using System.Net.Http;
 using System.Reflection;
 using System.Text.Json.Nodes;
-using System.Threading;
 using DogfightServer;
 using UnityEngine;
 using Xunit;
+using static Driver;
 
 // J5-J11: register, log in, forgot password, profile, chat, pilots, squadrons, from a returning player's main menu
 // through the stand-in server (shared by the whole run: every test uses its own pilots).
@@ -18,31 +17,12 @@ public class AccountTests
 	readonly GameFixture game;
 	public AccountTests(GameFixture game) { this.game = game; }
 
-	static void Run(params string[] lines) { foreach (string line in lines) Game.Execute(line); }
 	static string Lang(string key) { return LanguageScript.Instance.getLanguage(key); }
-
-	// Runs frames until done holds (the game server answers on its own thread), for at most 10 s.
-	static void Until(Func<bool> done)
-	{
-		for (Stopwatch w = Stopwatch.StartNew(); !done() && w.Elapsed.TotalSeconds < 10; Thread.Sleep(10)) Game.Execute("wait 0.1");
-	}
 
 	static void AssertBox(string text)
 	{
 		Until(() => GUI.Drawn.Contains("Box: \n" + text));
 		Assert.Contains("Box: \n" + text, GUI.Drawn);
-	}
-
-	// The text of the shown label or control of that name.
-	static string Label(string name)
-	{
-		foreach (GameObject go in PlayerLoop.Objects)
-		{
-			if (!go.activeInHierarchy || go.name != name) continue;
-			if (go.GetComponent<AutoSpriteControlBase>() != null) return go.GetComponent<AutoSpriteControlBase>().Text;
-			if (go.GetComponent<SpriteText>() != null) return go.GetComponent<SpriteText>().Text;
-		}
-		return null;
 	}
 
 	// The shown chat line whose text has that in it.
@@ -202,7 +182,8 @@ public class AccountTests
 		Assert.NotNull(Line("Chatty>RGBA(1.000, 1.000, 1.000, 1.000)Hello world"));
 		Say("Chatter", "Hi Chatty");
 		Run("wait 11");
-		Line("Chatter>").msg.Press();
+		string[] lines = Array.FindAll(Game.Execute("show").Split('\n'), l => l.StartsWith("  UIButton BgBt: "));
+		Run("press BgBt " + (Array.FindIndex(lines, l => l.Contains("Chatter>")) + 1));
 		Run("wait 1", "press rejectBt");
 		Assert.Contains("Label: " + Lang("ExplainReport"), GUI.Drawn);
 		Run("click " + Lang("SendReport"), "wait 1");

@@ -58,6 +58,18 @@ public static class Driver
 		Assert.True(done());
 	}
 
+	// The text of the shown label or control of that name.
+	public static string Label(string name)
+	{
+		foreach (GameObject go in PlayerLoop.Objects)
+		{
+			if (!go.activeInHierarchy || go.name != name) continue;
+			if (go.GetComponent<AutoSpriteControlBase>() != null) return go.GetComponent<AutoSpriteControlBase>().Text;
+			if (go.GetComponent<SpriteText>() != null) return go.GetComponent<SpriteText>().Text;
+		}
+		return null;
+	}
+
 	// From the menu, a new pilot: registered (a server's choice offers it), then, as one who only registered has his password
 	// forgotten once in the lobby (and the web pages no longer know him), logged in again with it remembered. Each time the
 	// lobby asks for a team and the reply opens the hangar; its tutorial notes are read.

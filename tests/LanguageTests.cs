@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-// J2: picking a language switches the LanguageScript texts to that language's file and is kept after a restart.
+// J2: picking a language switches the LanguageScript texts to that language's file and is kept after a restart; a second pick switches again.
 [Collection(GameFixture.Collection)]
 public class LanguageTests
 {
@@ -22,6 +22,8 @@ public class LanguageTests
 		Game.Execute("key return");
 		Game.Execute("press SaveJoystick");
 		Assert.Contains("UIButton PlayButton: Jugar", Game.Execute("show"));
+		Driver.Run("press SettingsButton", "press Language", "press langGerman");
+		Assert.Contains("UIButton PlayButton: Spielen", Game.Execute("show"));
 		Assert.Equal("NoSuchKey", LanguageScript.Instance.getLanguage("NoSuchKey"));
 		Assert.Empty(PlayerLoop.Exceptions);
 	}

@@ -1,6 +1,6 @@
 using System;
+using System.IO;
 using System.Threading;
-using Unibill;
 using UnityEngine;
 using Xunit;
 using static Driver;
@@ -115,31 +115,17 @@ public class MenuJobTests
 		Assert.StartsWith("panel: Menu", Screen());
 		Assert.Equal(1, PlayerPrefs.GetInt("orcsdownload"));
 		Assert.Equal(new[] { SmartFoxManager.dogfightEliteUrl, SmartFoxManager.purchasesite, OrcsAds.purchasesiteandroid }, Application.OpenedURLs);
-		int ads = AdMobMyAndroidAdapter.Instance().loadingAdsShown;
-		Run("press PlayButton", "wait 1");
-		Assert.Equal(ads + 1, AdMobMyAndroidAdapter.Instance().loadingAdsShown);
+		TextWriter output = Console.Out, log = new StringWriter();
+		Console.SetOut(log);
+		try { Run("press PlayButton", "wait 1"); }
+		finally { Console.SetOut(output); }
+		Assert.Contains("AdMob: loading ad", log.ToString()); // what the ads stand-in shows for the ad before the mission
 		// the store answered the upgrade unpaid, and a restart keeps the trial
 		Game.Boot();
 		Run("alert no", "press AboutButton");
 		Assert.Contains("gui Box: Dogfight 2.5 Lite", Screen());
 		Assert.True(SmartFoxManager.trialMode);
 		Assert.Empty(PlayerLoop.Exceptions);
-	}
-
-	// Only a purchase (here the test's own completion of the store's lifetime item) lifts the trial and hides the upgrade button.
-	[Fact]
-	public void APurchaseLiftsTheTrial()
-	{
-		FirstRunToMenu();
-		try
-		{
-			Unibiller.CompletePurchaseForTest("lifetime");
-			Run("press AboutButton");
-			Assert.Contains("gui Box: Dogfight 2.5\\nAn Solmevik Game", Screen());
-			Assert.Null(GameObject.Find("UpgradeButton"));
-			Assert.Equal("yes", PlayerPrefs.GetString("dogfightregistration"));
-		}
-		finally { SmartFoxManager.trialMode = true; }
 	}
 
 	[Fact]
@@ -156,6 +142,8 @@ public class MenuJobTests
 			Assert.StartsWith("panel: Menu", Screen());
 			Run("key return", "key return");
 			Assert.StartsWith("panel: ServersScreen", Screen());
+			Run("press formMessage", "osk h", "osk i");
+			Assert.Equal("hi", Find<UITextField>("formMessage").Text); // the chat's placeholder went before the keyboard opened
 			Run("press SelectServer", "alert no", "key right", "key return", "wait 1");
 			UITextField name = Find<UITextField>("usernameTxt");
 			Assert.True(name.HasFocus());

@@ -31,8 +31,6 @@ public class StoreTests : IDisposable
 		Unibiller.onPurchaseFailed += Unpaid;
 	}
 
-	static string Label(string name) { return GameObject.Find(name).GetComponent<SpriteText>().Text; }
-
 	[Fact]
 	public void StoreShowsPricesAndEveryBuyEndsUnpaid()
 	{

@@ -84,9 +84,7 @@ public class VehicleTests : IDisposable
 		Assert.True(a.getSpeed() > 40 && a.transform.position.y > 2);
 		Run("axis Throttle 0", "slide guiSpeed 0");
 		a.numberOfFires = 5;
-		Input.SetKey("space", true);
-		Run("wait 1.5");
-		Input.SetKey("space", false);
+		Run("hold space", "wait 1.5", "release space");
 		Assert.Equal(0, a.numberOfFires);
 		Run("press FireButtonPress");
 		Assert.Contains("gui Label: Out of ammo", Game.Show());
@@ -213,12 +211,9 @@ public class VehicleTests : IDisposable
 		Assert.True(a.transform.InverseTransformPoint(cam.position).z < -5);
 		Run("key c", "wait 2");
 		Assert.True(a.closeUp && !body.gameObject.activeInHierarchy);
-		Input.mousePosition = new Vector3(Screen.width / 2, Screen.height / 2, 0);
-		Input.SetMouseButton(0, true);
-		Run("axis Mouse X 1", "wait 0.5", "axis Mouse X 0");
+		Run("mouse 640 360 down", "mouse 740 400");
 		Assert.True(Vector3.Dot(cam.forward, a.targetToFollow.transform.forward) < 0.95f);
-		Input.SetMouseButton(0, false);
-		Run("wait 0.2");
+		Run("mouse 740 400 up", "wait 0.2");
 		Assert.True(Vector3.Dot(cam.forward, a.targetToFollow.transform.forward) > 0.999f);
 
 		Run("axis Throttle 1", "wait 8");
@@ -227,7 +222,8 @@ public class VehicleTests : IDisposable
 		Assert.Equal(new Vector3(a.transform.position.x, 400, a.transform.position.z), GameObject.Find("clouds").transform.position);
 
 		GUIText fps = GameObject.Find("HUDFPS").guiText;
-		Assert.StartsWith("30.00 FPS", fps.text);
+		Assert.Contains("GUIText HUDFPS: 30.00 FPS", Game.Show());
+		Assert.Matches("vehicle: Airplane at .+, speed [1-9]", Game.Show());
 		Assert.NotEqual(Color.red, fps.material.color);
 		PlayerLoop.FrameStep = 0.125f;
 		try { Run("wait 10.5"); }

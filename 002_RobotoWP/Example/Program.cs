@@ -17,10 +17,13 @@ class Program
 		foreach (PurchasableItem item in IAPManager.PurchasableItems)
 			Console.WriteLine("item " + item.ProductID + ": " + item.Name + " " + item.FormattedPrice + " (" + item.PurchasableType + ")");
 
+		// the phone's purchase and keyboard windows: here they answer at once, through the library's window handlers
+		IAPManager.RequestWindow += (s, e) => IAPManager.purchaseWindow_ItemPurchase(null, new PurchaseResultEventArgs(true, e.Item, string.Empty));
+		Keyboard.RequestWindow += (s, e) => Keyboard.keyboardWindow_KeyboardClosed(null, new KeyboardResultEventArgs(e.DefaultText));
+		IAPManager.ItemPurchased += (s, e) => Console.WriteLine("ItemPurchased: " + e.Item.ProductID + " Successful=" + e.Successful);
+		Keyboard.KeyboardClosed += (s, e) => Console.WriteLine("KeyboardClosed: " + e.Text);
 		IAPManager.PurchaseItem(IAPManager.PurchasableItems[0]);
-		Console.WriteLine("PurchaseItem asked for " + IAPManager.PurchasableItems[0].ProductID);
 		Keyboard.ShowKeyboard("Pilot name", "Enter your pilot name", "Red Baron");
-		Console.WriteLine("ShowKeyboard asked for the keyboard window");
 		WebBrowser.Show("http://localhost/");
 		Console.WriteLine("WebBrowser.Show done (does nothing on this platform)");
 	}

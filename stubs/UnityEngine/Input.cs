@@ -20,6 +20,7 @@ namespace UnityEngine
         static readonly bool[] mouse = new bool[3], prevMouse = new bool[3], frameMouse = new bool[3];
         static Touch[] touchList = new Touch[0];
         public static Vector3 mousePosition;
+        static Vector3 lastMousePosition, mouseMove;
 
         // ---- host side ----
         /// <summary>Holds (true) or releases (false) a key, by KeyCode or by Unity's key name ("space", "a", "left", "escape", "return"...).</summary>
@@ -34,13 +35,14 @@ namespace UnityEngine
         {
             keys.Clear(); prevKeys.Clear(); frameKeys.Clear(); pulses.Clear(); axes.Clear();
             for (int i = 0; i < 3; i++) mouse[i] = prevMouse[i] = frameMouse[i] = false;
-            touchList = new Touch[0]; mousePosition = Vector3.zero;
+            touchList = new Touch[0]; mousePosition = lastMousePosition = mouseMove = Vector3.zero;
         }
         internal static void BeginFrame()
         {
             prevKeys.Clear(); prevKeys.UnionWith(frameKeys);
             frameKeys.Clear(); frameKeys.UnionWith(keys); frameKeys.UnionWith(pulses); pulses.Clear();
             for (int i = 0; i < 3; i++) { prevMouse[i] = frameMouse[i]; frameMouse[i] = mouse[i]; }
+            mouseMove = mousePosition - lastMousePosition; lastMousePosition = mousePosition;
         }
         public static KeyCode KeyFromName(string name)
         {
@@ -72,7 +74,13 @@ namespace UnityEngine
         // ---- game side ----
         public static bool GetKey(KeyCode k) { return frameKeys.Contains(k); }
         public static bool GetKeyDown(KeyCode k) { return frameKeys.Contains(k) && !prevKeys.Contains(k); }
-        public static float GetAxis(string name) { float v; return axes.TryGetValue(name, out v) ? v : 0f; }
+        // "Mouse X"/"Mouse Y" add the mouse's move in this frame (Unity's sensitivity 0.1) to what the host set.
+        public static float GetAxis(string name)
+        {
+            float v;
+            axes.TryGetValue(name, out v);
+            return v + (name == "Mouse X" ? mouseMove.x * 0.1f : name == "Mouse Y" ? mouseMove.y * 0.1f : 0f);
+        }
         public static bool GetMouseButton(int b) { return frameMouse[b]; }
         public static bool GetMouseButtonDown(int b) { return frameMouse[b] && !prevMouse[b]; }
         public static bool GetMouseButtonUp(int b) { return !frameMouse[b] && prevMouse[b]; }

@@ -8,8 +8,7 @@ public class AdMobMyAndroidAdapter
 
 	public float timeOutInSeconds = 0;
 	public void destroyBanner() { }
-	public int loadingAdsShown; // host: the loading ads the game asked for
-	public void DisplayLoadingAd(GUIText text) { loadingAdsShown++; Debug.Log("AdMob: loading ad"); }
+	public void DisplayLoadingAd(GUIText text) { Debug.Log("AdMob: loading ad"); }
 	public bool IsVideoAvailable() { return false; }
 	public void CheckVideoAvailable() { }
 	public void PlayVideoAd() { }

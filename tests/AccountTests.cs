@@ -108,6 +108,9 @@ public class AccountTests
 		Assert.Equal("Algy", SmartFoxManager.Instance.gamePlayer);
 		Assert.Equal("", PlayerPrefs.GetString("password"));
 		Assert.Equal(0, PlayerPrefs.GetInt("savePassword"));
+		Run("key escape", "press MultiplayerButton", "wait 2", "type formMessage Hello", "wait 1");
+		Assert.Matches(@"^\d+$", Label("lbRanking2"));
+		Assert.NotNull(Line("Algy>RGBA(1.000, 1.000, 1.000, 1.000)Hello"));
 		Again("I have an account");
 		Run("click Log in with email");
 		Assert.DoesNotContain("Box: \n" + Lang("Logging"), GUI.Drawn);

@@ -17,6 +17,7 @@ public sealed class GameFixture : IDisposable
 	public GameFixture()
 	{
 		Server = StandInServer.Start(0, 0);
+		Server.SetFreeWait(0); // the free pilots of the tests play at once; a test of the wait gives itself one
 		// before any game class loads: SmartFoxManager.parentUrl is read once
 		Environment.SetEnvironmentVariable("DOGFIGHT_WEB_URL", "http://localhost:" + Server.WebPort);
 		Environment.SetEnvironmentVariable("DOGFIGHT_SFS_HOST", "localhost");

@@ -90,12 +90,7 @@ public class MenuJobTests
 		Run("type usernameTxt Badger", "type emailTxt badger@example.org", "type passwordTxt secret", "type passwordTxt2 secret", "press RegisterBt");
 		Until(() => GameObject.Find("AirplaneSelection(Clone)") != null);
 		Run("press GoBackToServerList");
-		Assert.Equal("", Find<UIButton>("StoreBt").Text); // asked, but a password not remembered is not sent
-		panels.BringIn("LoginScreen");
-		Run("type emailTxt badger@example.org", "type passwordTxt secret", "press rememberPassword", "press LoginBt");
-		Until(() => GameObject.Find("AirplaneSelection(Clone)") != null);
-		Run("press GoBackToServerList");
-		Until(() => Find<UIButton>("StoreBt").Text == "!");
+		Until(() => Find<UIButton>("StoreBt").Text == "!"); // a password not remembered is posted empty: he logged in on the game server
 		Assert.Equal("!", Find<UIButton>("GameCenterBt").Text);
 		Assert.Equal("This week: 20% more points!", SmartFoxManager.discountInfo);
 		Assert.Empty(PlayerLoop.Exceptions);

@@ -139,8 +139,10 @@ public class MultiplayerTests
 			Assert.Equal(red.Id, red.Last["e"].GetInt("n"));
 			Assert.Contains(Text("BroughtDownBy") + "Red", Game.Show());
 
-			red.Send("e", o => o.PutInt("n", SmartFoxManager.Connection.MySelf.Id));
+			for (int i = 0; i < 10; i++) red.Send("e", o => o.PutInt("n", SmartFoxManager.Connection.MySelf.Id));
 			Until(() => Game.Show().Contains("Red " + Text("PilotBroughtDownBy") + " Blue"), red);
+			LevelBar bar = GameObject.Find("Level").GetComponent<LevelBar>();
+			Until(() => bar.rankName.Text == "Private (2)" && bar.title.Text == "0 / 2000" && bar.savings.Text == "21,000", red);
 			red.Sfs.Send(new PublicMessageRequest("hello", null, red.Sfs.LastJoinedRoom));
 			Until(() => Game.Show().Contains("Red> hello"), red);
 		}
@@ -166,8 +168,10 @@ public class MultiplayerTests
 			Until(() => GameObject.Find("airplaneExplosion(Clone)") != null && GameObject.Find("airplaneExplosion(Clone)").GetComponent<AirplaneExplosion>().smoke.emit, rose);
 			rose.Send("ss", o => { });
 			Until(() => !GameObject.Find("airplaneExplosion(Clone)").GetComponent<AirplaneExplosion>().smoke.emit, rose);
+			rose.Send("reg", o => { });
 			rose.Send("c", o => { });
 			Until(() => Game.Show().Contains("Rose" + Text("Crashed")), rose);
+			Assert.Equal("", PlayerPrefs.GetString("dogfightregistration"));
 			rose.Send("b", o => { aim(o); o.PutFloat("x", 500); o.PutFloat("y", 500); });
 			Until(() => GameObject.Find("bomb(Clone)") != null, rose);
 			Assert.Equal(rose.Id.ToString(), GameObject.Find("bomb(Clone)").GetComponent<BombTrajectory>().playerId);

@@ -76,18 +76,32 @@ public class StoreTests : IDisposable
 	[Fact]
 	public void ServerListWaitsForFreeUsersAndShowsZonesToSubscribers()
 	{
-		// the free wait runs in real time from a user's first look: start the guest's afresh, whatever looked before
-		((Dictionary<string, DateTime>)typeof(DogfightServer.StandInServer).GetField("freeWaitUntil", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(game.Server)).Clear();
-		Menu();
-		Run("press MultiplayerButton", "press Yes");
-		Assert.StartsWith("panel: ServersScreen", Game.Execute("show"));
-		Assert.Equal("Next free game in ", Label("waitingFor"));
-		Assert.Matches(@"^1:[0-2]\d$", Label("waitingTime"));
-		Assert.False(GameObject.Find("serversPanel") != null);
-		Run("alert 2", "press SelectServer");
-		Assert.Contains("alert: Dogfight is discontinued.", Game.Execute("show"));
-		Game.Execute("press Back");
+		// the free wait runs in real time from a user's first look
+		game.Server.SetFreeWait(90);
+		try
+		{
+			Menu();
+			Run("press MultiplayerButton", "press Yes");
+			Assert.StartsWith("panel: ServersScreen", Game.Execute("show"));
+			Assert.Equal("Watch a video or wait", Label("waitingFor"));
+			Assert.Matches(@"^1:[0-2]\d$", Label("waitingTime"));
+			Assert.False(GameObject.Find("serversPanel") != null);
+			Run("alert 2", "press SelectServer");
+			Assert.Contains("alert: Dogfight is discontinued.", Game.Execute("show"));
+			// a pilot's own wait starts at his first look as himself: the game server answers FULL, a watched ad ends the wait
+			Run("click I have an account", "click Log in with email", "type emailTxt ace@example.com", "type passwordTxt ace", "press rememberPassword", "press LoginBt");
+			Until(() => GameObject.Find("AirplaneSelection(Clone)") != null);
+			Run("press GoBackToServerList", "press MultiplayerButton", "press Play", "press SelectServer", "alert 2");
+			Until(() => Game.Execute("show").StartsWith("panel: PurchaseSubscription"));
+			// the game reloads the list as it posts the watched ad: when the list is answered first, the next load (30 s on) shows it
+			Run("press Back", "press MultiplayerButton", "press Play", "press WatchAd", "wait 31");
+			Until(() => Label("waitingFor") == "Play");
+			Run("press SelectServer", "alert 2");
+			Until(() => GameObject.Find("AirplaneSelection(Clone)") != null);
+		}
+		finally { game.Server.SetFreeWait(0); }
 
+		Menu();
 		NewPilot("Subscriber");
 		Unibiller.CompletePurchaseForTest("com.solmevik.dogfight.allaccess");
 		Run("wait 0.1", "press GoBackToServerList", "press MultiplayerButton", "press Play");
@@ -142,6 +156,10 @@ public class StoreTests : IDisposable
 		for (int i = 0; i < 3; i++) Game.Execute("press OkPressed");
 		Run("press ShowTanks", "press BuyAirplane", "press OkPressed");
 		Assert.Equal(new object[] { 1, true, 1500 }, new object[] { hangar.pilot.parachute, hangar.tank.bought, SmartFoxManager.Instance.savings });
+		Until(() => SmartFoxManager.Connection.MySelf.GetVariable("savings").GetIntValue() == 1500);
+		// with the parachute bought he joins again
+		Run("press GoBackToServerList", "press MultiplayerButton", "press Play", "press SelectServer");
+		Until(() => GameObject.Find("AirplaneSelection(Clone)") != null);
 		Assert.Empty(PlayerLoop.Exceptions);
 	}
 

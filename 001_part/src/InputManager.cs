@@ -6,6 +6,7 @@ using System.Collections.Generic;
 public class InputManager {
 	public static readonly InputManager Instance = new InputManager();
 	public static event Action OnVideoWatched;
+	static InputManager() { AdMobMyAndroidAdapter.Instance().videoWatched = () => { if (OnVideoWatched != null) OnVideoWatched(); }; }
 	// keyboard and joystick keys stand for the TV remote and the gamepad
 	public static bool canHaveHardwareJoystick = true;
 

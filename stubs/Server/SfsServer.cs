@@ -1,5 +1,5 @@
-// Plain stand-in for the SmartFox 2X game server: login, lobby, team, one game room, variables, public messages and
-// extension requests relayed to the room. One JSON message a line; typed values travel as [tag, value] (see Sfs2X Data.cs).
+// Plain stand-in for the SmartFox 2X game server: login, lobby, team, one game room, variables, public messages and the
+// game's own room commands relayed to the room. One JSON message a line; typed values travel as [tag, value] (see Sfs2X Data.cs).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -34,6 +34,9 @@ namespace DogfightServer
 
 		readonly SfsRoom lobby, game;
 		readonly List<Session> sessions = new List<Session>();
+		readonly HashSet<Account> loggedIn = new HashSet<Account>(); // pilots who logged in here: the web pages take them with an empty password
+		// the commands the game sends to the other players of its game room (the rest are the server's own or bookkeeping)
+		static readonly string[] relayed = { "m", "mt", "mp", "mf", "f", "ft", "b", "c", "bs", "ss", "re", "e", "pe", "te", "ec", "eo", "fpu", "fd", "fc", "fr", "fp" };
 
 		void ServeSfs(TcpClient client)
 		{
@@ -82,6 +85,7 @@ namespace DogfightServer
 			else if (a == null) error = "NF";
 			else if (mode == "forgot") error = "PR";
 			else if (a.Password != pass) error = "Wrong password.";
+			else if (a.SubscribedUntil < DateTime.Now && freeWaitUntil.GetValueOrDefault(a.Id.ToString()) > DateTime.Now) error = "FULL";
 			if (error != null)
 			{
 				Send(s, new JsonObject { ["e"] = "loginError", ["error"] = error });
@@ -90,6 +94,7 @@ namespace DogfightServer
 			foreach (Session old in sessions.Where(o => o.Acc == a).ToList()) { Leave(old); old.Client.Dispose(); }
 			s.Acc = a;
 			sessions.Add(s);
+			loggedIn.Add(a);
 			string clan = ClanOf(a)?.Name ?? "";
 			s.Vars = new JsonObject
 			{
@@ -146,17 +151,18 @@ namespace DogfightServer
 				}
 				case "eo":
 					s.Acc.Hangars++;
+					Award(s, "hangarPoints");
 					goto default;
 				case "e": case "pe": case "te":
 				{
 					s.Acc.Deaths++;
 					AddVar(s, "deads");
 					Session killer = s.Room?.Users.FirstOrDefault(u => u.Acc.Id == Int(p, "n"));
-					if (killer != null && killer != s) { killer.Acc.Kills++; AddVar(killer, "kills"); }
+					if (killer != null && killer != s) { killer.Acc.Kills++; AddVar(killer, "kills"); Award(killer, "killPoints"); }
 					goto default;
 				}
 				default:
-					if (s.Room == null) break;
+					if (s.Room == null || !s.Room.Game || !relayed.Contains(cmd)) break;
 					p["id"] = I(s.Acc.Id);
 					if (cmd == "fpu" || cmd == "fd" || cmd == "fc" || cmd == "fr" || cmd == "fp") p["u"] = I(s.Acc.Id);
 					SendAll(s.Room.Users.Where(u => u != s), Ext(cmd, p));
@@ -249,6 +255,21 @@ namespace DogfightServer
 		}
 
 		void AddVar(Session s, string name) { SetVar(s, name, I(Int(s.Vars, name) + 1)); }
+
+		// A kill or a bombed hangar: the catalogue's points to the pilot's savings and toward his next rank (required as at login).
+		void Award(Session s, string what)
+		{
+			int points = (int)catalogue[what], current = Int(s.Vars, "currentPoints") + points;
+			s.Acc.Savings += points;
+			if (current >= Int(s.Vars, "requiredPoints"))
+			{
+				current -= Int(s.Vars, "requiredPoints");
+				SetVar(s, "requiredPoints", I(++s.Acc.RankId * (int)catalogue["pointsPerRank"]));
+				SetVar(s, "rankid", I(s.Acc.RankId));
+			}
+			SetVar(s, "currentPoints", I(current));
+			SetVar(s, "savings", I(s.Acc.Savings));
+		}
 
 		JsonObject UserJson(Session s) { return new JsonObject { ["id"] = s.Acc.Id, ["name"] = s.Acc.Name, ["vars"] = s.Vars.DeepClone() }; }
 

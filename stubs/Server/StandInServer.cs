@@ -114,6 +114,12 @@ namespace DogfightServer
 
 		public void Dispose() { Stop(); }
 
+		// For the host (tests): the free wait of the waits that start from now on; the running ones end.
+		public void SetFreeWait(int seconds)
+		{
+			lock (gate) { catalogue["freeWaitSeconds"] = seconds; freeWaitUntil.Clear(); }
+		}
+
 		// Catalogue JSON to the typed wire form [tag, value]: whole numbers are INT, others DOUBLE.
 		static JsonNode Typed(JsonNode v)
 		{
@@ -123,7 +129,7 @@ namespace DogfightServer
 				case System.Text.Json.JsonValueKind.True:
 				case System.Text.Json.JsonValueKind.False: return B((bool)v);
 				default:
-					double d = (double)v;
+					double d = double.Parse(v.ToJsonString(), System.Globalization.CultureInfo.InvariantCulture);
 					return d == Math.Floor(d) ? I((int)d) : new JsonArray("d", d);
 			}
 		}

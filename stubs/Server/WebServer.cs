@@ -44,7 +44,12 @@ namespace DogfightServer
 			foreach (var kv in Form(Encoding.UTF8.GetString(body))) form[kv.Key] = kv.Value;
 			string path = q < 0 ? target : target.Substring(0, q), answer;
 			int status = 200;
-			lock (gate) answer = Page(path, form);
+			lock (gate)
+			{
+				answer = Page(path, form);
+				// a page that changed a pilot's savings: his sessions' savings variable follows
+				foreach (Session s in sessions.Where(o => Int(o.Vars, "savings") != o.Acc.Savings).ToList()) SetVar(s, "savings", I(s.Acc.Savings));
+			}
 			if (answer == null) { status = 404; answer = "not found"; }
 			byte[] bytes = Encoding.UTF8.GetBytes(answer);
 			Write(stream, "HTTP/1.1 " + status + (status == 200 ? " OK" : " Not Found") + "\r\nContent-Type: text/plain; charset=utf-8\r\nContent-Length: " + bytes.Length + "\r\nConnection: close\r\n\r\n");
@@ -71,7 +76,8 @@ namespace DogfightServer
 			Func<string, string> F = k => { string v; return f.TryGetValue(k, out v) ? v : ""; };
 			Func<string, int> N = k => { int v; return int.TryParse(F(k), out v) ? v : -1; };
 			Account me = FindEmail(F("email"));
-			if (me != null && me.Password != F("passwd") && me.Password != F("upass")) me = null;
+			// the game forgets the password of a pilot who did not ask to remember it and posts it empty; he logged in here
+			if (me != null && me.Password != F("passwd") && me.Password != F("upass") && (F("passwd") + F("upass") != "" || !loggedIn.Contains(me))) me = null;
 			switch (path)
 			{
 				case "/server/dogfightEliteInfo.php": return (string)catalogue["eliteInfo"];
@@ -141,6 +147,7 @@ namespace DogfightServer
 					if (me == null) return "error";
 					if (months > 0) me.SubscribedUntil = (me.SubscribedUntil > DateTime.Now ? me.SubscribedUntil : DateTime.Now).AddMonths(months);
 					else if (months == 0 && points > 0) me.Savings += points;
+					else if (months == -1) freeWaitUntil[me.Id.ToString()] = DateTime.Now; // a video ad watched: the wait ends
 					return points.ToString(CultureInfo.InvariantCulture);
 				}
 				case "/server/buyairplane.php": return Buy(me, me?.Planes, "idaviones", N("idaviones"));

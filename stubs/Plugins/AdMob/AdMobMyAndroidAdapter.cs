@@ -1,4 +1,4 @@
-// Plain stand-in for the AdMob adapter: no banners, a loading ad is only logged and counted, a video ad is never available.
+// Plain stand-in for the AdMob adapter: no banners, a loading ad is only logged and counted, a video ad is a blank one that ends at once and is reported watched.
 using UnityEngine;
 
 public class AdMobMyAndroidAdapter
@@ -10,7 +10,8 @@ public class AdMobMyAndroidAdapter
 	public void destroyBanner() { }
 	public int loadingAdsShown; // host: the loading ads the game asked for
 	public void DisplayLoadingAd(GUIText text) { loadingAdsShown++; Debug.Log("AdMob: loading ad"); }
-	public bool IsVideoAvailable() { return false; }
+	public bool IsVideoAvailable() { return true; }
 	public void CheckVideoAvailable() { }
-	public void PlayVideoAd() { }
+	public System.Action videoWatched; // the game's side: told when a video ad was watched to its end
+	public void PlayVideoAd() { Debug.Log("AdMob: video ad"); if (videoWatched != null) videoWatched(); }
 }

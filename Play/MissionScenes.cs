@@ -23,7 +23,8 @@ public static class MissionScenes
 	static Vector3 Home { get { return GameObject.Find("airport").transform.position; } }
 	static Vector3 EnemyBase { get { return GameObject.Find("airportenemy").transform.position; } }
 
-	// Mission 1: the ring course straight ahead of the runway, climbing gently; the first ring active.
+	// Mission 1: the ring course straight ahead of the runway from just after take-off, climbing gently; the first ring active.
+	// A straight run at full throttle passes all the rings in under the 20 s of the best times' defaults.
 	static void M1()
 	{
 		M1Script m = Build.Obj<M1Script>("M1");
@@ -33,7 +34,7 @@ public static class MissionScenes
 		for (int i = 0; i < Rings; i++)
 		{
 			GameObject ring = Build.Obj("ring" + (i + 1), m.transform, i == 0);
-			ring.transform.position = runway.position + runway.forward * (800 + 250 * i) + Vector3.up * (25 + 2 * i);
+			ring.transform.position = runway.position + runway.forward * (100 + 20 * i) + Vector3.up * (14 + 3 * i);
 			ring.transform.rotation = runway.rotation;
 			ring.AddComponent<BoxCollider>().size = new Vector3(40, 40, 6);
 			ring.GetComponent<BoxCollider>().isTrigger = true;

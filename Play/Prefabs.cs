@@ -94,6 +94,7 @@ public static class Prefabs
 		chasis.gameObject.AddComponent<Renderer>().sharedMaterial = new Material { name = "id" + avionid + "-body" };
 		Solid(colliders.transform, "wingLeft", new Vector3(-1.25f, 0.15f, 0.15f), new Vector3(2f, 0.075f, 0.75f));
 		Solid(colliders.transform, "wingRight", new Vector3(1.25f, 0.15f, 0.15f), new Vector3(2f, 0.075f, 0.75f));
+		Solid(colliders.transform, "wingTop", new Vector3(0, 0.45f, 0.15f), new Vector3(4.5f, 0.075f, 0.75f)); // the biplane's upper wing, over the cockpit
 		Solid(colliders.transform, "tail", new Vector3(0, 0.2f, -1.6f), new Vector3(1.25f, 0.05f, 0.4f));
 		Solid(colliders.transform, "canope", new Vector3(0, 0.3f, 0.15f), new Vector3(0.25f, 0.15f, 0.25f));
 		Solid(colliders.transform, "engine", new Vector3(0, 0.1f, -0.6f), new Vector3(0.25f, 0.25f, 0.25f), true);

@@ -97,8 +97,8 @@ public class MissionTests
 	}
 
 	// J16: PlayButton with nothing won opens mission 1's briefing (its banner, then the box with Continue/Back; sun), Back
-	// returns to the menu; with 4 won it opens the list of missions 1-5, whose 5th opens the snowy briefing, and Continue
-	// loads BaseScene with DM5 on top.
+	// returns to the menu; after ace logs in (the server keeps his missions: 5 won) it opens the list of missions 1-6, whose
+	// 5th opens the snowy briefing, and Continue loads BaseScene with DM5 on top.
 	[Fact]
 	public void J16MissionChoiceAndBriefing()
 	{
@@ -115,12 +115,14 @@ public class MissionTests
 		Game.Execute("wait 2");
 		Assert.StartsWith("panel: Menu", Screen());
 
-		Menu(4);
-		Game.Execute("press PlayButton");
-		Game.Execute("wait 1");
+		Menu(0);
+		Driver.Run("press MultiplayerButton", "press Yes", "press SelectServer", "click I have an account", "click Log in with email",
+			"type emailTxt ace@example.com", "type passwordTxt ace", "press LoginBt");
+		Driver.Until(() => GameObject.Find("AirplaneSelection(Clone)") != null);
+		Driver.Run("key escape", "press PlayButton", "wait 1");
 		string list = Screen();
-		Assert.Contains("gui Label: Mission 5", list);
-		Assert.DoesNotContain("Mission 6", list);
+		Assert.Contains("gui Label: Mission 6", list);
+		Assert.DoesNotContain("Mission 7", list);
 		Game.Execute("click m5screenshot");
 		Game.Execute("wait 4");
 		Assert.Contains(Lang("MissionFive").Replace("\n", "\\n"), Screen());
@@ -133,13 +135,15 @@ public class MissionTests
 		Assert.Empty(PlayerLoop.Exceptions);
 	}
 
-	// J22: a win stores the mission's time among its best times and raises maxMission, then (20 s later) the next briefing;
+	// J22: a win (mission 1 flown straight at full throttle, the stick pushed a little) stores the mission's time among its
+	// best times and raises maxMission, then (20 s later) the next briefing;
 	// a crash shows Game Over with Retry, which opens the same briefing again; the pause menu's Yes goes back to the main menu.
 	[Fact]
 	public void J22MissionEndWinRetryAndPauseExit()
 	{
-		PassRings(Mission<M1Script>(1));
-		Assert.Contains(Lang("MissionAccomplished"), Screen());
+		Mission<M1Script>(1);
+		Game.Execute("axis Vertical 0.1");
+		Driver.Until(() => Screen().Contains(Lang("MissionAccomplished")));
 		Assert.Equal(1, SmartFoxManager.Instance.maxMission);
 		Assert.InRange(PlayerPrefs.GetInt("m1t1"), 1, 19);
 		Assert.Equal(20, PlayerPrefs.GetInt("m1t10"));
@@ -267,19 +271,19 @@ public class MissionTests
 		Assert.Contains("gui Button: " + Lang("Retry"), Screen());
 	}
 
-	// J23: an AI fighter flies its circuit, then chases the plane and hits it; hit, it smokes, shot down it falls to the
-	// ground; a raider left alone bombs the airport's hangars.
+	// J23: an AI fighter flies its circuit, then chases the plane (flying level, throttled back) and hits it; hit, it smokes,
+	// shot down it falls to the ground; a raider left alone bombs the airport's hangars.
 	[Fact]
 	public void J23AiPlanes()
 	{
 		M3Script m = Mission<M3Script>(3);
 		float health = Moving.movingCharacter.hitNumber;
-		for (int i = 0; i < 60 && Moving.movingCharacter.hitNumber == health; i++)
-		{
-			Put(new Vector3(0, 150, 3400), new Vector3(0, 0.3f, 1));
-			Game.Execute("wait 1");
-		}
+		Put(new Vector3(0, 150, 2500), Vector3.forward);
+		Plane.velocity = Vector3.forward * 30;
+		Driver.Run("axis Throttle 0", "slide guiSpeed 0.6", "axis Vertical -0.05");
+		for (int i = 0; i < 60 && Moving.movingCharacter.hitNumber == health; i++) Game.Execute("wait 1");
 		Assert.True(Moving.movingCharacter.hitNumber < health);
+		Assert.InRange(Plane.transform.forward.y, -0.05f, 0.05f);
 		Assert.False(m.s1.smoke.emit);
 		for (int i = 0; i < 10 && m.s1.hitsToDie > 2; i++) Shoot(m.s1);
 		Assert.True(m.s1.smoke.emit);

@@ -191,6 +191,7 @@ namespace DogfightServer
 		{
 			return new JsonObject
 			{
+				["maxMission"] = I(a.MaxMission),
 				["gameBegins"] = I((int)Math.Min(int.MaxValue, (DateTime.Now - game.Began).TotalMilliseconds)),
 				["gameDate"] = S(DateTime.Now.ToString("yyyyMMdd HH:mm", CultureInfo.InvariantCulture)),
 				["type"] = S(team), ["savings"] = I(a.Savings),

@@ -17,6 +17,7 @@ namespace DogfightServer
 		public DateTime LastSeen = DateTime.Now, SubscribedUntil = DateTime.MinValue;
 		public JsonArray Planes, Tanks, Pilots, Paints; // this pilot's copy of the catalogue rows, with "owned"
 		public HashSet<int> Friends = new HashSet<int>();
+		public int MaxMission; // the last single-player mission won, told in the `team` reply
 	}
 
 	class Clan
@@ -59,8 +60,8 @@ namespace DogfightServer
 			lobby = new SfsRoom { Id = 1, Name = "Lobby" };
 			game = new SfsRoom { Id = 2, Name = (string)catalogue["gameRoom"]["name"], Game = true };
 			foreach (var kv in catalogue["gameRoom"]["vars"].AsObject()) game.Vars[kv.Key] = Typed(kv.Value);
-			// a veteran pilot with the points a squadron costs (a player cannot buy points here)
-			foreach (JsonNode p in catalogue["seedPilots"].AsArray()) NewAccount((string)p["email"], (string)p["password"], (string)p["name"]).Savings = (int)p["savings"];
+			// a veteran pilot with the points a squadron costs (a player cannot buy points here), missions 1-5 won (6, the last, open)
+			foreach (JsonNode p in catalogue["seedPilots"].AsArray()) { Account a = NewAccount((string)p["email"], (string)p["password"], (string)p["name"]); a.Savings = (int)p["savings"]; a.MaxMission = (int)p["maxMission"]; }
 		}
 
 		// Starts both sides on loopback (port 0 = a free port); the chosen ports are in WebPort and SfsPort.

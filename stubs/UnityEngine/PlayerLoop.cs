@@ -126,7 +126,7 @@ namespace UnityEngine
             foreach (GameObject go in objects) { go.destroyed = true; foreach (Component c in go.comps) c.destroyed = true; }
             objects.Clear(); behaviours.Clear(); invokes.Clear(); coroutines.Clear(); destroyQueue.Clear(); loads.Clear();
             Exceptions.Clear(); QuitRequested = false; fixedTime = 0; suspend = 0; inFixed = false;
-            Time.Reset(); Input.Reset(); GUI.Reset(); Physics.Reset();
+            Time.Reset(); Input.Reset(); GUI.Reset(); Physics.Reset(); Random.seed = 0;
             Application.loadedLevelName = ""; Application.OpenedURLs.Clear();
         }
 

@@ -119,6 +119,8 @@ public static class BaseScene
 		screen.hudManager = huds;
 		moving.guiManager = huds.transform;
 		screen.hud = huds.transform;
+		screen.globalChatBt = Build.Button(huds.transform, "ChangeToPrivateChat", screen).gameObject; // shown in world chat: turns team chat on
+		screen.privChatBt = Build.Button(huds.transform, "ChangeToGlobalChat", screen).gameObject; // shown in team chat: back to world chat
 		moving.hud = Build.Obj<PackedSprite>("hud", huds.transform);
 		moving.hud.width = 480; moving.hud.height = 320;
 		moving.map = Build.Obj<PackedSprite>("map", huds.transform);
@@ -172,7 +174,7 @@ public static class BaseScene
 		network.myairplane = null;
 	}
 
-	// An airport: its root (HangarStatus, three hangars beside the runway), the runway (returned) and, a metre above its start, the spawn point.
+	// An airport: its root (HangarStatus, three hangars beside the runway, named apart per airport), the runway (returned) and, a metre above its start, the spawn point.
 	static Transform Airport(Transform parent, string name, string runway, Vector3 start, float heading, int layer)
 	{
 		GameObject airport = Build.Obj(name, parent);
@@ -183,10 +185,12 @@ public static class BaseScene
 		Box(strip, new Vector3(0, -0.1f, 250), new Vector3(40, 0.2f, 600), layer);
 		strip.transform.localPosition = Vector3.zero;
 		strip.transform.localRotation = Quaternion.identity;
-		Build.Obj("spawn", airport.transform).transform.localPosition = Vector3.up;
+		Transform spawn = Build.Obj("spawn", airport.transform).transform;
+		spawn.localPosition = Vector3.up;
+		spawn.localRotation = Quaternion.identity;
 		for (int i = 0; i < 3; i++)
 		{
-			GameObject hangar = Build.Obj("hangar" + (i + 1), airport.transform);
+			GameObject hangar = Build.Obj(name.Replace("airport", "hangar") + (i + 1), airport.transform);
 			hangar.tag = "building";
 			hangar.AddComponent<HangarCollider>();
 			hangar.transform.localPosition = new Vector3(60, 0, 100 + 60 * i);

@@ -23,8 +23,8 @@ public static class MultiplayerScene
 
 		// the zeppelin, halfway between the airports: BeginZeppelin switches it and its root on
 		GameObject zeppelins = Build.Obj("Zeppelins", root.transform, false);
-		zeppelins.transform.position = new Vector3(0, 300, 2000);
 		script.zeppelin = Build.Obj<ZeppelinMultiplayerMove>("zeppelin", zeppelins.transform, false);
+		zeppelins.transform.position = new Vector3(0, 300, 2000);
 		script.zeppelin.rotorSmokes = new RotorSmoke[] { Rotor("rotor1", script.zeppelin.transform), Rotor("rotor2", script.zeppelin.transform) };
 		Build.Wire(root);
 		root.SetActive(true);
@@ -65,8 +65,8 @@ public static class MultiplayerScene
 	static FlagController Flag(Transform root, string name, Vector3 at, bool friend)
 	{
 		GameObject flagBase = Build.Obj(name + "Base", root, false);
-		flagBase.transform.position = at;
 		FlagController flag = Build.Obj<FlagController>(name, flagBase.transform);
+		flagBase.transform.position = at;
 		flag.friendFlag = friend;
 		BoxCollider touch = flag.gameObject.AddComponent<BoxCollider>();
 		touch.isTrigger = true;

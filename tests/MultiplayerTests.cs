@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Threading;
 using Sfs2X;
 using Sfs2X.Core;
@@ -15,14 +16,14 @@ public class MultiplayerTests
 	readonly GameFixture game;
 	public MultiplayerTests(GameFixture game) { this.game = game; }
 
-	// The other player: registered, on team b with a Fokker E.III, in the game room; keeps what the server sends it.
+	// The other player: registered, on team b (or a) with a Fokker E.III, in the game room; keeps what the server sends it.
 	sealed class Pilot : IDisposable
 	{
 		public readonly SmartFox Sfs = new SmartFox();
 		public readonly List<string> Got = new List<string>();
 		public readonly Dictionary<string, ISFSObject> Last = new Dictionary<string, ISFSObject>();
 
-		public Pilot(GameFixture game, string name)
+		public Pilot(GameFixture game, string name, string team = "b")
 		{
 			Sfs.AddEventListener(SFSEvent.EXTENSION_RESPONSE, e => { Got.Add((string)e.Params["cmd"]); Last[(string)e.Params["cmd"]] = (ISFSObject)e.Params["params"]; });
 			Sfs.Connect("localhost", game.Server.SfsPort);
@@ -30,7 +31,7 @@ public class MultiplayerTests
 			reg.PutUtfString("mode", "register");
 			reg.PutUtfString("name", name);
 			Sfs.Send(new LoginRequest(name + "@test", "pw", "Dogfight", reg));
-			Send("team", o => o.PutUtfString("o", "b"));
+			Send("team", o => o.PutUtfString("o", team));
 			Send("airplane", o => { o.PutUtfString("o", "2"); o.PutUtfString("t", "0"); });
 			Until(() => Sfs.LastJoinedRoom != null && Sfs.LastJoinedRoom.IsGame, this);
 			Got.Clear();
@@ -109,11 +110,12 @@ public class MultiplayerTests
 	[Fact]
 	public void J28JoinSpawnsThePlaneWhichSendsRestartThenMovement()
 	{
-		using (Pilot other = new Pilot(game, "Baron"))
+		using (Pilot other = new Pilot(game, "Baron", "a"))
 		{
 			Join("Jay", other);
 			Until(() => other.Got.Contains("re") && other.Got.LastIndexOf("m") > other.Got.IndexOf("re"), other);
 			Assert.Equal(Network.myairplane.position.z, other.Last["m"].GetFloat("z"), 1);
+			Assert.Equal(180, Network.transform.eulerAngles.y, 0); // team b, at the enemy airport, faces the fight
 			Assert.Contains("gui Label: Jay joined the game.", Game.Show());
 			Assert.Empty(PlayerLoop.Exceptions);
 		}
@@ -150,7 +152,7 @@ public class MultiplayerTests
 	}
 
 	// J29 rules: the other player's tank, parachuter and soldier appear and its shots, bombs, smoke and crash show; after
-	// its respawn it is immune; its team chat stays in its team; a pong 10 s late warns of a slow link.
+	// its respawn it is immune; its team chat stays in its team, and ours (its button) goes to ours; a pong 10 s late warns of a slow link.
 	[Fact]
 	public void OtherPlayersVehiclesShotsAndRespawnShowHere()
 	{
@@ -194,6 +196,9 @@ public class MultiplayerTests
 			rose.Sfs.Send(new PublicMessageRequest("all", null, rose.Sfs.LastJoinedRoom));
 			Until(() => Game.Show().Contains("Rose> all"), rose);
 			Assert.DoesNotContain("ours", Game.Show());
+			Game.Execute("press ChangeToPrivateChat");
+			foreach (string c in new[] { "key T", "type #0 to my team", "click " + Text("Send") }) Game.Execute(c);
+			Until(() => Game.Show().Contains("(team) Sky> to my team"), rose);
 
 			game.Server.TellRoom("pong", "t", DateTime.Now.AddSeconds(-10).Ticks);
 			Until(() => Game.Show().Contains("Your internet is very slow."), rose);
@@ -266,7 +271,7 @@ public class MultiplayerTests
 		}
 	}
 
-	// J30: a capture-the-flag room shows both flags and, after the friends one, its description; the other player
+	// J30: a capture-the-flag room shows both flags on their bases and, after the friends one, its description; the other player
 	// picks up our flag and captures it; then the room turns on rain, the zeppelin, the carriers with their capture
 	// bars, tanks and walking.
 	[Fact]
@@ -281,6 +286,7 @@ public class MultiplayerTests
 				Join("Bea", red);
 				NetworkAirplane net = Network;
 				Assert.True(net.friendFlag.gameObject.activeInHierarchy && net.enemyFlag.gameObject.activeInHierarchy);
+				Assert.Equal(net.movingAirplane.enemyFlagPosition.position, net.enemyFlag.transform.position);
 				Game.Execute("click OK");
 				Until(() => Game.Show().Contains(Text("FlagDescription").Replace("\n", "\\n")), red);
 
@@ -301,6 +307,7 @@ public class MultiplayerTests
 				server.SetRoomVariable("zepBegins", 0);
 				Until(() => GameObject.Find("zeppelin") != null && Game.Show().Contains(Text("ProtectZep").Replace("\n", "\\n")), red);
 				Assert.Equal(10.5f, GameObject.Find("zeppelin").GetComponent<ZeppelinMultiplayerMove>().hitsLeft);
+				Assert.Equal(new Vector3(0, 300, 2000), GameObject.Find("zeppelin").transform.position);
 				server.SetRoomVariable("carrierBegins", 0);
 				server.SetRoomVariable("carrier0", 0.25);
 				Until(() => GameObject.Find("carrier0(Clone)") != null && GameObject.Find("carrier0(Clone)").GetComponent<CarrierMultiplayerMove>().PercentageBar == 0.25, red);
@@ -319,20 +326,23 @@ public class MultiplayerTests
 		}
 	}
 
-	// J30 rules: a hangar the room holds as destroyed is down on joining (the others stand), and the hangars description
-	// follows the friends one; the flags the other player drops, moves and returns go where it says.
+	// J30 rules: a hangar another player bombed is down on joining (the others stand, the other airport's too), a rainy
+	// room rains, and the hangars description follows the friends one; the flags the other player drops, moves and returns go where it says.
 	[Fact]
 	public void HangarsFromTheRoomAndFlagsMovedByTheOthers()
 	{
 		DogfightServer.StandInServer server = game.Server;
-		server.SetRoomVariable("hangar2", "0");
+		server.SetRoomVariable("weather", "Rain");
 		try
 		{
 			using (Pilot ned = new Pilot(game, "Ned"))
 			{
+				ned.Send("eo", o => { o.PutUtfString("n", "hangar2"); o.PutInt("who", ned.Id); o.PutFloat("d", 2); });
 				Join("Ann", ned);
 				HangarCollider[] hangars = GameObject.Find("airport").GetComponentsInChildren<HangarCollider>(true);
 				Assert.Equal(new[] { false, true, false }, Array.ConvertAll(hangars, h => h.destroyed));
+				Assert.DoesNotContain(GameObject.Find("airportenemy").GetComponentsInChildren<HangarCollider>(true), h => h.destroyed);
+				Assert.True(Network.terrainManager.rain.activeSelf);
 				Game.Execute("click OK");
 				Until(() => Game.Show().Contains(Text("HangarsDescription").Replace("\n", "\\n")), ned);
 
@@ -353,8 +363,38 @@ public class MultiplayerTests
 		}
 		finally
 		{
-			server.SetRoomVariable("hangar2", "3");
+			server.SetRoomVariable("hangar2", "2");
 			server.SetRoomVariable("flagBegins", -1);
+			server.SetRoomVariable("weather", "Sun");
+		}
+	}
+
+	// J29-J30 rules: a joiner sees the flag another player picked up before on that player's plane; two others' soldiers
+	// both move here, though one's clock is behind the other's.
+	[Fact]
+	public void ALateJoinerSeesTheCarriedFlagAndEachSoldierMoves()
+	{
+		game.Server.SetRoomVariable("flagBegins", 0);
+		try
+		{
+			using (Pilot elm = new Pilot(game, "Elm"))
+			using (Pilot oak = new Pilot(game, "Oak"))
+			{
+				elm.Send("fpu", o => o.PutBool("f", true));
+				Join("Ivy", oak);
+				elm.Move("m", new Vector3(100, 200, 300));
+				Until(() => Remote<PropellerManager>() != null, oak);
+				Assert.Equal(Remote<PropellerManager>().transform, Network.friendFlag.transform.parent);
+				oak.Move("mf", new Vector3(60, 1, 60));
+				elm.Move("mf", new Vector3(80, 1, 80));
+				Until(() => PlayerLoop.Objects.Count(go => go.activeInHierarchy && go.tag == "enemy" && go.GetComponent<ParachuteMovement>() != null && go.GetComponent<ParachuteMovement>().isFPS) == 2, oak);
+				Assert.Empty(PlayerLoop.Exceptions);
+			}
+		}
+		finally
+		{
+			game.Server.SetRoomVariable("flagBegins", -1);
+			game.Server.SetRoomVariable("fuf", -1);
 		}
 	}
 

@@ -73,7 +73,7 @@ public class VehicleTests : IDisposable
 		enemy.ProcessEvents();
 	}
 
-	// J24: the throttle takes the plane off; guns and bombs count down to "Out of ammo/bombs"; landing on its own runway and
+	// J24: the throttle takes the plane off; guns and bombs count down on the HUD to "Out of ammo/bombs"; landing on its own runway and
 	// braking stops it, the repair bar reports, then it is repaired and rearmed; the stick turns and climbs it; diving into the ground crashes it.
 	[Fact]
 	public void J24FlyFightLandRepairAndCrash()
@@ -88,10 +88,12 @@ public class VehicleTests : IDisposable
 		Run("wait 1.5");
 		Input.SetKey("space", false);
 		Assert.Equal(0, a.numberOfFires);
+		Assert.Contains("label fireText: 0", Game.Show());
 		Run("press FireButtonPress");
 		Assert.Contains("gui Label: Out of ammo", Game.Show());
 		Run("key b");
 		Assert.Equal(0, a.numberOfBombs);
+		Assert.Contains("label bombText: 0", Game.Show());
 		Assert.True(GameObject.Find("bigBomb(Clone)").GetComponent<BombTrajectory>().bombEnabled);
 		Run("press BombButtonPress");
 		Assert.Contains("gui Label: Out of bombs", Game.Show());

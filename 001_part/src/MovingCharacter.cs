@@ -20,7 +20,17 @@ public abstract class MovingCharacter : MonoBehaviour {
 	public Joystick leftJoystick, rightJoystick;
 
 	// set by the subclass
-	public int numberOfBombs, numberOfFires, initNumberOfBombs, initNumberOfFires;
+	public int initNumberOfBombs, initNumberOfFires;
+	private int bombs, fires;
+	// the HUD labels handed over show the counts
+	public int numberOfBombs {
+		get { return bombs; }
+		set { bombs = value; if (bombText != null) bombText.Text = string.Empty + value; }
+	}
+	public int numberOfFires {
+		get { return fires; }
+		set { fires = value; if (fireText != null) fireText.Text = string.Empty + value; }
+	}
 	public EngineManager rotor;
 	protected ShowHideAirplane sc;
 	protected SetScreen screen;

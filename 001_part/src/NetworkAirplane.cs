@@ -1582,9 +1582,9 @@ public class NetworkAirplane : MonoBehaviour {
 			else if(cmd=="mf")
 			{
 				long timestamp=data.GetLong("t");
-				if(timestamp>lastPackageTime)//parachuters have a slower rate of updates so we must check here the timestamp
+				if(!players.ContainsKey(data.GetInt("id")) || timestamp>players[data.GetInt("id")].lastPackageTime)//parachuters have a slower rate of updates so we must check here the timestamp
 				{
-					lastPackageTime=timestamp;
+					if(players.ContainsKey(data.GetInt("id"))) players[data.GetInt("id")].lastPackageTime=timestamp;
 					Vector3 pos = new Vector3(data.GetFloat("x"), data.GetFloat("y"), data.GetFloat("z"));
 					Quaternion rot = new Quaternion(data.GetFloat("rx"), data.GetFloat("ry"), data.GetFloat("rz"), data.GetFloat("rw"));
 					Quaternion toppartRot = new Quaternion(data.GetFloat("tx"), data.GetFloat("ty"), data.GetFloat("tz"), data.GetFloat("tw"));
@@ -1720,9 +1720,9 @@ public class NetworkAirplane : MonoBehaviour {
 			else if(cmd=="mp")//parachuter position
 			{
 				long timestamp=data.GetLong("t");
-				if(timestamp>lastPackageTime)//parachuters have a slower rate of updates so we must check here the timestamp
+				if(!players.ContainsKey(data.GetInt("id")) || timestamp>players[data.GetInt("id")].lastPackageTime)//parachuters have a slower rate of updates so we must check here the timestamp
 				{
-					lastPackageTime=timestamp;
+					if(players.ContainsKey(data.GetInt("id"))) players[data.GetInt("id")].lastPackageTime=timestamp;
 					Vector3 pos = new Vector3(data.GetFloat("x"), data.GetFloat("y"), data.GetFloat("z"));
 					Quaternion rot = new Quaternion(data.GetFloat("rx"), data.GetFloat("ry"), data.GetFloat("rz"), data.GetFloat("rw"));
 					Vector3 velocity = new Vector3(data.GetFloat("vx"), data.GetFloat("vy"), data.GetFloat("vz"));
@@ -1840,9 +1840,9 @@ public class NetworkAirplane : MonoBehaviour {
 			else if(cmd=="mt")//tank position
 			{
 				long timestamp=data.GetLong("t");
-				if(timestamp>lastPackageTime)//tanks have a slower rate of updates so we must check here the timestamp
+				if(!players.ContainsKey(data.GetInt("id")) || timestamp>players[data.GetInt("id")].lastPackageTime)//tanks have a slower rate of updates so we must check here the timestamp
 				{
-					lastPackageTime=timestamp;
+					if(players.ContainsKey(data.GetInt("id"))) players[data.GetInt("id")].lastPackageTime=timestamp;
 					Vector3 pos = new Vector3(data.GetFloat("x"), data.GetFloat("y"), data.GetFloat("z"));
 					Quaternion rot = new Quaternion(data.GetFloat("rx"), data.GetFloat("ry"), data.GetFloat("rz"), data.GetFloat("rw"));
 					Vector3 torret = new Vector3(data.GetFloat("tx"), data.GetFloat("ty"), 0.0f);

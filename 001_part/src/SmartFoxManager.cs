@@ -261,6 +261,8 @@ public class SmartFoxManager : MonoBehaviour {
 			airplaneIndex = (AirplaneType)int.Parse(me.GetVariable("plane").GetStringValue());
 		if (me.ContainsVariable("planetexture"))
 			paintId = int.Parse(me.GetVariable("planetexture").GetStringValue());
+		if (room.ContainsVariable("weather"))
+			weather = (WeatherType)Enum.Parse(typeof(WeatherType), room.GetVariable("weather").GetStringValue());
 	}
 
 	void OnConnectionLost(BaseEvent evt)

@@ -5,6 +5,10 @@ public class TerrainManager : MonoBehaviour {
 	public GameObject rain;
 	public GameObject snow;
 
+	void Start() {
+		ChangeWeather(SmartFoxManager.weather);
+	}
+
 	public void ChangeWeather(WeatherType weather) {
 		if (rain != null) rain.SetActive(weather == WeatherType.Rain);
 		if (snow != null) snow.SetActive(weather == WeatherType.Snow);

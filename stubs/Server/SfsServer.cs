@@ -108,6 +108,7 @@ namespace DogfightServer
 
 		void Extension(Session s, string cmd, JsonObject p)
 		{
+			KeepRoomState(s, cmd, p);
 			switch (cmd)
 			{
 				case "team":
@@ -161,6 +162,20 @@ namespace DogfightServer
 					if (cmd == "fpu" || cmd == "fd" || cmd == "fc" || cmd == "fr" || cmd == "fp") p["u"] = I(s.Acc.Id);
 					SendAll(s.Room.Users.Where(u => u != s), Ext(cmd, p));
 					break;
+			}
+		}
+
+		// The game room's variables a late joiner reads: who carries each flag (fuf friends', fue enemies', -1 none) as the flag
+		// commands tell it, and a bombed hangar's life left (a string, from the catalogue's hangarLife) lowered by the bomb's d.
+		void KeepRoomState(Session s, string cmd, JsonObject p)
+		{
+			if (s.Room != game) return;
+			if (cmd == "fpu" || cmd == "fd" || cmd == "fc" || cmd == "fr" || cmd == "fp")
+				SetRoomVariable(p["f"] is JsonArray f && (bool)f[1] ? "fuf" : "fue", cmd == "fpu" ? s.Acc.Id : -1);
+			else if (cmd == "eo")
+			{
+				string hangar = Str(p, "n"), life = Str(game.Vars, hangar);
+				SetRoomVariable(hangar, ((int)((life == null ? (int)catalogue["hangarLife"] : int.Parse(life)) - (double)p["d"][1])).ToString());
 			}
 		}
 

@@ -72,7 +72,7 @@ public static class Driver
 	}
 
 	// From the menu, a new pilot: registered (a server's choice offers it), then, as one who only registered has his password
-	// forgotten once in the lobby (and the web pages no longer know him), logged in again with it remembered. Each time the
+	// forgotten once in the lobby, logged in again with it remembered, so that later joins log in by themselves. Each time the
 	// lobby asks for a team and the reply opens the hangar; its tutorial notes are read.
 	public static AirplaneSelectionMenu NewPilot(string name)
 	{

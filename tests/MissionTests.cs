@@ -97,8 +97,8 @@ public class MissionTests
 	}
 
 	// J16: PlayButton with nothing won opens mission 1's briefing (its banner, then the box with Continue/Back; sun), Back
-	// returns to the menu; after ace logs in (the server keeps his missions: 5 won) it opens the list of missions 1-6, whose
-	// 5th opens the snowy briefing, and Continue loads BaseScene with DM5 on top.
+	// returns to the menu, whose panels work again; after ace logs in (the server keeps his missions: 5 won) it opens the
+	// list of missions 1-6, whose 5th opens the snowy briefing, and Continue loads BaseScene with DM5 on top.
 	[Fact]
 	public void J16MissionChoiceAndBriefing()
 	{
@@ -115,8 +115,7 @@ public class MissionTests
 		Game.Execute("wait 2");
 		Assert.StartsWith("panel: Menu", Screen());
 
-		Menu(0);
-		Driver.Run("press MultiplayerButton", "press Yes", "press SelectServer", "click I have an account", "click Log in with email",
+		Driver.Run("alert cancel", "press MultiplayerButton", "press Yes", "press SelectServer", "click I have an account", "click Log in with email",
 			"type emailTxt ace@example.com", "type passwordTxt ace", "press LoginBt");
 		Driver.Until(() => GameObject.Find("AirplaneSelection(Clone)") != null);
 		Driver.Run("key escape", "press PlayButton", "wait 1");

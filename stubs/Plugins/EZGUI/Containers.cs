@@ -29,7 +29,7 @@ public class UIPanelManager : MonoBehaviour
 		for (int i = 0; i < transform.childCount; i++)
 			if (transform.GetChild(i) != next) transform.GetChild(i).gameObject.SetActive(false);
 		CurrentPanel = next;
-		next.gameObject.SetActive(true);
+		next.gameObject.SetActiveRecursively(true); // a panel comes in whole, as EZ GUI panels that deactivate all on dismiss do
 	}
 }
 

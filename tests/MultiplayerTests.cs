@@ -330,8 +330,8 @@ public class MultiplayerTests
 		}
 	}
 
-	// J30 rules: a hangar another player bombed is down on joining (the others stand, the other airport's too), a rainy
-	// room rains, and the hangars description follows the friends one; the flags the other player drops, moves and returns go where it says.
+	// J30 rules: a hangar another player bombed is down on joining (the others stand, the other airport's too) and one he
+	// bombs then falls, a rainy room rains, and the hangars description follows the friends one; the flags the other player drops, moves and returns go where it says.
 	[Fact]
 	public void HangarsFromTheRoomAndFlagsMovedByTheOthers()
 	{
@@ -349,6 +349,8 @@ public class MultiplayerTests
 				Assert.True(Network.terrainManager.rain.activeSelf);
 				Game.Execute("click OK");
 				Until(() => Game.Show().Contains(Text("HangarsDescription").Replace("\n", "\\n")), ned);
+				ned.Send("eo", o => { o.PutUtfString("n", "hangar3"); o.PutInt("who", ned.Id); o.PutFloat("d", 2); });
+				Until(() => hangars[2].destroyed, ned);
 
 				server.SetRoomVariable("flagBegins", 0);
 				FlagController flag = Network.enemyFlag;
@@ -368,6 +370,7 @@ public class MultiplayerTests
 		finally
 		{
 			server.SetRoomVariable("hangar2", "2");
+			server.SetRoomVariable("hangar3", "2");
 			server.SetRoomVariable("flagBegins", -1);
 			server.SetRoomVariable("weather", "Sun");
 		}

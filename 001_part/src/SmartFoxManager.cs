@@ -202,6 +202,7 @@ public class SmartFoxManager : MonoBehaviour {
 				Connection.AddEventListener(SFSEvent.CONNECTION, OnConnection);
 				Connection.AddEventListener(SFSEvent.LOGIN, OnLogin);
 				Connection.AddEventListener(SFSEvent.ROOM_JOIN, OnJoinRoom);
+				Connection.AddEventListener(SFSEvent.ROOM_VARIABLES_UPDATE, OnRoomVariablesUpdate);
 				Connection.AddEventListener(SFSEvent.CONNECTION_LOST, OnConnectionLost);
 			}
 			room = null;
@@ -263,6 +264,15 @@ public class SmartFoxManager : MonoBehaviour {
 			paintId = int.Parse(me.GetVariable("planetexture").GetStringValue());
 		if (room.ContainsVariable("weather"))
 			weather = (WeatherType)Enum.Parse(typeof(WeatherType), room.GetVariable("weather").GetStringValue());
+	}
+
+	// a hangar bombed during the match: its room variable tells every player (as at join)
+	void OnRoomVariablesUpdate(BaseEvent evt)
+	{
+		Room changed = (Room)evt.Params["room"];
+		foreach (string name in (System.Collections.IList)evt.Params["changedVars"])
+			if (!name.EndsWith("Time") && name.StartsWith("h"))
+				DecideHangar(changed, name, int.Parse(changed.GetVariable(name).GetStringValue()));
 	}
 
 	void OnConnectionLost(BaseEvent evt)

@@ -87,14 +87,17 @@ public class StoreTests : IDisposable
 			Run("alert 2", "press SelectServer");
 			Assert.Contains("alert: Dogfight is discontinued.", Game.Execute("show"));
 			// a pilot's own wait starts at his first look as himself: the game server answers FULL, a watched ad ends the wait
-			Run("click I have an account", "click Log in with email", "type emailTxt ace@example.com", "type passwordTxt ace", "press rememberPassword", "press LoginBt");
+			string[] login = { "click I have an account", "click Log in with email", "type emailTxt ace@example.com", "type passwordTxt ace", "press LoginBt" };
+			Run(login);
 			Until(() => GameObject.Find("AirplaneSelection(Clone)") != null);
 			Run("press GoBackToServerList", "press MultiplayerButton", "press Play", "press SelectServer", "alert 2");
+			Run(login);
 			Until(() => Game.Execute("show").StartsWith("panel: PurchaseSubscription"));
 			// the game reloads the list as it posts the watched ad: when the list is answered first, the next load (30 s on) shows it
 			Run("press Back", "press MultiplayerButton", "press Play", "press WatchAd", "wait 31");
 			Until(() => Label("waitingFor") == "Play");
 			Run("press SelectServer", "alert 2");
+			Run(login);
 			Until(() => GameObject.Find("AirplaneSelection(Clone)") != null);
 		}
 		finally { game.Server.SetFreeWait(0); }

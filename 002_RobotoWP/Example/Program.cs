@@ -17,8 +17,9 @@ class Program
 		foreach (PurchasableItem item in IAPManager.PurchasableItems)
 			Console.WriteLine("item " + item.ProductID + ": " + item.Name + " " + item.FormattedPrice + " (" + item.PurchasableType + ")");
 
-		// the phone's purchase and keyboard windows: here they answer at once, through the library's window handlers
-		IAPManager.RequestWindow += (s, e) => IAPManager.purchaseWindow_ItemPurchase(null, new PurchaseResultEventArgs(true, e.Item, string.Empty));
+		// the phone's purchase and keyboard windows: here they answer at once, through the library's window handlers (no store
+		// here: the purchase is not paid)
+		IAPManager.RequestWindow += (s, e) => IAPManager.purchaseWindow_ItemPurchase(null, new PurchaseResultEventArgs(false, e.Item, string.Empty));
 		Keyboard.RequestWindow += (s, e) => Keyboard.keyboardWindow_KeyboardClosed(null, new KeyboardResultEventArgs(e.DefaultText));
 		IAPManager.ItemPurchased += (s, e) => Console.WriteLine("ItemPurchased: " + e.Item.ProductID + " Successful=" + e.Successful);
 		Keyboard.KeyboardClosed += (s, e) => Console.WriteLine("KeyboardClosed: " + e.Text);

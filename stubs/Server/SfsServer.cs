@@ -85,7 +85,6 @@ namespace DogfightServer
 			else if (a == null) error = "NF";
 			else if (mode == "forgot") error = "PR";
 			else if (a.Password != pass) error = "Wrong password.";
-			else if (a.SubscribedUntil < DateTime.Now && freeWaitUntil.GetValueOrDefault(a.Id.ToString()) > DateTime.Now) error = "FULL";
 			if (error != null)
 			{
 				Send(s, new JsonObject { ["e"] = "loginError", ["error"] = error });
@@ -118,6 +117,12 @@ namespace DogfightServer
 			{
 				case "team":
 				{
+					// a free pilot during his own wait: the game's FULL (it disconnects and offers the subscription)
+					if (s.Acc.SubscribedUntil < DateTime.Now && freeWaitUntil.GetValueOrDefault(s.Acc.Id.ToString()) > DateTime.Now)
+					{
+						Send(s, Ext("FULL", new JsonObject()));
+						break;
+					}
 					if (s.Room == game) Join(s, lobby, false);
 					string team = Str(p, "o");
 					if (team != "a" && team != "b")

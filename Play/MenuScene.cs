@@ -39,7 +39,7 @@ public static class MenuScene
 		new Panel("ProfileSearch", typeof(ProfileSearch), null, "Back BuyPoints Play PilotsPressed SquadronBt Send Edit SaveRank CancelRank rankAspirant rankWingCommander rankGroupCaptain rankAirMarshal rankMoraf SwitchSquadronOwner CancelSwitchOwner Kick ConfirmedKick CancelKick AddFriend GoToForum"),
 		new Panel("FriendList", typeof(FriendList), null, ""),
 		new Panel("SquadronEntry", typeof(SquadronEntry), null, "Back Play BuyPoints Send JoinSquadronPressed JoinSquadronYesPressed JoinSquadronNoPressed CreateSquadronPressed CreateSquadronYesPressed AlertOkPressed"),
-		new Panel("ServersScreen", typeof(ServerList), null, "Back Subscribe WatchAd SelectWorldChat SelectSquadronChat Send GoToForum"),
+		new Panel("ServersScreen", typeof(ServerList), null, "Back Subscribe SelectWorldChat SelectSquadronChat Send GoToForum"),
 		new Panel("PurchasePoints", typeof(PurchasePointsMenu), null, "Buy25k Buy125k Buy250k Buy1000k Buy5000k BuySubscription BuyOneMonth InviteFacebook"),
 		new Panel("PurchaseSubscription", typeof(PurchaseSubscriptionMenu), null, "BuyMonthly Back"),
 		new Panel("InviteOrPurchase", typeof(InviteOrPurchaseScript), null, "PurchaseBt FacebookBt BackBt"),
@@ -106,17 +106,18 @@ public static class MenuScene
 			Set(script, "insertionButton", made[0]);
 		}
 		ControlsMenu controls = menus.GetComponentsInChildren<ControlsMenu>(true)[0];
-		controls.ycoordinate = Build.Control<UIStateToggleBtn>(panels.transform.Find("Joystick"), "ycoordinate");
+		controls.ycoordinate = Caption(Build.Control<UIStateToggleBtn>(panels.transform.Find("Joystick"), "ycoordinate"), "InvertY");
 		ProfileSearch search = menus.GetComponentsInChildren<ProfileSearch>(true)[0];
 		search.rankButtons = Array.ConvertAll(new string[] { "rankAspirant", "rankWingCommander", "rankGroupCaptain", "rankAirMarshal", "rankMoraf" },
 			n => (AutoSpriteControlBase)Build.Named(search.gameObject, n, typeof(UIButton)));
 
-		// the server list: the free users' Play server and one row per zone of the zone list, each tapped on its circle
+		// the server list: the free users' Play server with its WatchAd, and one row per zone of the zone list, each tapped on its circle
 		ServerList list = menus.GetComponentsInChildren<ServerList>(true)[0];
 		list.randomServerPanel = Build.Obj("randomServerPanel", list.transform);
 		ServerRandom random = list.serverRandom = Build.Obj<ServerRandom>("serverRandom", list.randomServerPanel.transform);
-		random.circle = Build.Button(random.transform, "SelectServer", random);
-		random.watchAd = (UIButton)Build.Named(list.gameObject, "WatchAd", typeof(UIButton));
+		random.circle = Caption(Build.Button(random.transform, "SelectServer", random), "Select");
+		random.watchAd = Build.Button(random.transform, "WatchAd", list);
+		UnityEngine.Object.DestroyImmediate(random.watchAd.GetComponent<LanguageScript>()); // its caption is ServerRandom's
 		list.serversPanel = Build.Obj("serversPanel", list.transform);
 		list.servers = new ServerInfo[] { Zone(list, 1), Zone(list, 2) };
 
@@ -150,9 +151,13 @@ public static class MenuScene
 		Build.Wire(gm, joins);
 		Build.Wire(mm, joins);
 		Build.Wire(menus, joins);
-		// the remote's tab order on the account forms runs through their fields first (J32)
+		// the remote's tab order on the account forms runs through their fields first, on the chat and squadron panels through
+		// their text field, and on the server list through the free users' server too (J32)
 		Tabs(menus.GetComponentsInChildren<LoginScript>(true)[0], "emailTxt passwordTxt rememberPassword LoginBt ForgotBt BackBt");
 		Tabs(menus.GetComponentsInChildren<RegisterScript>(true)[0], "usernameTxt emailTxt passwordTxt passwordTxt2 RegisterBt BackBt");
+		Tabs(menus.GetComponentsInChildren<ProfileEnter>(true)[0], "Back BuyPoints Play PilotsPressed SquadronBt EditName SaveName SelectWorldChat SelectSquadronChat formMessage Send GoToForum");
+		Tabs(list, "Back SelectServer WatchAd Subscribe SelectWorldChat SelectSquadronChat formMessage Send GoToForum");
+		Tabs(squadrons, "Back Play BuyPoints formMessage Send JoinSquadronPressed JoinSquadronYesPressed JoinSquadronNoPressed CreateSquadronPressed CreateSquadronYesPressed AlertOkPressed");
 		// the label size slider reports its moves to the Graphics panel (J3)
 		GraphicsMenu graphics = menus.GetComponentsInChildren<GraphicsMenu>(true)[0];
 		graphics.labelSizeSlider.scriptWithMethodToInvoke = graphics;
@@ -180,7 +185,7 @@ public static class MenuScene
 		ServerInfo zone = Build.Obj<ServerInfo>("zone" + n, list.serversPanel.transform);
 		zone.zone = n;
 		if (n == 1) zone.ip = Environment.GetEnvironmentVariable("DOGFIGHT_SFS_HOST") ?? "localhost";
-		zone.circle = Build.Button(zone.transform, "SelectServer", zone);
+		zone.circle = Caption(Build.Button(zone.transform, "SelectServer", zone), "Select");
 		zone.capacity = Build.Obj<CapacityScript>(zone.name + "load", zone.transform);
 		zone.capacity.bars = Bars(zone.capacity.transform, zone.name + "load", 3);
 		zone.speed = Build.Obj<CapacityScript>(zone.name + "ping", zone.transform);
@@ -202,7 +207,8 @@ public static class MenuScene
 	}
 
 	// The hangar template: side panels for planes (with the paint panel), tanks and the pilot, each characteristic a button
-	// (UpgradePressed) beside its bars in a row; buttons named after the methods they call; the models it shows are the prefabs.
+	// (UpgradePressed) beside its bars in a row; buttons named after the methods they call, captioned by the language
+	// file's key; the models it shows are the prefabs.
 	// Wire joins the rest by field name (labels, tutorials, bars).
 	static void Hangar(AirplaneSelectionMenu h)
 	{
@@ -216,43 +222,44 @@ public static class MenuScene
 		GameObject paint = h.airplaneTopRightPaintPanel = Build.Obj("airplaneTopRightPaintPanel", t, false);
 		foreach (string n in new string[] { "painttitle", "painttype", "paintprice", "paintyouhavelb", "paintpricelb", "paintrequires", "paintrequireslb", "paintrequireslbbg" })
 			Build.Obj<SpriteText>(n, paint.transform);
-		h.left = Build.Button(t, "PrevButton", h);
-		h.right = Build.Button(t, "NextButton", h);
+		h.left = Caption(Build.Button(t, "PrevButton", h), "Previous");
+		h.right = Caption(Build.Button(t, "NextButton", h), "Next");
 		h.buyAirplaneButton = Build.Button(t, "BuyAirplane", h);
-		h.continueButton = Build.Button(t, "ContinueButtonPressed", h);
-		h.purchaseButton = Build.Button(t, "BuyPointsButton", h);
-		h.unlockGameButton = Build.Button(t, "UnlockLevelOne", h);
-		h.leftPaint = Build.Button(paint.transform, "PrevPaintButton", h);
-		h.rightPaint = Build.Button(paint.transform, "NextPaintButton", h);
+		h.continueButton = Caption(Build.Button(t, "ContinueButtonPressed", h), "Continue");
+		h.purchaseButton = Caption(Build.Button(t, "BuyPointsButton", h), "BuyPoints");
+		h.unlockGameButton = Caption(Build.Button(t, "UnlockLevelOne", h), "Unlock");
+		h.leftPaint = Caption(Build.Button(paint.transform, "PrevPaintButton", h), "Previous");
+		h.rightPaint = Caption(Build.Button(paint.transform, "NextPaintButton", h), "Next");
 		h.buyPaintButton = Build.Button(paint.transform, "BuyPaint", h);
-		h.insertionButton = Build.Button(t, "ShowPilots", h);
-		h.buttons = new AutoSpriteControlBase[] { Build.Button(t, "GoBackToServerList", h), Build.Button(t, "ShowAirplanes", h),
-			Build.Button(t, "ShowTanks", h), h.insertionButton, h.continueButton, h.purchaseButton, h.unlockGameButton };
-		h.airplaneButtons = Characteristics(h, h.airplaneTopRightPanel, "speed speed arm arm man man bomb bomb fuel fuel", h.left, h.right, h.buyAirplaneButton,
-			Build.Button(h.airplaneTopRightPanel.transform, "DisplayPaint", h));
-		h.tankButtons = Characteristics(h, h.tankTopRightPanel, "tankSpeed speed tankDamage damage tankMan man tankDistance distance tankReload reload tankFuel fuel",
-			h.left, h.right, h.buyAirplaneButton);
-		h.parachuterButtons = Characteristics(h, h.pilotTopRightPanel, "pilotParachute parachute pilotWeapon weapon pilotArmament arm");
-		h.paintingButtons = new AutoSpriteControlBase[] { h.leftPaint, h.rightPaint, h.buyPaintButton, Build.Button(paint.transform, "CancelPaint", h) };
+		h.insertionButton = Caption(Build.Button(t, "ShowPilots", h), "PilotsPressed");
+		h.buttons = new AutoSpriteControlBase[] { Caption(Build.Button(t, "GoBackToServerList", h), "Back"), Caption(Build.Button(t, "ShowAirplanes", h), "Airplane"),
+			Caption(Build.Button(t, "ShowTanks", h), "Tank"), h.insertionButton, h.continueButton, h.purchaseButton, h.unlockGameButton };
+		h.airplaneButtons = Characteristics(h, h.airplaneTopRightPanel, "speed speed Speed arm arm Guns man man Maneuverability bomb bomb Bombs fuel fuel Fuel",
+			h.left, h.right, h.buyAirplaneButton, Caption(Build.Button(h.airplaneTopRightPanel.transform, "DisplayPaint", h), "Paint"));
+		h.tankButtons = Characteristics(h, h.tankTopRightPanel, "tankSpeed speed Speed tankDamage damage Damage tankMan man Maneuverability " +
+			"tankDistance distance Range tankReload reload Reload tankFuel fuel Fuel", h.left, h.right, h.buyAirplaneButton);
+		h.parachuterButtons = Characteristics(h, h.pilotTopRightPanel, "pilotParachute parachute Parachute pilotWeapon weapon Weapon pilotArmament arm Ammo");
+		h.paintingButtons = new AutoSpriteControlBase[] { h.leftPaint, h.rightPaint, h.buyPaintButton, Caption(Build.Button(paint.transform, "CancelPaint", h), "Cancel") };
 	}
 
-	// first the given buttons, then per "field key" pair a row holding the CharacteristicsBars button named field and its six bars
-	static AutoSpriteControlBase[] Characteristics(AirplaneSelectionMenu h, GameObject panel, string pairs, params AutoSpriteControlBase[] first)
+	// first the given buttons, then per "field characteristic caption" triple a row holding the CharacteristicsBars button
+	// named field (its caption the language file's key) and its six bars
+	static AutoSpriteControlBase[] Characteristics(AirplaneSelectionMenu h, GameObject panel, string triples, params AutoSpriteControlBase[] first)
 	{
-		string[] p = pairs.Split(' ');
-		AutoSpriteControlBase[] made = new AutoSpriteControlBase[first.Length + p.Length / 2];
+		string[] p = triples.Split(' ');
+		AutoSpriteControlBase[] made = new AutoSpriteControlBase[first.Length + p.Length / 3];
 		first.CopyTo(made, 0);
-		for (int i = 0; i < p.Length; i += 2)
+		for (int i = 0; i < p.Length; i += 3)
 		{
 			Transform row = Build.Obj(p[i] + "Row", panel.transform).transform;
-			UIButton b = Build.Control<UIButton>(row, p[i]);
+			UIButton b = Caption(Build.Control<UIButton>(row, p[i]), p[i + 2]);
 			CharacteristicsBars bars = b.gameObject.AddComponent<CharacteristicsBars>();
 			b.scriptWithMethodToInvoke = bars;
 			b.methodToInvoke = "UpgradePressed";
 			bars.menu = h;
 			bars.characteristic = p[i + 1];
 			bars.bars = Bars(row, p[i], 6);
-			made[first.Length + i / 2] = b;
+			made[first.Length + i / 3] = b;
 		}
 		return made;
 	}
@@ -322,6 +329,15 @@ public static class MenuScene
 		UIButton b = Build.Button(panel, next, null);
 		b.AddValueChangedDelegate(o => panels.BringIn(next));
 		return b;
+	}
+
+	// A control whose caption LanguageScript translates from that key of the language file (its names) instead of its object's name.
+	static T Caption<T>(T control, string key) where T : AutoSpriteControlBase
+	{
+		LanguageScript language = control.GetComponent<LanguageScript>();
+		if (language == null) language = control.gameObject.AddComponent<LanguageScript>();
+		language.names = new string[] { key };
+		return control;
 	}
 
 	static void Tabs(MonoBehaviour script, string names)

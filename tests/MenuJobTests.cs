@@ -48,7 +48,7 @@ public class MenuJobTests
 		Assert.Equal(0.6f, SmartFoxManager.Instance.LabelSizes, 3);
 		Assert.Equal(new[] { 1, 0 }, new[] { Find<SoundMenu>("Sound").music.StateNum, Find<SoundMenu>("Sound").sfx.StateNum });
 		Run("key escape", "press Save", "click ok", "key return");
-		Assert.Contains("UIStateToggleBtn ycoordinate: ycoordinate [state 0]", Screen());
+		Assert.Contains("UIStateToggleBtn ycoordinate: Invert Y axis [state 0]", Screen());
 		Assert.True(SmartFoxManager.Instance.switchYCoordinate);
 		Assert.Empty(PlayerLoop.Exceptions);
 	}
@@ -137,9 +137,12 @@ public class MenuJobTests
 			Assert.StartsWith("panel: Menu", Screen());
 			Run("key return", "key return");
 			Assert.StartsWith("panel: ServersScreen", Screen());
-			Run("press formMessage", "osk h", "osk i");
+			// the remote reaches the chat field (its keyboard opens) and the free users' server
+			Run("key pageup", "key pageup", "key pageup", "wait 1", "osk h", "osk i");
 			Assert.Equal("hi", Find<UITextField>("formMessage").Text); // the chat's placeholder went before the keyboard opened
-			Run("press SelectServer", "alert no", "key right", "key return", "wait 1");
+			Run("osk Done", "wait 1");
+			Assert.Contains("UIButton BgBt: Select a zone on the right to chat.", Screen()); // the chat's answer to a pilot not yet logged in
+			Run("key pagedown", "key pagedown", "key pagedown", "key pagedown", "key return", "alert no", "key right", "key return", "wait 1");
 			UITextField name = Find<UITextField>("usernameTxt");
 			Assert.True(name.HasFocus());
 			Run("osk Shift", "osk a", "osk c", "osk e", "osk Space", "osk x", "osk Backspace", "osk Caps", "osk z", "osk Done", "wait 1.5");

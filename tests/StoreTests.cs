@@ -108,6 +108,7 @@ public class StoreTests : IDisposable
 			new object[] { zones[0].serverDown, zones[0].capacity.Capacity, zones[0].speed.Capacity, zones[1].serverDown });
 		Assert.Equal(new[] { "localhost" }, SmartFoxManager.Instance.addressList);
 		Assert.False(GameObject.Find("randomServerPanel") != null);
+		Assert.Null(Label("WatchAd"));
 		Assert.Empty(PlayerLoop.Exceptions);
 	}
 

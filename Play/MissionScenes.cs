@@ -56,7 +56,9 @@ public static class MissionScenes
 		Common(m.gameObject);
 	}
 
-	// Missions 4 and 5: raiders s1 and s2 from the enemy side, the friendly hangars as their bomb targets.
+	// Missions 4 and 5: raiders s1 and s2 from the enemy side, the friendly hangars as their bomb targets and their circuit, from
+	// the raiders' side (hangar 3) to hangar 1: SeekSteer bombs only over the target point nearest to it when it turns, at most
+	// every 2 s, then goes back and forth between two; the circuit's end brings hangar 1, a 10 u radius keeps legs over 2 s.
 	static void Raiders(MonoBehaviour m, string a, string b)
 	{
 		Vector3 start = Home + new Vector3(0, 150, 1500);
@@ -65,6 +67,11 @@ public static class MissionScenes
 		Transform targets = Build.Obj("hangarsWaypoint", m.transform).transform;
 		foreach (HangarCollider h in GameObject.Find("airport").GetComponentsInChildren<HangarCollider>(true))
 			Build.Obj(h.name, targets).transform.position = h.transform.position + Vector3.up * 40;
+		foreach (SeekSteer s in m.GetComponentsInChildren<SeekSteer>())
+		{
+			s.waypointRadius = 10;
+			foreach (Transform t in targets) s.waypoints.Insert(0, t);
+		}
 		Common(m.gameObject);
 	}
 
@@ -91,7 +98,6 @@ public static class MissionScenes
 		Build.Obj("w1", mail.transform).transform.position = home + new Vector3(0, 150, 1200);
 		Build.Obj("w2", mail.transform).transform.position = home + new Vector3(300, 150, 2000);
 		GameObject go = Build.Obj("allied", m.transform);
-		go.transform.position = home + new Vector3(0, 150, 500);
 		go.AddComponent<Rigidbody>().useGravity = false;
 		go.AddComponent<ParticleEmitter>().emit = false;
 		SeekProtection ally = go.AddComponent<SeekProtection>();
@@ -110,6 +116,7 @@ public static class MissionScenes
 		GameObject body = Build.Obj("fuselage", go.transform);
 		body.AddComponent<BoxCollider>().size = new Vector3(12, 3, 10);
 		body.AddComponent<SeekProtectionCollider>().protection = ally;
+		go.transform.position = home + new Vector3(0, 150, 500);
 		m.allied = ally;
 		m.s1 = Plane(m.transform, "s1", home + new Vector3(0, 200, 2500));
 		m.s2 = Plane(m.transform, "s2", home + new Vector3(0, 220, 2700));

@@ -1,4 +1,3 @@
-using System;
 using System.IO;
 using UnityEngine;
 using Xunit;
@@ -94,6 +93,16 @@ public class MissionTests
 			Game.Execute("wait 4");
 			Assert.True(h.destroyed);
 		}
+	}
+
+	// Left on the runway (throttle back), the raider bombs every hangar: the base destroyed, then Game Over with Retry.
+	static void RaidersLeftAlone()
+	{
+		Game.Execute("axis Throttle 0");
+		for (int i = 0; i < 90 && !Screen().Contains(Lang("BaseDestroyed")); i++) Game.Execute("wait 1");
+		Assert.Contains(Lang("BaseDestroyed"), Screen());
+		Game.Execute("wait 2");
+		Assert.Contains("gui Button: " + Lang("Retry"), Screen());
 	}
 
 	// J16: PlayButton with nothing won opens mission 1's briefing (its banner, then the box with Continue/Back; sun), Back
@@ -198,7 +207,7 @@ public class MissionTests
 		Assert.Equal(3, SmartFoxManager.Instance.maxMission);
 	}
 
-	// J19: shooting down the first raider brings the second; both down wins. Losing every hangar loses.
+	// J19: shooting down the first raider brings the second; both down wins. Raiders left alone destroy the airport: lost.
 	[Fact]
 	public void J19DefendTheAirport()
 	{
@@ -212,18 +221,11 @@ public class MissionTests
 		Game.Execute("wait 0.5");
 		Assert.Contains(Lang("MissionAccomplished"), Screen());
 
-		m = Mission<M4Script>(4);
-		foreach (HangarCollider h in m.hangars.ToArray())
-		{
-			h.gotBombed("s1", 1);
-			Game.Execute("wait 0.5");
-		}
-		Assert.Contains(Lang("BaseDestroyed"), Screen());
-		Game.Execute("wait 2");
-		Assert.Contains("gui Button: " + Lang("Retry"), Screen());
+		Mission<M4Script>(4);
+		RaidersLeftAlone();
 	}
 
-	// J20: mission 5 is won only with both raiders down and the enemy airport bombed; losing the own airport loses.
+	// J20: mission 5 is won only with both raiders down and the enemy airport bombed; raiders left alone destroy the own airport: lost.
 	[Fact]
 	public void J20AttackAndDefend()
 	{
@@ -238,15 +240,13 @@ public class MissionTests
 		Game.Execute("wait 0.5");
 		Assert.Contains(Lang("MissionAccomplished"), Screen());
 
-		m = Mission<M5Script>(5);
-		foreach (HangarCollider h in GameObject.Find("airport").GetComponentsInChildren<HangarCollider>())
-			h.gotBombed("s1", 1);
-		Game.Execute("wait 0.5");
-		Assert.Contains(Lang("BaseDestroyed"), Screen());
+		Mission<M5Script>(5);
+		RaidersLeftAlone();
 	}
 
 	// J21: with the fighters down and the plane kept beside the ally, the mission is won when the ally reaches the end of its
-	// route (not when it starts its last leg); an ally shot down, or a plane 1700 u away from it, loses.
+	// route (not when it starts its last leg); the ally shot down by the fighters (the plane kept 1000 u behind it, out of their
+	// way), or a plane 1700 u away from it, loses.
 	[Fact]
 	public void J21EscortTheAlly()
 	{
@@ -261,8 +261,13 @@ public class MissionTests
 		Assert.Contains(Lang("MissionAccomplished"), Screen());
 
 		m = Mission<M6Script>(6);
-		m.allied.gotBombed("s1", 1);
-		Game.Execute("wait 3");
+		for (int i = 0; i < 150 && !m.allied.crashed; i++)
+		{
+			Put(m.allied.transform.position + new Vector3(0, 0, -1000), Vector3.forward);
+			Game.Execute("wait 1");
+		}
+		Assert.True(m.allied.hitsToDie <= 0);
+		Game.Execute("wait 1");
 		Assert.Contains("gui Button: " + Lang("Retry"), Screen());
 		m = Mission<M6Script>(6);
 		Put(m.allied.transform.position + new Vector3(0, 0, -1800), Vector3.forward);
@@ -271,7 +276,7 @@ public class MissionTests
 	}
 
 	// J23: an AI fighter flies its circuit, then chases the plane (flying level, throttled back) and hits it; hit, it smokes,
-	// shot down it falls to the ground; a raider left alone bombs the airport's hangars.
+	// shot down it falls to the ground.
 	[Fact]
 	public void J23AiPlanes()
 	{
@@ -290,12 +295,5 @@ public class MissionTests
 		ShootDown(m.s1);
 		Game.Execute("wait 8");
 		Assert.InRange(m.s1.transform.position.y, 0, 10);
-
-		Mission<M4Script>(4);
-		Game.Execute("axis Throttle 0");
-		HangarCollider[] hangars = GameObject.Find("airport").GetComponentsInChildren<HangarCollider>(true);
-		for (int i = 0; i < 90 && Array.TrueForAll(hangars, h => !h.destroyed); i++) Game.Execute("wait 1");
-		Assert.Contains(hangars, h => h.destroyed);
-		Assert.Contains(Lang("BaseUnderAttack"), Screen());
 	}
 }

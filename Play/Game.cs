@@ -130,7 +130,7 @@ public static class Game
 	}
 
 	/// <summary>The screen: the panel each panel manager shows, the visible controls (kind, name: text), labels and GUITexts, the open
-	/// alert, what OnGUI drew, and the player's vehicle (kind, position, speed).</summary>
+	/// alert, what OnGUI drew, the player's vehicle (kind, position, speed) and the other players' planes.</summary>
 	public static string Show()
 	{
 		StringBuilder s = new StringBuilder();
@@ -167,6 +167,9 @@ public static class Game
 		MovingAirplane me = player == null ? null : player.GetComponent<MovingAirplane>();
 		if (me != null && me.movingCharacter != null)
 			s.AppendLine("vehicle: " + me.movingCharacter.GetType().Name.Replace("MovingCharacter", "") + " at " + me.transform.position + ", speed " + me.getSpeed().ToString("0.0", CultureInfo.InvariantCulture));
+		foreach (GameObject go in PlayerLoop.Objects)
+			if (go.activeInHierarchy && go.tag == "enemy" && go.GetComponent<PropellerManager>() != null)
+				s.AppendLine("other plane: " + go.GetComponent<PropellerManager>().playerLabel.text + " at " + go.transform.position);
 		return s.ToString().TrimEnd();
 	}
 

@@ -126,7 +126,7 @@ public static class MenuScene
 		chat.msg = Build.Control<UIButton>(chat.transform, "BgBt");
 		Build.Wire(chat.gameObject);
 		AlertScript dialog = PlayerLoop.Prefab("alertPrefab").AddComponent<AlertScript>();
-		dialog.buttons = new UIButton[] { Build.Button(dialog.transform, "OkPressed", dialog), Build.Button(dialog.transform, "CancelPressed", dialog) };
+		dialog.buttons = new UIButton[] { Caption(Build.Button(dialog.transform, "OkPressed", dialog), "Ok"), Caption(Build.Button(dialog.transform, "CancelPressed", dialog), "Cancel") };
 		dialog.cancelBt = dialog.buttons[1].gameObject;
 		Build.Wire(dialog.gameObject);
 		search.alertPrefab = manager.airplaneSelection.alertPrefab = dialog.gameObject;
@@ -156,7 +156,7 @@ public static class MenuScene
 		Tabs(menus.GetComponentsInChildren<LoginScript>(true)[0], "emailTxt passwordTxt rememberPassword LoginBt ForgotBt BackBt");
 		Tabs(menus.GetComponentsInChildren<RegisterScript>(true)[0], "usernameTxt emailTxt passwordTxt passwordTxt2 RegisterBt BackBt");
 		Tabs(menus.GetComponentsInChildren<ProfileEnter>(true)[0], "Back BuyPoints Play PilotsPressed SquadronBt EditName SaveName SelectWorldChat SelectSquadronChat formMessage Send GoToForum");
-		Tabs(list, "Back SelectServer WatchAd Subscribe SelectWorldChat SelectSquadronChat formMessage Send GoToForum");
+		Tabs(list, "Back SelectServer WatchAd serversPanel/zone1/SelectServer serversPanel/zone2/SelectServer Subscribe SelectWorldChat SelectSquadronChat formMessage Send GoToForum");
 		Tabs(squadrons, "Back Play BuyPoints formMessage Send JoinSquadronPressed JoinSquadronYesPressed JoinSquadronNoPressed CreateSquadronPressed CreateSquadronYesPressed AlertOkPressed");
 		// the label size slider reports its moves to the Graphics panel (J3)
 		GraphicsMenu graphics = menus.GetComponentsInChildren<GraphicsMenu>(true)[0];
@@ -342,7 +342,8 @@ public static class MenuScene
 
 	static void Tabs(MonoBehaviour script, string names)
 	{
-		Set(script, "buttons", Array.ConvertAll(names.Split(' '), n => (AutoSpriteControlBase)Build.Named(script.gameObject, n, typeof(AutoSpriteControlBase))));
+		Set(script, "buttons", Array.ConvertAll(names.Split(' '), n => n.Contains("/") ? script.transform.Find(n).GetComponent<AutoSpriteControlBase>()
+			: (AutoSpriteControlBase)Build.Named(script.gameObject, n, typeof(AutoSpriteControlBase))));
 	}
 
 	public static void Set(MonoBehaviour script, string field, object value)

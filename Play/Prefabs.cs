@@ -81,7 +81,7 @@ public static class Prefabs
 	public static GameObject Airplane(int avionid)
 	{
 		GameObject p = PlayerLoop.Prefab("airplane" + avionid);
-		p.AddComponent<Rigidbody>();
+		p.AddComponent<Rigidbody>().useGravity = false; // no falling body: the game turns gravity on for the plane it flies itself
 		PropellerManager pm = p.AddComponent<PropellerManager>();
 		pm.avionid = avionid;
 		// the visible parts, and the colliders (kept shown in the cockpit view), both level in flight; half sizes: the model is scaled by 2

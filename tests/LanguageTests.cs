@@ -35,6 +35,8 @@ public class LanguageTests
 		Driver.Run("press SelectServer", "click Konto erstellen", "type usernameTxt Sprachpilot", "type emailTxt sprach@example.org",
 			"type passwordTxt secret", "type passwordTxt2 secret", "press RegisterBt");
 		Driver.Until(() => GameObject.Find("AirplaneSelection(Clone)") != null);
+		Driver.Run("press ShowTanks", "press BuyAirplane"); // the parachute dialog
+		Assert.Contains("UIButton CancelPressed: Abbrechen", Game.Execute("show"));
 		Assert.DoesNotMatch(RawName, Game.Execute("show"));
 		Assert.Empty(PlayerLoop.Exceptions);
 	}

@@ -132,6 +132,9 @@ public class MultiplayerTests
 			Until(() => (plane = Remote<PropellerManager>()) != null, red);
 			Assert.True((new Vector3(100, 200, 300) - plane.transform.position).magnitude < 1);
 			Assert.Equal("Red", plane.playerLabel.text);
+			// its moves keep it where it flies: the model is no falling body
+			for (int i = 0; i < 20; i++) { red.Move("m", new Vector3(100, 200, 300), 40); Thread.Sleep(20); Game.Execute("wait 0.1"); }
+			Assert.True((new Vector3(100, 200, 300) - plane.transform.position).magnitude < 3);
 
 			Game.Execute("axis Throttle 1");
 			Game.Execute("wait 5");

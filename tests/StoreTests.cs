@@ -112,6 +112,12 @@ public class StoreTests : IDisposable
 		Assert.Equal(new[] { "localhost" }, SmartFoxManager.Instance.addressList);
 		Assert.False(GameObject.Find("randomServerPanel") != null);
 		Assert.Null(Label("WatchAd"));
+		// the remote (J32) passes over the free users' circle and WatchAd, hidden with their panel, to the zones' circles;
+		// Return picks as a tap does
+		Game.Execute("key pagedown");
+		Assert.Same(zones[0].circle, UIManager.instance.FocusObject);
+		Run("key pagedown", "key pageup", "key return");
+		Assert.Contains("alert: Dogfight is discontinued.", Game.Execute("show"));
 		Assert.Empty(PlayerLoop.Exceptions);
 	}
 

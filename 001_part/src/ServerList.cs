@@ -516,14 +516,14 @@ public class ServerList : MonoBehaviour
 			if (InputManager.nextPressed())
 			{
 				tabIndex++;
-				while (!buttons[tabIndex].gameObject.activeSelf)
+				while (!buttons[tabIndex].gameObject.activeInHierarchy)
 					tabIndex++;
 				SelectButton();
 			}else
 			if (InputManager.prevPressed())
 			{
 				tabIndex--;
-				while (!buttons[tabIndex].gameObject.activeSelf)
+				while (!buttons[tabIndex].gameObject.activeInHierarchy)
 					tabIndex--;
 				SelectButton();
 			}

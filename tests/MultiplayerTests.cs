@@ -180,8 +180,14 @@ public class MultiplayerTests
 			rose.Send("b", o => { aim(o); o.PutFloat("x", 500); o.PutFloat("y", 500); });
 			Until(() => GameObject.Find("bomb(Clone)") != null, rose);
 			Assert.Equal(rose.Id.ToString(), GameObject.Find("bomb(Clone)").GetComponent<BombTrajectory>().playerId);
+			// its last move and its respawn come in one batch: its first move at the spawn draws it there
+			Vector3 spawn = new Vector3(0, 1.1f, 4000);
+			rose.Move("m", new Vector3(520, 2, 2650), 40);
 			rose.Send("re", o => { });
-			Until(() => Remote<PropellerManager>() == null, rose);
+			Thread.Sleep(200);
+			Game.Execute("wait 0.1");
+			rose.Move("m", spawn, 40);
+			Until(() => Remote<PropellerManager>() != null && (spawn - Remote<PropellerManager>().transform.position).magnitude < 3, rose);
 			Network.EnemyFired(rose.Id.ToString(), 10, null);
 			Game.Execute("wait 1");
 			rose.Sfs.ProcessEvents();

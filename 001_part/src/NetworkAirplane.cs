@@ -2397,6 +2397,7 @@ public class NetworkAirplane : MonoBehaviour {
 					}
 					player.reset=true;
 				}
+				airplaneMovements.Remove(userid);
 				ReturnToBaseFlag(userid);
 			}
 			else if (cmd == "msg")

@@ -244,13 +244,14 @@ public class MissionTests
 		RaidersLeftAlone();
 	}
 
-	// J21: with the fighters down and the plane kept beside the ally, the mission is won when the ally reaches the end of its
-	// route (not when it starts its last leg); the ally shot down by the fighters (the plane kept 1000 u behind it, out of their
-	// way), or a plane 1700 u away from it, loses.
+	// J21: each fighter goes for the nearer of the plane and the ally; with the fighters down and the plane kept beside the ally,
+	// the mission is won when the ally reaches the end of its route (not when it starts its last leg); the ally shot down by
+	// the fighters (the plane kept 1000 u behind it, out of their way), or a plane 1700 u away from it, loses.
 	[Fact]
 	public void J21EscortTheAlly()
 	{
 		M6Script m = Mission<M6Script>(6);
+		Assert.Same(m.allied.transform, m.s1.target); // the nearer of its targets, though both are over 1000 u away
 		foreach (SeekSteer s in new SeekSteer[] { m.s1, m.s2, m.s3, m.s4 }) s.gotHit(10);
 		for (int i = 0; i < 150 && !Screen().Contains(Lang("MissionAccomplished")); i++)
 		{
@@ -267,7 +268,7 @@ public class MissionTests
 			Game.Execute("wait 1");
 		}
 		Assert.True(m.allied.hitsToDie <= 0);
-		Game.Execute("wait 1");
+		Game.Execute("wait 2"); // the game over's buttons come 2 s after it
 		Assert.Contains("gui Button: " + Lang("Retry"), Screen());
 		m = Mission<M6Script>(6);
 		Put(m.allied.transform.position + new Vector3(0, 0, -1800), Vector3.forward);

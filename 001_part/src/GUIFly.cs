@@ -36,6 +36,7 @@ public class GUIFly : MonoBehaviour {
 	public void Fly(bool fly)
 	{
 		flying = fly;
+		if (!fly) gameObject.SetActive(false);
 	}
 
 	void OnGUI()

@@ -267,6 +267,7 @@ public class LanguageScript : MonoBehaviour
                 foreach (string line in lines)
                 {
                     string[] split = line.Split(new string[] { " " }, 2, StringSplitOptions.RemoveEmptyEntries);
+                    if (split.Length < 2) continue;
                     lang[split[0]] = split[1].Replace("\\n", "\n").Replace("\\b", " ");
                 }
             }

@@ -604,8 +604,8 @@ public class MissionIntroScript : MonoBehaviour
 	{
 		for(int i = 0; i < missionTextures.Length; i++)
 		{
-			missionTextures[i] = new Texture2D(1,1);
-			missionLargeTextures[i] = new Texture2D(1,1);
+			missionTextures[i] = null;
+			missionLargeTextures[i] = null;
 		}
 	}
 

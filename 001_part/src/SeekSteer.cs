@@ -434,7 +434,7 @@ public class SeekSteer : MonoBehaviour , Colisionable
     {
         Closest best;
         best.target = target;
-        best.distance = 1000000f;
+        best.distance = float.MaxValue;
         if (targets.Count == 0)
         {
             best.distance = sqrDis(xform.position, target.position);

@@ -53,7 +53,7 @@ public class ServerInfo : MonoBehaviour {
 	}
 
 	private void OnEnable() {
-		ips.Add (ip);
+		if (!ips.Contains (ip)) ips.Add (ip);
 		if (!pingedOnce) {
 			serverDown = true;
 		} else {
@@ -122,13 +122,13 @@ public class ServerInfo : MonoBehaviour {
 	}
 	
 	IEnumerator pinger() {
-		if (!serverDown && !string.IsNullOrEmpty (ip)) {
-			string myip = GetIp ();
+		string myip = GetIp ();
+		if (!serverDown && !string.IsNullOrEmpty (myip)) {
 			Ping p = new Ping (myip);
 			while (!p.isDone) {
 				yield return null;
 			}
-			serverPingSpeed = p.time;
+			serverPingSpeed = p.time < 0 ? int.MaxValue : p.time;
 			if (serverPingSpeed < 100) {
 				speed.Capacity = CapacityScript.CapacityEnum.Little;
 			} else if (serverPingSpeed < 300) {

@@ -55,6 +55,7 @@ public class ServerRandom : MonoBehaviour
 	void OnEnable()
 	{
 		circle.SetControlState(serverDown ? UIButton.CONTROL_STATE.DISABLED : UIButton.CONTROL_STATE.NORMAL);
+		CancelInvoke("CheckAvailable");
 		Invoke("CheckAvailable", 5);
 		watchAd.Text = LanguageScript.Instance.getLanguage ("WatchVideoAd");
 		watchAd.gameObject.SetActive(AdMobMyAndroidAdapter.Instance().IsVideoAvailable());
@@ -141,7 +142,7 @@ public class ServerRandom : MonoBehaviour
 				yield return null;	
 			}
 			time = p.time;
-			if (time < pingSpeed)
+			if (time >= 0 && time < pingSpeed)
 			{
 				pingSpeed = time;
 				this.myip = myip;

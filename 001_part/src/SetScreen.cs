@@ -201,7 +201,7 @@ public class SetScreen : MonoBehaviour {
 		public void MoveCameraFar() 
 		{
 			if (distant < 0 || distance < 2 ) {
-				distant = distant * -1;
+				distant = Mathf.Abs(distant);
 			    distance = Mathf.Max(distance + distant * Time.deltaTime * 25.0f, 1.0f);
 			}
 		}

@@ -264,6 +264,10 @@ public class AccountTests
 		Request("Rookie11", "Camels", "Wing11", "acceptBt");
 		Run("type formClanMessage Welcome aboard", "wait 1");
 		Assert.NotNull(Line("Wing11>RGBA(1.000, 1.000, 1.000, 1.000)Welcome aboard"));
+		// the owner leaves; back on the squadrons (through a member's card) he may found a new one
+		Run("press SquadronBt", "wait 1", "press JoinSquadronPressed", "press JoinSquadronYesPressed", "wait 1", "type formMessage Camels", "wait 1",
+			"press squadronSelectedBt", "wait 1", "press pilotSelectedBt", "wait 1", "press SquadronBt", "wait 1");
+		Assert.NotNull(Label("CreateSquadronPressed"));
 		Pilot("Rookie11", false);
 		Assert.Equal("Camels", Label("lbSquadronName"));
 		Run("press SquadronBt", "wait 1", "press JoinSquadronPressed", "press JoinSquadronYesPressed", "wait 1");

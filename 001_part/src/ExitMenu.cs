@@ -1052,6 +1052,7 @@ public class ExitMenu : MonoBehaviour
 		
 	public void DisplayAdminMessage(string text)
 	{
+		displayText = text;
 		admin = true;
 		this.enabled = true;
 	}	

@@ -1020,7 +1020,7 @@ public class MainMenu : MonoBehaviour {
 											SmartFoxManager.Instance.email = string.Empty;
 											SmartFoxManager.Instance.password = string.Empty;
 											SmartFoxManager.Instance.gamePlayer = string.Empty;
-											loginWithFacebookMethod();
+											loginWithGameCenterMethod();
 											tabIndex=0;
 										}
 									}

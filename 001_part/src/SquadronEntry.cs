@@ -202,7 +202,7 @@ public class SquadronEntry : MonoBehaviour
 						
 			while(myButtons[tabIndex]!=field)
 			{	// move back until found
-				if(myButtons[tabIndex-1] is UITextField && myButtons[tabIndex-1]!=field)
+				if(myButtons[mod(tabIndex-1, myButtons.Count)] is UITextField && myButtons[mod(tabIndex-1, myButtons.Count)]!=field)
 				{
 					tabIndex-=2;	// ignore textfields
 				}else{
@@ -1077,6 +1077,7 @@ public class SquadronEntry : MonoBehaviour
     				lbAlert.Text="You left "+leftName+" You can join another squadron now!";
 					
 					SmartFoxManager.Instance.myClanId=-1;
+					SmartFoxManager.Instance.myClanRankId=0;
 					lbSquadronName.Text="";
 					
 				}else{

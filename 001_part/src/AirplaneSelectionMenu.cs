@@ -534,7 +534,7 @@ public class PilotInfo{
 		this.armament = characteristics.GetInt("arm");
 		this.maxArmament = characteristics.GetInt("maxarm");
 		
-		menu.youhavelb.Text = SmartFoxManager.Instance.savings.ToString ("#,#");
+		menu.youhavelb.Text = SmartFoxManager.Instance.savings.ToString ("#,0");
 		}
 	}
 	
@@ -612,7 +612,7 @@ public class TankInfo
 		this.maxFuel = characteristics.GetInt("maxfuel");
 		this.bought = SmartFoxManager.tankBought[index]==-1?false:true;
 	SmartFoxManager.Log("termine updatechacteristics");
-		menu.youhavelb.Text = SmartFoxManager.Instance.savings.ToString ("#,#");
+		menu.youhavelb.Text = SmartFoxManager.Instance.savings.ToString ("#,0");
 		}
 	}
 	
@@ -1293,7 +1293,7 @@ unlockGameButton.gameObject.SetActive (false);
 					airplane.pendingPurchase = false;
 					airplane.bought = true;
 					pricelb.Text = LanguageScript.Instance.getLanguage("InHangar");
-				youhavelb.Text = SmartFoxManager.Instance.savings.ToString ("#,#");
+				youhavelb.Text = SmartFoxManager.Instance.savings.ToString ("#,0");
 				continueButton.gameObject.SetActive(true);
 			}
 		}else if(airplane.minRank > SmartFoxManager.Instance.rankId){
@@ -1342,7 +1342,7 @@ unlockGameButton.gameObject.SetActive (false);
 					tank.pendingPurchase = false;
 					tank.bought = true;
 					pricelb.Text = LanguageScript.Instance.getLanguage("InHangar");
-					youhavelb.Text = SmartFoxManager.Instance.savings.ToString ("#,#");
+					youhavelb.Text = SmartFoxManager.Instance.savings.ToString ("#,0");
 					if(airplane.bought)
 						continueButton.gameObject.SetActive(true);
 					else
@@ -1597,7 +1597,7 @@ public void DoEnable() {
 		type.Text = LanguageScript.Instance.getLanguage("Fighter", type);
         price.Text = LanguageScript.Instance.getLanguage("Price", price);
 		if(!singlePlayer){
-	youhavelb.Text = SmartFoxManager.Instance.savings.ToString ("#,#");
+	youhavelb.Text = SmartFoxManager.Instance.savings.ToString ("#,0");
 		}
 	base.Invoke("hideBanner",2);
 
@@ -1685,7 +1685,7 @@ public void ActivateWithTeam(bool team){
 	if(lockedLabel.active) lockedLabel.SetActive(false);
 	lbName.Text = SmartFoxManager.Instance.gamePlayer;
 	lbRank.Text = ""+SmartFoxManager.Instance.rankName+" ("+SmartFoxManager.Instance.rankId+")";
-	youhavelb.Text = "$"+SmartFoxManager.Instance.savings.ToString ("#,#");
+	youhavelb.Text = "$"+SmartFoxManager.Instance.savings.ToString ("#,0");
 	if(SmartFoxManager.Instance.myClanId != -1)
 		lbSquadronName.Text = SmartFoxManager.Instance.myClanName;
 	SelectPlane();
@@ -1959,7 +1959,7 @@ private void SelectTank(){
 	title.Text = tank.name;
 	pricelb.Text = tank.bought?LanguageScript.Instance.getLanguage("InHangar", pricelb):""+tank.price.ToString ("#,#");
 	if(tank.minRank > SmartFoxManager.Instance.rankId){
-		if(tank.minRank > 32){
+		if(tank.minRank >= 32){
 			requireslb.Text = LanguageScript.Instance.getLanguage("AvailableSoon");
 		}else{
 			requireslb.Text = ""+Ranks.getRankName(tank.minRank)+" ("+tank.minRank+")";

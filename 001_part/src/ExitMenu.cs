@@ -38,6 +38,7 @@ public class ExitMenu : MonoBehaviour
 	private GUIStyle profileInfo;
 	
 	private GUIStyle boxStyle = new GUIStyle();
+	private Texture2D blankBackground;
 	private List<MyUser> list = new List<MyUser>();
 	private string reportText = string.Empty;
 	
@@ -236,7 +237,7 @@ public class ExitMenu : MonoBehaviour
 					this.enabled = false;
 					list.Clear();
 					if (boxStyle.normal.background != null)
-						boxStyle.normal.background = new Texture2D(1,1);	
+						boxStyle.normal.background = blankBackground ?? (blankBackground = new Texture2D(1,1));	
 					Invoke("AllowButtonPress", 0.5f);
 				}
 				GUILayout.EndHorizontal();
@@ -266,7 +267,7 @@ public class ExitMenu : MonoBehaviour
 					this.enabled = false;
 					list.Clear();
 					if (boxStyle.normal.background != null)
-						boxStyle.normal.background = new Texture2D(1,1);
+						boxStyle.normal.background = blankBackground ?? (blankBackground = new Texture2D(1,1));
 					Invoke("AllowButtonPress", 0.5f);
 				}
 				GUILayout.EndHorizontal();
@@ -296,7 +297,7 @@ public class ExitMenu : MonoBehaviour
 					this.enabled = false;
 					list.Clear();
 					if (boxStyle.normal.background != null)
-						boxStyle.normal.background = new Texture2D(1,1);	
+						boxStyle.normal.background = blankBackground ?? (blankBackground = new Texture2D(1,1));	
 					Invoke("AllowButtonPress", 0.5f);
 				}
 				GUILayout.EndHorizontal();
@@ -332,7 +333,7 @@ public class ExitMenu : MonoBehaviour
 						this.enabled = false;
 						list.Clear();
 						if (boxStyle.normal.background != null)
-							boxStyle.normal.background = new Texture2D(1,1);	
+							boxStyle.normal.background = blankBackground ?? (blankBackground = new Texture2D(1,1));	
 						Invoke("AllowButtonPress", 0.5f);
 					
 					} else if (GUILayout.Button("Ban"))
@@ -355,7 +356,7 @@ public class ExitMenu : MonoBehaviour
 						this.enabled = false;
 						list.Clear();
 						if (boxStyle.normal.background != null)
-							boxStyle.normal.background = new Texture2D(1,1);	
+							boxStyle.normal.background = blankBackground ?? (blankBackground = new Texture2D(1,1));	
 						Invoke("AllowButtonPress", 0.5f);
 					} else if (GUILayout.Button("Pos"))
 					{
@@ -372,7 +373,7 @@ public class ExitMenu : MonoBehaviour
 						this.enabled = false;
 						list.Clear();
 						if (boxStyle.normal.background != null)
-							boxStyle.normal.background = new Texture2D(1,1);	
+							boxStyle.normal.background = blankBackground ?? (blankBackground = new Texture2D(1,1));	
 						Invoke("AllowButtonPress", 0.5f);
 					}
 				} 
@@ -577,7 +578,7 @@ public class ExitMenu : MonoBehaviour
 				this.enabled = false;
 				list.Clear();
 				if (boxStyle.normal.background != null)
-					boxStyle.normal.background = new Texture2D(1,1);	
+					boxStyle.normal.background = blankBackground ?? (blankBackground = new Texture2D(1,1));	
 				Invoke("AllowButtonPress", 0.5f);
 			}
 			
@@ -607,7 +608,7 @@ public class ExitMenu : MonoBehaviour
 				exit = false;
 				list.Clear();
 				if (boxStyle.normal.background != null)
-					boxStyle.normal.background = new Texture2D(1,1);	
+					boxStyle.normal.background = blankBackground ?? (blankBackground = new Texture2D(1,1));	
 				Invoke("AllowButtonPress", 0.5f);
 				
 			}

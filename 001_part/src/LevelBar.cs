@@ -30,7 +30,7 @@ public class LevelBar : MonoBehaviour
             if (SmartFoxManager.Instance.savings == value)
                 return;
             SmartFoxManager.Instance.savings = value;
-            savings.Text = SmartFoxManager.Instance.savings.ToString("#,#");
+            savings.Text = SmartFoxManager.Instance.savings.ToString("#,0");
         }
     }
 
@@ -131,7 +131,7 @@ public class LevelBar : MonoBehaviour
         }
         network = (NetworkAirplane)GameObject.Find("airplane").GetComponent(typeof(NetworkAirplane));
         airplane = (MovingAirplane)GameObject.Find("airplane").GetComponent(typeof(MovingAirplane));
-        savings.Text = SmartFoxManager.Instance.savings.ToString("#,#");
+        savings.Text = SmartFoxManager.Instance.savings.ToString("#,0");
         title.Text = currentExperience + " / " + maxExperience;
 
         if (InputManager.usingHardwareJoystick())

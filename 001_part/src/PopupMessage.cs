@@ -27,6 +27,7 @@ public class PopupMessage : MonoBehaviour {
 
         iTween.ShakePosition(gameObject, new Vector3(0.02f, 0.02f, 0.02f), 1f);
 
+		CancelInvoke("hideMe");
 		if( timeout > 0 ) Invoke("hideMe", timeout);
 	}
 }

@@ -342,11 +342,11 @@ public class ProfileEnter : MonoBehaviour
 		{
 			lbName.Text = SmartFoxManager.Instance.gamePlayer;
 			lbRankName.Text = SmartFoxManager.Instance.rankName+" ("+SmartFoxManager.Instance.rankId+")";
-			lbSavings.Text = "$"+SmartFoxManager.Instance.savings.ToString("#,#");
-			lbKills2.Text = SmartFoxManager.Instance.kills.ToString("#,#");
-			lbHangars2.Text = SmartFoxManager.Instance.hangars.ToString("#,#");
-			lbDeaths2.Text = SmartFoxManager.Instance.deaths.ToString("#,#");
-			lbWon2.Text = SmartFoxManager.Instance.wins.ToString("#,#");
+			lbSavings.Text = "$"+SmartFoxManager.Instance.savings.ToString("#,0");
+			lbKills2.Text = SmartFoxManager.Instance.kills.ToString("#,0");
+			lbHangars2.Text = SmartFoxManager.Instance.hangars.ToString("#,0");
+			lbDeaths2.Text = SmartFoxManager.Instance.deaths.ToString("#,0");
+			lbWon2.Text = SmartFoxManager.Instance.wins.ToString("#,0");
 			if(SmartFoxManager.Instance.myClanId != -1)
 			{
 				lbSquadronName.Text = SmartFoxManager.Instance.myClanName;
@@ -388,18 +388,18 @@ public class ProfileEnter : MonoBehaviour
 					SmartFoxManager.Instance.rankId = int.Parse(list[i++]);
 					lbRankName.Text = SmartFoxManager.Instance.rankName+" ("+SmartFoxManager.Instance.rankId+")";
 					SmartFoxManager.Instance.kills = int.Parse(list[i++]);
-					lbKills2.Text = SmartFoxManager.Instance.kills.ToString("#,#");
+					lbKills2.Text = SmartFoxManager.Instance.kills.ToString("#,0");
 					SmartFoxManager.Instance.hangars = int.Parse(list[i++]);
-					lbHangars2.Text = SmartFoxManager.Instance.hangars.ToString("#,#");
+					lbHangars2.Text = SmartFoxManager.Instance.hangars.ToString("#,0");
 					
 					SmartFoxManager.Instance.deaths = int.Parse(list[i++]);
-					lbDeaths2.Text = SmartFoxManager.Instance.deaths.ToString("#,#");
+					lbDeaths2.Text = SmartFoxManager.Instance.deaths.ToString("#,0");
 					i++;
 					SmartFoxManager.Instance.wins = int.Parse(list[i++]);
-					lbWon2.Text = SmartFoxManager.Instance.wins.ToString("#,#");
+					lbWon2.Text = SmartFoxManager.Instance.wins.ToString("#,0");
 					SmartFoxManager.Instance.myClanId = int.Parse(list[i++]);
 					SmartFoxManager.Instance.savings = int.Parse(list[i++]);
-					lbSavings.Text = "$"+SmartFoxManager.Instance.savings.ToString("#,#");
+					lbSavings.Text = "$"+SmartFoxManager.Instance.savings.ToString("#,0");
 					var myClanName = list[i++];
 					if(SmartFoxManager.Instance.myClanId != -1)
 					{

@@ -384,6 +384,12 @@ public class ProfileSearch : MonoBehaviour {
 
 	IEnumerator loadPilotInfo(string userid)
 	{
+		while (gettingMessage)
+		{
+			yield return new WaitForSeconds(0.5f);
+		}
+		gettingMessage = true;
+		
 		WWWForm form = new WWWForm();
 		form.AddField("version", 1);
 		form.AddField("iduser", userid);
@@ -416,14 +422,14 @@ public class ProfileSearch : MonoBehaviour {
 					lbRankName2.Text = lbRankName.Text;
 
 					int kills = int.Parse(list[index++]);
-					lbKills2.Text = kills.ToString("#,#");
+					lbKills2.Text = kills.ToString("#,0");
 					int hangars = int.Parse(list[index++]);
-					lbHangars2.Text = hangars.ToString("#,#");
+					lbHangars2.Text = hangars.ToString("#,0");
 					int deaths = int.Parse(list[index++]);
-					lbDeaths2.Text = deaths.ToString("#,#");
+					lbDeaths2.Text = deaths.ToString("#,0");
 					index++; //alivetime ignore
 					int wins = int.Parse(list[index++]);
-					lbWon2.Text = wins.ToString("#,#");
+					lbWon2.Text = wins.ToString("#,0");
 					
 					int myClanId = int.Parse(list[index++]);
 					index++; // myclangrade
@@ -625,14 +631,14 @@ public class ProfileSearch : MonoBehaviour {
 						int rankId = int.Parse(list[i++]);
 						bts[0].rankName.Text = rankName + " (" + rankId + ")";
 						int kills = int.Parse(list[i++]);
-						bts[0].kills = kills.ToString("#,#");
+						bts[0].kills = kills.ToString("#,0");
 						int hangars = int.Parse(list[i++]);
-						bts[0].hangars = hangars.ToString("#,#");
+						bts[0].hangars = hangars.ToString("#,0");
 						int deaths = int.Parse(list[i++]);
-						bts[0].deaths = deaths.ToString("#,#");
+						bts[0].deaths = deaths.ToString("#,0");
 						i++; // alive time ignore
 						int wins = int.Parse(list[i++]);
-						bts[0].won = wins.ToString("#,#");
+						bts[0].won = wins.ToString("#,0");
 
 						int myClanId = int.Parse(list[i++]);
 						bts[0].clanid = myClanId;

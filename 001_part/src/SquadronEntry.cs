@@ -91,7 +91,7 @@ public class SquadronEntry : MonoBehaviour
 		
 		lbName.Text = SmartFoxManager.Instance.gamePlayer;
 		lbRankName.Text = SmartFoxManager.Instance.rankName + " (" + SmartFoxManager.Instance.rankId + ")";
-		lbSavings.Text = "$" + SmartFoxManager.Instance.savings.ToString("#,#");
+		lbSavings.Text = "$" + SmartFoxManager.Instance.savings.ToString("#,0");
 		
 		if(SmartFoxManager.Instance.myClanId!=-1)
 		{
@@ -847,7 +847,7 @@ public class SquadronEntry : MonoBehaviour
 					lbSquadronName.Text=sqname;
 					
 					SmartFoxManager.Instance.savings=SmartFoxManager.Instance.savings-int.Parse(values[2].Trim());
-					lbSavings.Text="$" + SmartFoxManager.Instance.savings.ToString("#,#");
+					lbSavings.Text="$" + SmartFoxManager.Instance.savings.ToString("#,0");
 					
 					
 				}else if(values[0].Trim()=="points"){

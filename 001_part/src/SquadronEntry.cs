@@ -91,7 +91,7 @@ public class SquadronEntry : MonoBehaviour
 		
 		lbName.Text = SmartFoxManager.Instance.gamePlayer;
 		lbRankName.Text = SmartFoxManager.Instance.rankName + " (" + SmartFoxManager.Instance.rankId + ")";
-		lbSavings.Text = "$" + SmartFoxManager.Instance.savings.ToString("#,#");
+		lbSavings.Text = "$" + SmartFoxManager.Instance.savings.ToString("#,0");
 		
 		if(SmartFoxManager.Instance.myClanId!=-1)
 		{
@@ -202,7 +202,7 @@ public class SquadronEntry : MonoBehaviour
 						
 			while(myButtons[tabIndex]!=field)
 			{	// move back until found
-				if(myButtons[tabIndex-1] is UITextField && myButtons[tabIndex-1]!=field)
+				if(myButtons[mod(tabIndex-1, myButtons.Count)] is UITextField && myButtons[mod(tabIndex-1, myButtons.Count)]!=field)
 				{
 					tabIndex-=2;	// ignore textfields
 				}else{
@@ -847,7 +847,7 @@ public class SquadronEntry : MonoBehaviour
 					lbSquadronName.Text=sqname;
 					
 					SmartFoxManager.Instance.savings=SmartFoxManager.Instance.savings-int.Parse(values[2].Trim());
-					lbSavings.Text="$" + SmartFoxManager.Instance.savings.ToString("#,#");
+					lbSavings.Text="$" + SmartFoxManager.Instance.savings.ToString("#,0");
 					
 					
 				}else if(values[0].Trim()=="points"){
@@ -1077,6 +1077,7 @@ public class SquadronEntry : MonoBehaviour
     				lbAlert.Text="You left "+leftName+" You can join another squadron now!";
 					
 					SmartFoxManager.Instance.myClanId=-1;
+					SmartFoxManager.Instance.myClanRankId=0;
 					lbSquadronName.Text="";
 					
 				}else{

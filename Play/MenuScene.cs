@@ -151,12 +151,14 @@ public static class MenuScene
 		Build.Wire(gm, joins);
 		Build.Wire(mm, joins);
 		Build.Wire(menus, joins);
-		// the remote's tab order on the account forms runs through their fields first, on the chat and squadron panels through
-		// their text field, and on the server list through the free users' server too (J32)
+		// the remote's tab order on the account forms runs through their fields first, on the chat, pilots and squadron panels
+		// through their text field, and on the server list through the free users' server too (J32)
 		Tabs(menus.GetComponentsInChildren<LoginScript>(true)[0], "emailTxt passwordTxt rememberPassword LoginBt ForgotBt BackBt");
 		Tabs(menus.GetComponentsInChildren<RegisterScript>(true)[0], "usernameTxt emailTxt passwordTxt passwordTxt2 RegisterBt BackBt");
 		Tabs(menus.GetComponentsInChildren<ProfileEnter>(true)[0], "Back BuyPoints Play PilotsPressed SquadronBt EditName SaveName SelectWorldChat SelectSquadronChat formMessage Send GoToForum");
 		Tabs(list, "Back SelectServer WatchAd serversPanel/zone1/SelectServer serversPanel/zone2/SelectServer Subscribe SelectWorldChat SelectSquadronChat formMessage Send GoToForum");
+		Tabs(menus.GetComponentsInChildren<ProfileSearch>(true)[0], "Back BuyPoints Play PilotsPressed SquadronBt formMessage Send Edit SaveRank CancelRank rankAspirant "
+			+ "rankWingCommander rankGroupCaptain rankAirMarshal rankMoraf SwitchSquadronOwner CancelSwitchOwner Kick ConfirmedKick CancelKick AddFriend GoToForum");
 		Tabs(squadrons, "Back Play BuyPoints formMessage Send JoinSquadronPressed JoinSquadronYesPressed JoinSquadronNoPressed CreateSquadronPressed CreateSquadronYesPressed AlertOkPressed");
 		// the label size slider reports its moves to the Graphics panel (J3)
 		GraphicsMenu graphics = menus.GetComponentsInChildren<GraphicsMenu>(true)[0];

@@ -148,10 +148,13 @@ public class MenuJobTests
 			Run("osk Shift", "osk a", "osk c", "osk e", "osk Space", "osk x", "osk Backspace", "osk Caps", "osk z", "osk Done", "wait 1.5");
 			Assert.Equal("Ace Z", name.Text);
 			Assert.True(Find<UITextField>("emailTxt").HasFocus());
-			// a tap on the squadrons' search field as the screen opens (the remote is on its first button)
-			Find<UIPanelManager>("Panels").BringIn("SquadronEntry");
-			Run("press formMessage");
-			Assert.True(Find<UITextField>("formMessage").HasFocus());
+			// a tap on the squadrons' and the pilots' search field as the screen opens (the remote is on its first button)
+			foreach (string panel in new[] { "SquadronEntry", "ProfileSearch" })
+			{
+				Find<UIPanelManager>("Panels").BringIn(panel);
+				Run("press formMessage");
+				Assert.True(Find<UITextField>("formMessage").HasFocus());
+			}
 			Assert.Empty(PlayerLoop.Exceptions);
 		}
 		finally { SmartFoxManager.isTV = false; }

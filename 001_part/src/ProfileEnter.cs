@@ -908,8 +908,10 @@ public class ProfileEnter : MonoBehaviour
 		reportbt.gameObject.SetActive(true);
 		((AutoSpriteControlBase)reportbt).Data = tempBt.Data;
 		reportbt.Text = LanguageScript.Instance.getLanguage("Report");
+		((AutoSpriteControlBase)reportbt).RemoveValueChangedDelegate(reportThisGuy);
 		((AutoSpriteControlBase)reportbt).AddValueChangedDelegate(reportThisGuy);
 		
+		tempBt.RemoveValueChangedDelegate(displayInfo);
 		tempBt.AddValueChangedDelegate(displayInfo);
 	}
 	

@@ -204,7 +204,7 @@ public class ProfileSearch : MonoBehaviour {
 			// store previous object before clicking on textfield to switch back to it later	
 			while (myButtons[tabIndex]!=field) 
 			{
-				if (myButtons[tabIndex-1] is UITextField && myButtons[tabIndex-1]!=field)
+				if (myButtons[mod(tabIndex-1, myButtons.Count)] is UITextField && myButtons[mod(tabIndex-1, myButtons.Count)]!=field)
 				{
 					tabIndex -= 2;
 				}

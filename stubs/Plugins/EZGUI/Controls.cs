@@ -48,6 +48,7 @@ public abstract class AutoSpriteControlBase : SpriteRoot, IUIObject
 
 	public string Text { get { SpriteText st = Label(); return st == null ? text : st.Text; } set { spriteText.Text = value; } }
 	public void AddValueChangedDelegate(EZValueChangedDelegate d) { changeDelegate += d; }
+	public void RemoveValueChangedDelegate(EZValueChangedDelegate d) { changeDelegate -= d; }
 
 	public void OnInput(ref POINTER_INFO ptr)
 	{

@@ -81,6 +81,6 @@ public class AirplaneInfo
 		price = SmartFoxManager.airplanePrices[index];
 		minRank = SmartFoxManager.airplaneMinrank[index];
 		bought = SmartFoxManager.airplaneBought[index] != -1;
-		menu.youhavelb.Text = SmartFoxManager.Instance.savings.ToString("#,#");
+		menu.youhavelb.Text = SmartFoxManager.Instance.savings.ToString("#,0");
 	}
 }

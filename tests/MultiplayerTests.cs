@@ -414,7 +414,8 @@ public class MultiplayerTests
 		}
 	}
 
-	// J29 rule: a player who leaves right after a move does not stop the others' planes here.
+	// J29 rule: a player who leaves right after a move does not stop the others' planes here; a death by his shot or bomb that
+	// lands after he left, or by no one's, still reaches the others.
 	[Fact]
 	public void ALeaverDoesNotFreezeTheOthers()
 	{
@@ -422,6 +423,7 @@ public class MultiplayerTests
 		{
 			Join("Sam", stay);
 			Pilot gone = new Pilot(game, "Gone");
+			string goneId = gone.Id.ToString();
 			Until(() => Game.Show().Contains("Gone " + Text("Joined")), stay);
 			gone.Move("m", new Vector3(0, 300, 500));
 			gone.Dispose();
@@ -429,6 +431,10 @@ public class MultiplayerTests
 			Until(() => Game.Show().Contains("Gone " + Text("Left")), stay);
 			stay.Move("m", new Vector3(100, 200, 300));
 			Until(() => Remote<PropellerManager>() != null, stay);
+			Network.Explode(goneId);
+			Network.ParachuteExplode("-1");
+			Network.TankExplode(goneId);
+			Until(() => stay.Got.Contains("e") && stay.Got.Contains("pe") && stay.Got.Contains("te"), stay);
 			Assert.Empty(PlayerLoop.Exceptions);
 		}
 	}

@@ -163,16 +163,18 @@ public class VehicleTests : IDisposable
 		Assert.Empty(PlayerLoop.Exceptions);
 	}
 
-	// J26: the soldier walks into the tank waiting beside him and drives it; the turret and cannon turn, a shell flies along the
-	// cannon and explodes, the reload bar runs; enemy hits make the tank smoke, then blow it up.
+	// J26: the soldier walks into the tank waiting beside him and drives it off the way he faced; the turret and cannon turn, a shell
+	// flies along the cannon and explodes, the reload bar runs; enemy hits make the tank smoke, then blow it up.
 	[Fact]
 	public void J26TankDriveAimFireReloadAndHits()
 	{
 		MovingAirplane a = BailOut("Tanker");
+		float facing = a.transform.eulerAngles.y;
 		Run("axis Vertical 1");
 		Until(() => a.movingCharacter is MovingCharacterTank);
 		Run("axis Vertical 0", "wait 1");
 		Assert.True(a.screenManager.hudManager.isTankView());
+		Assert.True(Turn(facing, a.transform.eulerAngles.y) < 2);
 		TankEngineManager tank = (TankEngineManager)a.rotor;
 		Vector3 at = a.transform.position;
 		Run("axis Vertical 1", "wait 5", "axis Vertical 0");

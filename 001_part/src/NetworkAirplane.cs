@@ -1205,11 +1205,11 @@ public class NetworkAirplane : MonoBehaviour {
 		obj.PutInt("n", int.Parse(id));
 		SmartFoxManager.Log("id is:"+id);
 		User user = smartFox.UserManager.GetUserById(int.Parse(id));
-		if(!SmartFoxManager.allVsAll)
+		if(user!=null && !SmartFoxManager.allVsAll)
 		{
 			ChatWindow.Instance().AddSystemMessage(LanguageScript.Instance.getLanguage("BroughtDownBy")+user.Name);
 		}
-		else
+		else if(user!=null)
 		{
 			ChatWindow.Instance().AddSystemMessage(LanguageScript.Instance.getLanguage("BroughtDownBy")+user.Name+" ("+user.GetVariable("kills").Value+" kills)");
 		}
@@ -1232,7 +1232,8 @@ public class NetworkAirplane : MonoBehaviour {
 		obj.PutInt("n", int.Parse(id));
 		SmartFoxManager.Log("id is:"+id);
 		User user = smartFox.UserManager.GetUserById(int.Parse(id));
-		ChatWindow.Instance().AddSystemMessage(LanguageScript.Instance.getLanguage("DestroyedBy")+user.Name);
+		if(user!=null)
+			ChatWindow.Instance().AddSystemMessage(LanguageScript.Instance.getLanguage("DestroyedBy")+user.Name);
 	}
 	else
 	{
@@ -1252,11 +1253,11 @@ public class NetworkAirplane : MonoBehaviour {
 		obj.PutInt("n", int.Parse(id));
 		SmartFoxManager.Log("id is:"+id);
 		User user = smartFox.UserManager.GetUserById(int.Parse(id));
-		if(!SmartFoxManager.allVsAll)
+		if(user!=null && !SmartFoxManager.allVsAll)
 		{
 			ChatWindow.Instance().AddSystemMessage(LanguageScript.Instance.getLanguage("BroughtDownBy")+user.Name);
 		}
-		else
+		else if(user!=null)
 		{
 			ChatWindow.Instance().AddSystemMessage(LanguageScript.Instance.getLanguage("BroughtDownBy")+user.Name+" ("+user.GetVariable("kills").Value+" kills)");
 		}

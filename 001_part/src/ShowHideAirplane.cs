@@ -182,7 +182,7 @@ public class ShowHideAirplane : MonoBehaviour
 
 		bool dualGun = false;
 		Vector3 position = airplane.position;
-		Vector3 rotation = airplane.rotation.eulerAngles;
+		Vector3 rotation = Vector3.up;
 		RaycastHit hitInfo;
 		if(Physics.Raycast(airplane.position + Vector3.up * 5, Vector3.down, out hitInfo, 50f, 1 << LayerMask.NameToLayer("terrain cast")))
 		{
@@ -191,7 +191,7 @@ public class ShowHideAirplane : MonoBehaviour
 		}
 		// align tank with slope
 		SetLocation (position.x, position.y + 2, position.z,airplane.rotation.eulerAngles.x,airplane.rotation.eulerAngles.y,airplane.rotation.eulerAngles.z);
-		SetLookAt(rotation);
+		SetLookAt(airplane.position + Vector3.Cross(airplane.right, rotation));
 
 		Quaternion planeRot = this.transform.rotation;
 		currentPlane = (GameObject)ObjectInstantiator.Instantiate(this.tankplayer[index],new Vector3(this.transform.position.x,this.transform.position.y,this.transform.position.z),Quaternion.Euler(planeRot.x,-90f+planeRot.y,planeRot.z));
@@ -208,7 +208,7 @@ public class ShowHideAirplane : MonoBehaviour
 		currentPlane.transform.localPosition = new Vector3 (0, -0.4064059f, -1.5f);
 		currentPlane.transform.localRotation = Quaternion.Euler (0, -90, 0);
 
-		airplane.rotation = Quaternion.FromToRotation (Vector3.up, hitInfo.normal);
+		airplane.rotation = Quaternion.FromToRotation (airplane.up, rotation) * airplane.rotation;
 
 		indexTank = index;
 		propeller = (EngineManager)currentPlane.GetComponent (typeof(EngineManager));
@@ -248,7 +248,7 @@ public class ShowHideAirplane : MonoBehaviour
 				Random.seed = System.DateTime.Now.Millisecond;
 			}
 			return UnityEngine.Random.Range(0, spawns.Length);
-		} else if (SmartFoxManager.bombCarriers && spawns.Length > 2) {
+		} else if (SmartFoxManager.bombCarriers && spawns.Length > 3) {
 			if (index == AirplaneType.Sopwith1 || index == AirplaneType.SpadXIII || index == AirplaneType.NieuportXI
 			    || index == AirplaneType.NieuportXVII || index == AirplaneType.SE5A || index == AirplaneType.Tripehound
 			    || index == AirplaneType.SopwithCamel) {

@@ -780,6 +780,8 @@ public class MovingAirplane : MonoBehaviour
             if (SmartFoxManager.room.ContainsVariable("walkEnabled") && 
                     ((UserVariable)SmartFoxManager.room.GetVariable("walkEnabled")).GetIntValue() == 1)
                 SmartFoxManager.walkEnabled = true;
+            else 
+                SmartFoxManager.walkEnabled = false;
         }
 		else
 			DelayedStart();

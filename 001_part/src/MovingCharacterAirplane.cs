@@ -301,6 +301,8 @@ public class MovingCharacterAirplane : MovingCharacter {
 	}
 	
 	private void stopEngineSound() {
+		this.CancelInvoke ("fadeEngineIn");
+		this.engineBeginning.Stop ();
 		if (this.engineRunning.isPlaying) {
 			this.engineRunning.Stop ();
 		}
@@ -600,6 +602,7 @@ public class MovingCharacterAirplane : MovingCharacter {
 					}
 				}
 			} else {
+				this.displayed = false;
 				if (SmartFoxManager.IsConnected()) {
 					if (!crashed) {
 						if (this.hitNumber < SmartFoxManager.hitNumber || 

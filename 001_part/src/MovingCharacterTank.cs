@@ -213,6 +213,7 @@ public class MovingCharacterTank : MovingCharacter {
 
     private void stopEngineSound()
     {
+        CancelInvoke("fadeEngineIn");
         if (engineRunning.isPlaying)
         {
             engineRunning.Stop();
@@ -578,6 +579,7 @@ public class MovingCharacterTank : MovingCharacter {
 
                 	float vertical = leftJoystick.position.y;
                 	setMaxSpeed(vertical);
+                	setReverse ((vertical < 0)?true: false);
                 	rollValue = -leftJoystick.position.x;
             		
             	} else {

@@ -1498,7 +1498,7 @@ public class NetworkAirplane : MonoBehaviour {
 						Sfs2X.Entities.User user = smartFox.UserManager.GetUserById(userid);
 						if(user==null)
 						{
-							return;
+							continue;
 						}
 						player.team = user.GetVariable("type").GetStringValue();
 						player.planeType =  int.Parse( user.GetVariable("plane").GetStringValue() );
@@ -2190,7 +2190,7 @@ public class NetworkAirplane : MonoBehaviour {
 			{
 				long time2=data.GetLong("t");
 				DateTime time1=new DateTime(time2);
-				if(DateTime.Now.Subtract(time1).Seconds>4)
+				if(DateTime.Now.Subtract(time1).TotalSeconds>4)
 				{
         					movingAirplane.DisplayNotification("Your internet is very slow.\nCheck your connection or\nswitch to different server\nplease.",Color.red,7);
 				}

@@ -35,6 +35,7 @@ public class PilotAnimationController : MonoBehaviour
     {
         if (pilotInstance != null)
         {
+            CancelInvoke("EndJump");
             Invoke("EndJump", 1.7f);
             target[jumpFromAirplane].speed = 1;
         }

@@ -37,9 +37,9 @@ public class RepairBar : MonoBehaviour
 		if (!reporting) {
 			reporting = true;
 			currentRepair = 0;
-			nextRepair = Time.time+repairRate;
 			int hangarCount = SmartFoxManager.Instance.getFriendsHangarCount();
 			repairRate = repairRatePerHangar * (9f - (float)hangarCount);
+			nextRepair = Time.time+repairRate;
 			graphicBar.gameObject.SetActiveRecursively(true);
 			title.gameObject.SetActiveRecursively(true);
 		}

@@ -236,7 +236,7 @@ public class ShowHideAirplane : MonoBehaviour
 			return spawns[spawnIndex];
 		}else
 		{
-			return apt[UnityEngine.Random.Range (0,apt.Length)];
+			return apt[UnityEngine.Random.Range (apt.Length > 1 ? 1 : 0,apt.Length)];
 		}
 	}
 	

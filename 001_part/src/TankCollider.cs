@@ -29,6 +29,7 @@ public class TankCollider : MonoBehaviour, Colisionable {
         if ( count <= 0 ) {
             particleEmitter.emit = true;
             destroyed = true;
+            Invoke ( "Killed", 30 );
         }
     }
 
@@ -37,6 +38,7 @@ public class TankCollider : MonoBehaviour, Colisionable {
 		if ( count <= 0 ) {
 			particleEmitter.emit = true;
 			destroyed = true;
+			Invoke ( "Killed", 30 );
 		}
 	}
 	

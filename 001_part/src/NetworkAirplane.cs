@@ -1205,11 +1205,11 @@ public class NetworkAirplane : MonoBehaviour {
 		obj.PutInt("n", int.Parse(id));
 		SmartFoxManager.Log("id is:"+id);
 		User user = smartFox.UserManager.GetUserById(int.Parse(id));
-		if(!SmartFoxManager.allVsAll)
+		if(user!=null && !SmartFoxManager.allVsAll)
 		{
 			ChatWindow.Instance().AddSystemMessage(LanguageScript.Instance.getLanguage("BroughtDownBy")+user.Name);
 		}
-		else
+		else if(user!=null)
 		{
 			ChatWindow.Instance().AddSystemMessage(LanguageScript.Instance.getLanguage("BroughtDownBy")+user.Name+" ("+user.GetVariable("kills").Value+" kills)");
 		}
@@ -1232,7 +1232,8 @@ public class NetworkAirplane : MonoBehaviour {
 		obj.PutInt("n", int.Parse(id));
 		SmartFoxManager.Log("id is:"+id);
 		User user = smartFox.UserManager.GetUserById(int.Parse(id));
-		ChatWindow.Instance().AddSystemMessage(LanguageScript.Instance.getLanguage("DestroyedBy")+user.Name);
+		if(user!=null)
+			ChatWindow.Instance().AddSystemMessage(LanguageScript.Instance.getLanguage("DestroyedBy")+user.Name);
 	}
 	else
 	{
@@ -1252,11 +1253,11 @@ public class NetworkAirplane : MonoBehaviour {
 		obj.PutInt("n", int.Parse(id));
 		SmartFoxManager.Log("id is:"+id);
 		User user = smartFox.UserManager.GetUserById(int.Parse(id));
-		if(!SmartFoxManager.allVsAll)
+		if(user!=null && !SmartFoxManager.allVsAll)
 		{
 			ChatWindow.Instance().AddSystemMessage(LanguageScript.Instance.getLanguage("BroughtDownBy")+user.Name);
 		}
-		else
+		else if(user!=null)
 		{
 			ChatWindow.Instance().AddSystemMessage(LanguageScript.Instance.getLanguage("BroughtDownBy")+user.Name+" ("+user.GetVariable("kills").Value+" kills)");
 		}
@@ -1497,7 +1498,7 @@ public class NetworkAirplane : MonoBehaviour {
 						Sfs2X.Entities.User user = smartFox.UserManager.GetUserById(userid);
 						if(user==null)
 						{
-							return;
+							continue;
 						}
 						player.team = user.GetVariable("type").GetStringValue();
 						player.planeType =  int.Parse( user.GetVariable("plane").GetStringValue() );
@@ -2189,7 +2190,7 @@ public class NetworkAirplane : MonoBehaviour {
 			{
 				long time2=data.GetLong("t");
 				DateTime time1=new DateTime(time2);
-				if(DateTime.Now.Subtract(time1).Seconds>4)
+				if(DateTime.Now.Subtract(time1).TotalSeconds>4)
 				{
         					movingAirplane.DisplayNotification("Your internet is very slow.\nCheck your connection or\nswitch to different server\nplease.",Color.red,7);
 				}

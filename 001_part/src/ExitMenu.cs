@@ -84,6 +84,7 @@ public class ExitMenu : MonoBehaviour
 		msg2 = LanguageScript.Instance.getLanguage("Jump");
 		
 		gameManager = (GameManager) GameObject.Find("GameManager").GetComponent(typeof(GameManager));
+		blankBackground = new Texture2D(1,1);
 		
 		leaderBoardTitle = new GUIStyle();
 		leaderBoardTitle.normal.textColor = new Color(75f/255,9f/255,3f/255);	
@@ -237,7 +238,7 @@ public class ExitMenu : MonoBehaviour
 					this.enabled = false;
 					list.Clear();
 					if (boxStyle.normal.background != null)
-						boxStyle.normal.background = blankBackground ?? (blankBackground = new Texture2D(1,1));	
+						boxStyle.normal.background = blankBackground;	
 					Invoke("AllowButtonPress", 0.5f);
 				}
 				GUILayout.EndHorizontal();
@@ -267,7 +268,7 @@ public class ExitMenu : MonoBehaviour
 					this.enabled = false;
 					list.Clear();
 					if (boxStyle.normal.background != null)
-						boxStyle.normal.background = blankBackground ?? (blankBackground = new Texture2D(1,1));
+						boxStyle.normal.background = blankBackground;
 					Invoke("AllowButtonPress", 0.5f);
 				}
 				GUILayout.EndHorizontal();
@@ -297,7 +298,7 @@ public class ExitMenu : MonoBehaviour
 					this.enabled = false;
 					list.Clear();
 					if (boxStyle.normal.background != null)
-						boxStyle.normal.background = blankBackground ?? (blankBackground = new Texture2D(1,1));	
+						boxStyle.normal.background = blankBackground;	
 					Invoke("AllowButtonPress", 0.5f);
 				}
 				GUILayout.EndHorizontal();
@@ -333,7 +334,7 @@ public class ExitMenu : MonoBehaviour
 						this.enabled = false;
 						list.Clear();
 						if (boxStyle.normal.background != null)
-							boxStyle.normal.background = blankBackground ?? (blankBackground = new Texture2D(1,1));	
+							boxStyle.normal.background = blankBackground;	
 						Invoke("AllowButtonPress", 0.5f);
 					
 					} else if (GUILayout.Button("Ban"))
@@ -356,7 +357,7 @@ public class ExitMenu : MonoBehaviour
 						this.enabled = false;
 						list.Clear();
 						if (boxStyle.normal.background != null)
-							boxStyle.normal.background = blankBackground ?? (blankBackground = new Texture2D(1,1));	
+							boxStyle.normal.background = blankBackground;	
 						Invoke("AllowButtonPress", 0.5f);
 					} else if (GUILayout.Button("Pos"))
 					{
@@ -373,7 +374,7 @@ public class ExitMenu : MonoBehaviour
 						this.enabled = false;
 						list.Clear();
 						if (boxStyle.normal.background != null)
-							boxStyle.normal.background = blankBackground ?? (blankBackground = new Texture2D(1,1));	
+							boxStyle.normal.background = blankBackground;	
 						Invoke("AllowButtonPress", 0.5f);
 					}
 				} 
@@ -578,7 +579,7 @@ public class ExitMenu : MonoBehaviour
 				this.enabled = false;
 				list.Clear();
 				if (boxStyle.normal.background != null)
-					boxStyle.normal.background = blankBackground ?? (blankBackground = new Texture2D(1,1));	
+					boxStyle.normal.background = blankBackground;	
 				Invoke("AllowButtonPress", 0.5f);
 			}
 			
@@ -608,7 +609,7 @@ public class ExitMenu : MonoBehaviour
 				exit = false;
 				list.Clear();
 				if (boxStyle.normal.background != null)
-					boxStyle.normal.background = blankBackground ?? (blankBackground = new Texture2D(1,1));	
+					boxStyle.normal.background = blankBackground;	
 				Invoke("AllowButtonPress", 0.5f);
 				
 			}

@@ -3,13 +3,13 @@ using UnityEngine;
 
 public class GunTrajectory : MonoBehaviour, Weapon {
 	public float range = 300f;
-	private int ayermark = -1025;
+	private int layermarkValue = -1025;
 	private NetworkAirplane network;
 	private SetScreen mycamara;
 
 	public int layermark {
-		get { return ayermark; }
-		set { ayermark = value; }
+		get { return layermarkValue; }
+		set { layermarkValue = value; }
 	}
 
 	public void FireWithNetwork(Vector3 pos, Vector3 dir, int layer, float distance, float damage) {

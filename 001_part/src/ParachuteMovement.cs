@@ -19,11 +19,11 @@ public class ParachuteMovement : MonoBehaviour, EngineManager, Colisionable {
 	private NetworkAirplane network;
 
 	// a person has no engine
-	private float otor, cceleration;
-	private bool dualG;
-	public float rotor { get { return otor; } set { otor = value; } }
-	public float acceleration { get { return cceleration; } set { cceleration = value; } }
-	public bool dualGun { get { return dualG; } set { dualG = value; } }
+	private float rotorValue, accelerationValue;
+	private bool dualGunValue;
+	public float rotor { get { return rotorValue; } set { rotorValue = value; } }
+	public float acceleration { get { return accelerationValue; } set { accelerationValue = value; } }
+	public bool dualGun { get { return dualGunValue; } set { dualGunValue = value; } }
 	public Transform wheelFRp { get { return null; } }
 	public Transform wheelFLp { get { return null; } }
 	public Transform wheelBRp { get { return null; } }
@@ -73,9 +73,9 @@ public class ParachuteMovement : MonoBehaviour, EngineManager, Colisionable {
 
 	public void ActivateNetworkPlayer() {
 		networkPlayer = true;
-		GameObject a = GameObject.Find("airplane");
-		if (a != null) {
-			network = (NetworkAirplane)a.GetComponent(typeof(NetworkAirplane));
+		GameObject airplane = GameObject.Find("airplane");
+		if (airplane != null) {
+			network = (NetworkAirplane)airplane.GetComponent(typeof(NetworkAirplane));
 		}
 	}
 

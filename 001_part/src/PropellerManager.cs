@@ -22,11 +22,11 @@ public class PropellerManager : MonoBehaviour, Colisionable, EngineManager
 	public float fansurface = 3;
 	public float trustcoefficient = 0.05f;
 	
-	private bool dualG = false;
+	private bool dualGunValue = false;
 	public bool dualGun
 	{
-		get { return dualG; }
-		set { dualG = value; }
+		get { return dualGunValue; }
+		set { dualGunValue = value; }
 	}
 	
 	public bool reversedAerons = false;
@@ -190,8 +190,8 @@ public class PropellerManager : MonoBehaviour, Colisionable, EngineManager
 		}
 	}
 
-	private float cceleration = 0.0f;
-	private float otor = 0.0f;
+	private float accelerationValue = 0.0f;
+	private float rotorValue = 0.0f;
 	public float trust = 0.0f;
 
 	private bool networkPlayer = false;
@@ -200,11 +200,11 @@ public class PropellerManager : MonoBehaviour, Colisionable, EngineManager
 	{
 		set
 		{
-			cceleration = value;
+			accelerationValue = value;
 		}
 		get
 		{
-			return cceleration;
+			return accelerationValue;
 		}
 	}
 	
@@ -212,11 +212,11 @@ public class PropellerManager : MonoBehaviour, Colisionable, EngineManager
 	{
 		set 
 		{
-			otor = value;
+			rotorValue = value;
 		}
 		get
 		{
-			return otor;
+			return rotorValue;
 		}
 	}
 	

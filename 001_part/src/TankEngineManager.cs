@@ -15,13 +15,13 @@ public class TankEngineManager : MonoBehaviour, Colisionable, EngineManager {
 	public Transform aiming;
 	public Transform canon;
 	public Transform torret;
-	private bool dualG;
+	private bool dualGunValue;
 	public bool dualGun {
 		get {
-			return dualG;
+			return dualGunValue;
 		}
 		set {
-			dualG = value;
+			dualGunValue = value;
 		}
 	}
 	
@@ -31,25 +31,25 @@ public class TankEngineManager : MonoBehaviour, Colisionable, EngineManager {
 	public AudioSource[] audioSource;
 	public ParticleEmitter pe;
 	public ParticleEmitter smoke;
-	private float cceleration;
+	private float accelerationValue;
 	
 	public float acceleration {
 		get {
-			return cceleration;
+			return accelerationValue;
 		}
 		set {
-			cceleration = value;
+			accelerationValue = value;
 		}
 	}
 	
-	private float otor;
+	private float rotorValue;
 	
 	public float rotor {
 		get {
-			return otor;
+			return rotorValue;
 		}
 		set {
-			otor = value;
+			rotorValue = value;
 		}
 	}
 	

@@ -3,13 +3,13 @@ using System.Collections.Generic;
 
 public class TankGunTrajectory : MonoBehaviour , Weapon {
 
-    private int ayermark;
+    private int layermarkValue;
     public int layermark {
         get {
-            return ayermark;
+            return layermarkValue;
         }
         set {
-            ayermark = value;
+            layermarkValue = value;
         }
     }
 	

@@ -8,7 +8,7 @@ public class AnimationController : MonoBehaviour {
 
 	void LateUpdate() {
 		if (controller != null && toppart != null) {
-			toppart.Rotate(controller.rotationUpAmount * 57.29578f, 0, 0);
+			toppart.Rotate(controller.rotationUpAmount * Mathf.Rad2Deg, 0, 0);
 		}
 	}
 }

@@ -36,11 +36,11 @@ public class GraphicsMenu : MonoBehaviour
         labelSizeSlider.Value = (SmartFoxManager.Instance.LabelSizes - 0.2f) / 0.8f;
         labelSample.localScale = Vector3.one * SmartFoxManager.Instance.LabelSizes;
 
-        shadow.SetToggleState((int)QualityManager.Instance.qualityLevel.shadows == 0 ? 1 : 0);
+        shadow.SetToggleState(QualityManager.Instance.qualityLevel.shadows == QualityManager.ShadowType.None ? 1 : 0);
         terrain.SetToggleState(QualityManager.Instance.qualityLevel.terrain == QualityManager.TerrainType.Detailed ? 0 : 1);
         plane.SetToggleState(QualityManager.Instance.qualityLevel.detailedExplosions ? 0 : 1);
         clouds.SetToggleState(QualityManager.Instance.qualityLevel.clouds ? 0 : 1);
-        water.SetToggleState((int)QualityManager.Instance.qualityLevel.detailedWater == 0 ? 1 : 0);
+        water.SetToggleState(QualityManager.Instance.qualityLevel.detailedWater == 0 ? 1 : 0);
 
         worldchat.SetToggleState(SmartFoxManager.Instance.EnabledWorldChat ? 0 : 1);
         planechat.SetToggleState(SmartFoxManager.Instance.EnabledPlaneChat ? 0 : 1);

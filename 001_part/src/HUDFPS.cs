@@ -49,7 +49,7 @@ public class HUDFPS : MonoBehaviour
         {
             trees.SetActive(true);
         }
-        if ((int)QualityManager.Instance.qualityLevel.shadows != 0 && QualityManager.Instance.qualityLevel.shadows != QualityManager.ShadowType.Projector)
+        if (QualityManager.Instance.qualityLevel.shadows != QualityManager.ShadowType.None && QualityManager.Instance.qualityLevel.shadows != QualityManager.ShadowType.Projector)
         {
             if (QualityManager.Instance.qualityLevel.shadows == QualityManager.ShadowType.Hard)
             {
@@ -120,7 +120,7 @@ public class HUDFPS : MonoBehaviour
                 {
                     clouds.SetActive(false);
                 }
-                else if (SmartFoxManager.weather == WeatherType.Snow && (int)QualityManager.Instance.qualityLevel.sky == 0 && screenManager != null)
+                else if (SmartFoxManager.weather == WeatherType.Snow && QualityManager.Instance.qualityLevel.sky == QualityManager.SkyQuality.Good && screenManager != null)
                 {
                     screenManager.maxsnow = Mathf.Max(0, screenManager.maxsnow - 3);
                 }

@@ -903,15 +903,15 @@ public class MovingAirplane : MonoBehaviour
 			resizeArray(friends, ref friendsGO);
 			for (int i=0; i<friends.Length; i++)
 			{
-				Vector3 flag = FindPositionInMap(friends[i]);
-				if (flag != Vector3.zero)
+				Vector3 pos = FindPositionInMap(friends[i]);
+				if (pos != Vector3.zero)
 				{
 					if (friendsGO[i] == null)
 					{
 						friendsGO[i] = (GameObject)Instantiate(friendInMap, Vector3.zero, Quaternion.identity);
 						friendsGO[i].transform.parent = guiManager;
 					}
-					friendsGO[i].transform.localPosition = flag;
+					friendsGO[i].transform.localPosition = pos;
 				}
 			}
         }

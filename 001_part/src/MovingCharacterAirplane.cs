@@ -99,19 +99,19 @@ public class MovingCharacterAirplane : MovingCharacter {
 		
 		WheelData res = new WheelData();
 		
-		GameObject pd = new GameObject("WheelCollider");
-		pd.transform.parent = this.getTransform();
-		pd.transform.position = wheel.position;
-		pd.transform.rotation = wheel.rotation;
-		pd.layer = LayerMask.NameToLayer("myself");
-		pd.tag = "myself";
-		WheelCollider col = (WheelCollider) pd.AddComponent (typeof (WheelCollider));
+		GameObject go = new GameObject("WheelCollider");
+		go.transform.parent = this.getTransform();
+		go.transform.position = wheel.position;
+		go.transform.rotation = wheel.rotation;
+		go.layer = LayerMask.NameToLayer("myself");
+		go.tag = "myself";
+		WheelCollider col = (WheelCollider) go.AddComponent (typeof (WheelCollider));
 		col.motorTorque = 0;
 			
 		res.transform = wheel;
-		res.go = pd;
+		res.go = go;
 		res.col = col;
-		res.startPos = pd.transform.localPosition;
+		res.startPos = go.transform.localPosition;
 		res.maxSteer = maxSteer;
 		res.motor = motor;
 		return res;
@@ -203,7 +203,7 @@ public class MovingCharacterAirplane : MovingCharacter {
 	
 	private float calculateTailLift(float sqrMagnitude, float airdensity) {
 		
-		float cosangle = Vector3.Dot (this.airdirection, redirect(Quaternion.AngleAxis(this.tailPitchRotation * 57.29578f, Vector3.right) * this.tailSpan.normal));
+		float cosangle = Vector3.Dot (this.airdirection, redirect(Quaternion.AngleAxis(this.tailPitchRotation * Mathf.Rad2Deg, Vector3.right) * this.tailSpan.normal));
 		
 		float resistance = this.tailSpan.dragCoefficient * airdensity * sqrMagnitude * CalculateContactArea (cosangle, this.tailSpan.area) * 0.5f;
 		
@@ -240,7 +240,7 @@ public class MovingCharacterAirplane : MovingCharacter {
 	}
 	
 	private float calculateTailRudder(float sqrMagnitude, float airdensity) {
-		float cosangle = Vector3.Dot (this.airdirection, redirect(Quaternion.AngleAxis(tailRudderRotation * 57.29578f, Vector3.up) * this.tailLateralSpan.normal));
+		float cosangle = Vector3.Dot (this.airdirection, redirect(Quaternion.AngleAxis(tailRudderRotation * Mathf.Rad2Deg, Vector3.up) * this.tailLateralSpan.normal));
 		float angle = Mathf.Acos(Mathf.Clamp(cosangle, -1f, 1f));
 		float resistance = GetAirResistance(cosangle, this.tailLateralSpan.area, this.tailLateralSpan.dragCoefficient, airdensity, sqrMagnitude);
 		
@@ -484,13 +484,13 @@ public class MovingCharacterAirplane : MovingCharacter {
 			this.currentlyObjectHit = null;
 			for (int i = 0; i < hits.Length; i++) {
 				GameObject obj = hits[i].collider.gameObject;
-				string n = obj.tag;
-				if ("terrain" == n) {
-					float z3 = hits[i].distance;
-					if (this.currentlyObjectHit != null && z3 < dist && this.currentlyObjectHit.name == "water") { // don't set it to water
+				string hitTag = obj.tag;
+				if ("terrain" == hitTag) {
+					float hitDistance = hits[i].distance;
+					if (this.currentlyObjectHit != null && hitDistance < dist && this.currentlyObjectHit.name == "water") { // don't set it to water
 						this.currentlyObjectHit = null;
 					} 
-					dist = Mathf.Min(Mathf.Max(z3, 0f), dist);
+					dist = Mathf.Min(Mathf.Max(hitDistance, 0f), dist);
 					if (!this.controlReleased) {
 						// minimap & weather computation
 						float mapwidth = 7433.2f; 
@@ -503,7 +503,7 @@ public class MovingCharacterAirplane : MovingCharacter {
 						this.dotInMap.localPosition = this.dotPosition;
 						
 						if (!displayRainFloor && SmartFoxManager.weather == WeatherType.Rain &&
-						    (int) QualityManager.Instance.qualityLevel.sky == 0) {
+						    QualityManager.Instance.qualityLevel.sky == QualityManager.SkyQuality.Good) {
 							if (dist < 20f) {
 								displayRainFloor = true;
 								this.weatherFloor.gameObject.SetActive(true);
@@ -517,7 +517,7 @@ public class MovingCharacterAirplane : MovingCharacter {
 				} else if (obj.name == "takeoff" || obj.name == "takeoffenemy") {
 					if (!this.controlReleased && 
 					    SmartFoxManager.weather == WeatherType.Rain && 
-					    (int) QualityManager.Instance.qualityLevel.sky == 0) {
+					    QualityManager.Instance.qualityLevel.sky == QualityManager.SkyQuality.Good) {
 						displayRainFloor = true;
 						this.weatherFloor.gameObject.SetActive(true);
 						this.weatherFloor.position = hits[i].point;
@@ -525,11 +525,11 @@ public class MovingCharacterAirplane : MovingCharacter {
 					}
 					dist = Mathf.Min(Mathf.Max(hits[i].distance, 0f), dist);
 					this.currentlyObjectHit = obj;
-				} else if (n.StartsWith("carrier")) {
+				} else if (hitTag.StartsWith("carrier")) {
 					dist = Mathf.Min(Mathf.Max(hits[i].distance, 0f), dist);
 					if (!this.controlReleased && 
 					    SmartFoxManager.weather == WeatherType.Rain && 
-					    (int) QualityManager.Instance.qualityLevel.sky == 0) {
+					    QualityManager.Instance.qualityLevel.sky == QualityManager.SkyQuality.Good) {
 						displayRainFloor = true;
 						this.weatherFloor.gameObject.SetActive(true);
 						this.weatherFloor.position = hits[i].point;
@@ -543,7 +543,7 @@ public class MovingCharacterAirplane : MovingCharacter {
 						if (!this.controlReleased && 
 						    this.currentlyObjectHit == null && 
 						    SmartFoxManager.weather == WeatherType.Rain && 
-						    (int) QualityManager.Instance.qualityLevel.sky == 0) {
+						    QualityManager.Instance.qualityLevel.sky == QualityManager.SkyQuality.Good) {
 							displayRainFloor = true;
 							this.weatherFloor.gameObject.SetActive(true);
 							this.weatherFloor.position = hits[i].point;
@@ -732,7 +732,7 @@ public class MovingCharacterAirplane : MovingCharacter {
 		float turnAngle = 0f;
 		
 		if (!this.crashed && !this.controlReleased) {
-			PropellerManager moving = (PropellerManager) this.rotor;
+			PropellerManager propeller = (PropellerManager) this.rotor;
 			if (!SmartFoxManager.Instance.displayScreenJoystick) { // using joypad or keyboard
 				Vector3 axis = InputManager.Instance.getAxis();
 				
@@ -748,8 +748,8 @@ public class MovingCharacterAirplane : MovingCharacter {
 				}
 				this.tailPitchRotation = -axis.y * 10f * SmartFoxManager.Instance.RealSensitivity * rotor.GetManeuver() * Mathf.Deg2Rad;
 				
-				moving.SetAeron(axis.x);
-				moving.SetElevator(axis.y);
+				propeller.SetAeron(axis.x);
+				propeller.SetElevator(axis.y);
 				
 			} else { // using the touchpad
 				if (this.grounded) {
@@ -771,19 +771,16 @@ public class MovingCharacterAirplane : MovingCharacter {
 					SmartFoxManager.Instance.RealSensitivity * rotor.GetManeuver() * Mathf.Deg2Rad * 
 					(SmartFoxManager.Instance.switchYCoordinate ? -1f : 1f);
 				
-				moving.SetAeron(leftJoystick.position.x);
-				moving.SetElevator(leftJoystick.position.y);
+				propeller.SetAeron(leftJoystick.position.x);
+				propeller.SetElevator(leftJoystick.position.y);
 			}
 		}
 		
 		if (!this.controlReleased) {
-			
-			float brakeTorque = 0f;
-			
 			if (this.height < 5f) {
 				for (int i = 0; i < this.wheels.Length; i++) {
 					WheelCollider col = this.wheels[i].col;
-					col.brakeTorque = this.brake ? this.brakeTorque : brakeTorque;
+					col.brakeTorque = this.brake ? this.brakeTorque : 0f;
 					col.steerAngle = turnAngle * this.wheels[i].maxSteer;
 				}
 				this.wheelsenabled = true;
@@ -840,7 +837,7 @@ public class MovingCharacterAirplane : MovingCharacter {
 		this.accelerationVector = (this.trustVector + this.liftVector + dragVector) / (weight/9.81f);
 		
 		this.getRigidbody().AddRelativeForce(this.accelerationVector, ForceMode.Acceleration);
-		this.getRigidbody().rotation *= (Quaternion.Euler(this.m_fPitchVelocity * 57.29578f, this.ya * 57.29578f, this.m_fRollVelocity * 57.29578f));
+		this.getRigidbody().rotation *= (Quaternion.Euler(this.m_fPitchVelocity * Mathf.Rad2Deg, this.ya * Mathf.Rad2Deg, this.m_fRollVelocity * Mathf.Rad2Deg));
 	}
 	
 	private void Awake () {

@@ -233,7 +233,7 @@ public class MovingCharacterFPS : MovingCharacter
                         dotInMap.rotation = Quaternion.AngleAxis(-(getTransform().eulerAngles.y) + 180f, Vector3.forward);
                         dotInMap.localPosition = dotPosition;
 
-                        if (!weatherFloorOn && SmartFoxManager.weather == WeatherType.Rain && QualityManager.Instance.qualityLevel.sky == 0)
+                        if (!weatherFloorOn && SmartFoxManager.weather == WeatherType.Rain && QualityManager.Instance.qualityLevel.sky == QualityManager.SkyQuality.Good)
                         {
                             if (height < 20)
                             {

@@ -192,7 +192,7 @@ public class MovingCharacterParachuter : MovingCharacter
                         dotInMap.rotation = Quaternion.AngleAxis(-(getTransform().eulerAngles.y) + 180f, Vector3.forward);
                         dotInMap.localPosition = dotPosition;
 
-                        if (!weatherFloorOn && SmartFoxManager.weather == WeatherType.Rain && QualityManager.Instance.qualityLevel.sky == 0)
+                        if (!weatherFloorOn && SmartFoxManager.weather == WeatherType.Rain && QualityManager.Instance.qualityLevel.sky == QualityManager.SkyQuality.Good)
                         {
                             if (height < 20)
                             {
@@ -250,11 +250,11 @@ public class MovingCharacterParachuter : MovingCharacter
         if (SmartFoxManager.Instance.displayScreenJoystickForNonAirplane)
         {
             if (leftJoystick.position.y != 0 || leftJoystick.position.x != 0)
-                getRigidbody().rotation = Quaternion.Slerp(getRigidbody().rotation, getRigidbody().rotation * Quaternion.Euler(leftJoystick.position.y * -250 * dt * 0.017453292f, leftJoystick.position.x * 250 * dt * 0.017453292f, 0), 0.2f);
+                getRigidbody().rotation = Quaternion.Slerp(getRigidbody().rotation, getRigidbody().rotation * Quaternion.Euler(leftJoystick.position.y * -250 * dt * Mathf.Deg2Rad, leftJoystick.position.x * 250 * dt * Mathf.Deg2Rad, 0), 0.2f);
         }
         else
         {
-            getRigidbody().rotation = Quaternion.Slerp(getRigidbody().rotation, getRigidbody().rotation * Quaternion.Euler(InputManager.GetVertical(false) * -250 * dt * 0.017453292f, InputManager.GetHorizontal(false) * 250 * dt * 0.017453292f, 0), 0.2f);
+            getRigidbody().rotation = Quaternion.Slerp(getRigidbody().rotation, getRigidbody().rotation * Quaternion.Euler(InputManager.GetVertical(false) * -250 * dt * Mathf.Deg2Rad, InputManager.GetHorizontal(false) * 250 * dt * Mathf.Deg2Rad, 0), 0.2f);
         }
     }
 

@@ -385,7 +385,7 @@ public class MovingCharacterTank : MovingCharacter {
                         //red dot at the map code ends
 
                         //raindrops at the ground code starts
-                        if (!rainGroundDrawn && SmartFoxManager.weather == WeatherType.Rain && (int) (QualityManager.Instance.qualityLevel.sky) == 0)
+                        if (!rainGroundDrawn && SmartFoxManager.weather == WeatherType.Rain && QualityManager.Instance.qualityLevel.sky == QualityManager.SkyQuality.Good)
                         {                                                        
                             if (height < 20)
                             {
@@ -403,7 +403,7 @@ public class MovingCharacterTank : MovingCharacter {
                 else if (go.name == "takeoff" || go.name == "takeoffenemy")
     			{ 
             		// raindrops at the runway, code starts
-                    if (!controlReleased && SmartFoxManager.weather == WeatherType.Rain && (int)(QualityManager.Instance.qualityLevel.sky) == 0)
+                    if (!controlReleased && SmartFoxManager.weather == WeatherType.Rain && QualityManager.Instance.qualityLevel.sky == QualityManager.SkyQuality.Good)
                     {                                                
                         rainGroundDrawn = true;
                         weatherFloor.gameObject.SetActive(true);
@@ -417,7 +417,7 @@ public class MovingCharacterTank : MovingCharacter {
                 {
                     nearestTerrainCollisionDistance = Mathf.Min(Mathf.Max(planedistance[i].distance, 0.0f), nearestTerrainCollisionDistance);                       
 
-                    if (!controlReleased && SmartFoxManager.weather == WeatherType.Rain && (int)(QualityManager.Instance.qualityLevel.sky) == 0)
+                    if (!controlReleased && SmartFoxManager.weather == WeatherType.Rain && QualityManager.Instance.qualityLevel.sky == QualityManager.SkyQuality.Good)
                     {                                                
                         rainGroundDrawn = true;
                         weatherFloor.gameObject.SetActive(true);
@@ -435,7 +435,7 @@ public class MovingCharacterTank : MovingCharacter {
                         nearestTerrainCollisionDistance = Mathf.Min(Mathf.Max(distance, 0.0f), nearestTerrainCollisionDistance);
                         if (!controlReleased) {
                             // raindrops at the water, code starts
-                            if (currentlyObjectHit == null && SmartFoxManager.weather == WeatherType.Rain && (int)(QualityManager.Instance.qualityLevel.sky) == 0)
+                            if (currentlyObjectHit == null && SmartFoxManager.weather == WeatherType.Rain && QualityManager.Instance.qualityLevel.sky == QualityManager.SkyQuality.Good)
                             {
                                 rainGroundDrawn = true;
                                 weatherFloor.gameObject.SetActive(true);

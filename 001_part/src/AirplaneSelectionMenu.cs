@@ -669,7 +669,7 @@ public void ContinueButtonPressed()
 			hideMe();
 			if(SmartFoxManager.trialMode && !SmartFoxManager.hideAds){
 				AdMobMyAndroidAdapter.Instance().DisplayLoadingAd(loading);
-				Invoke("SendNetworkConnection",(float)AdMobMyAndroidAdapter.Instance().timeOutInSeconds);
+				Invoke("SendNetworkConnection",AdMobMyAndroidAdapter.Instance().timeOutInSeconds);
 			}else{
 				Invoke("SendNetworkConnection",.1f);
 			}

@@ -286,7 +286,7 @@ public class MissionIntroScript : MonoBehaviour
 						loading.active = true;
 						tempmission = i+1;
 						AdMobMyAndroidAdapter.Instance().DisplayLoadingAd(loading);
-						Invoke("LoadNextTempMission", (float)AdMobMyAndroidAdapter.Instance().timeOutInSeconds);
+						Invoke("LoadNextTempMission", AdMobMyAndroidAdapter.Instance().timeOutInSeconds);
 					}
 					else
 					{
@@ -547,7 +547,7 @@ public class MissionIntroScript : MonoBehaviour
 			}
 			if(mission != 3 && mission < 5)
 			{
-				int val = mission == 2 ? 60 : 40;
+				int x = mission == 2 ? 60 : 40;
 				int y = mission == 2 ? 250 : 240;
 				if((tabIndex == 1 && InputManager.selectOnGUIPressed())||GUI.Button(new Rect(CalcWidth(300), CalcHeight(y), CalcWidth(110), CalcHeight(40)), LanguageScript.Instance.getLanguage("Continue")))
 				{
@@ -575,7 +575,7 @@ public class MissionIntroScript : MonoBehaviour
 						myskin.button.fontStyle = FontStyle.Normal;
 					}
 				}
-				if((tabIndex == 0 && InputManager.selectOnGUIPressed()) ||InputManager.IsOnGUIBackPressed() || GUI.Button(new Rect(CalcWidth(val), CalcHeight(y), CalcWidth(110), CalcHeight(40)), LanguageScript.Instance.getLanguage("Back")))
+				if((tabIndex == 0 && InputManager.selectOnGUIPressed()) ||InputManager.IsOnGUIBackPressed() || GUI.Button(new Rect(CalcWidth(x), CalcHeight(y), CalcWidth(110), CalcHeight(40)), LanguageScript.Instance.getLanguage("Back")))
 				{
 					GameManager.Instance().PlayClick();
 					if(boxstyle.normal.background != null)

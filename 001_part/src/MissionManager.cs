@@ -231,8 +231,8 @@ public class MissionManager : UnityEngine.MonoBehaviour {
         warnings.setText(LanguageScript.Instance.getLanguage("MissionAccomplished"), UnityEngine.Color.white, 3);
     }
 
-    public void SetScreenManagerScript(SetScreen mv) {
-        screenManager = mv;
+    public void SetScreenManagerScript(SetScreen screen) {
+        screenManager = screen;
     }
 
     public void SceneLoaded() {

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using Sfs2X.Entities.Variables;
 
 public class MovingAirplane : MonoBehaviour
 {
@@ -701,7 +700,7 @@ public class MovingAirplane : MonoBehaviour
         {
 			// allVsAll begins
             if (SmartFoxManager.room.ContainsVariable("dogfightBegins") &&
-                    ((UserVariable)SmartFoxManager.room.GetVariable("dogfightBegins")).GetIntValue() > -1)
+                    SmartFoxManager.room.GetVariable("dogfightBegins").GetIntValue() > -1)
             {
                 SmartFoxManager.allVsAll = true;
             }
@@ -709,7 +708,7 @@ public class MovingAirplane : MonoBehaviour
 
 			// bombCarriers begins
             if (SmartFoxManager.room.ContainsVariable("bombCarriersBegins") &&
-                    ((UserVariable)SmartFoxManager.room.GetVariable("bombCarriersBegins")).GetIntValue() > -1)
+                    SmartFoxManager.room.GetVariable("bombCarriersBegins").GetIntValue() > -1)
             {
                 SmartFoxManager.bombCarriers = true;
             }
@@ -717,19 +716,19 @@ public class MovingAirplane : MonoBehaviour
 
             // carriers begins
             if (SmartFoxManager.room.ContainsVariable("carrierBegins"))
-                SmartFoxManager.carrierBegins = ((UserVariable)SmartFoxManager.room.GetVariable("carrierBegins")).GetIntValue();
+                SmartFoxManager.carrierBegins = SmartFoxManager.room.GetVariable("carrierBegins").GetIntValue();
             else
                 SmartFoxManager.carrierBegins = -1;
 			
 			// zepBegins
 			if (SmartFoxManager.room.ContainsVariable("zepBegins"))
-                SmartFoxManager.zepBegins = ((UserVariable)SmartFoxManager.room.GetVariable("zepBegins")).GetIntValue();
+                SmartFoxManager.zepBegins = SmartFoxManager.room.GetVariable("zepBegins").GetIntValue();
             else
                 SmartFoxManager.zepBegins = -1;
 
             // flagBegins
             if (SmartFoxManager.room.ContainsVariable("flagBegins"))
-                SmartFoxManager.flagBegins = ((UserVariable)SmartFoxManager.room.GetVariable("flagBegins")).GetIntValue();
+                SmartFoxManager.flagBegins = SmartFoxManager.room.GetVariable("flagBegins").GetIntValue();
             else
                 SmartFoxManager.flagBegins = -1;
 
@@ -772,13 +771,13 @@ public class MovingAirplane : MonoBehaviour
 			
 
             if (SmartFoxManager.room.ContainsVariable("tankEnabled") && 
-                    ((UserVariable)SmartFoxManager.room.GetVariable("tankEnabled")).GetIntValue() == 1)
+                    SmartFoxManager.room.GetVariable("tankEnabled").GetIntValue() == 1)
                 SmartFoxManager.tanksEnabled = true;
             else 
                 SmartFoxManager.tanksEnabled = false;
 
             if (SmartFoxManager.room.ContainsVariable("walkEnabled") && 
-                    ((UserVariable)SmartFoxManager.room.GetVariable("walkEnabled")).GetIntValue() == 1)
+                    SmartFoxManager.room.GetVariable("walkEnabled").GetIntValue() == 1)
                 SmartFoxManager.walkEnabled = true;
             else 
                 SmartFoxManager.walkEnabled = false;

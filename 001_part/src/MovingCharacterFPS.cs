@@ -106,9 +106,9 @@ public class MovingCharacterFPS : MovingCharacter
             return rb;
     }
 
-    public void SetTransform(Transform rigidbody)
+    public void SetTransform(Transform transform)
     {
-        this.tr = rigidbody;
+        this.tr = transform;
     }
 
     private Transform getTransform()
@@ -438,9 +438,9 @@ public class MovingCharacterFPS : MovingCharacter
         {
             height = Mathf.Max(hit.distance, 0);
             SmartFoxManager.Log("fps pushing me up distance:" + height);
-            Vector3 target = getTransform().position + Vector3.up * (2 + (getTransform().position.y - soldier.transform.position.y) - height);
-            getRigidbody().position = target;
-            getTransform().position = target;
+            Vector3 pos = getTransform().position + Vector3.up * (2 + (getTransform().position.y - soldier.transform.position.y) - height);
+            getRigidbody().position = pos;
+            getTransform().position = pos;
         }
     }
 

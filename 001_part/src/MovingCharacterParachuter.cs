@@ -57,9 +57,9 @@ public class MovingCharacterParachuter : MovingCharacter
             return rb;
     }
 
-    public void SetTransform(Transform rigidbody)
+    public void SetTransform(Transform transform)
     {
-        this.tr = rigidbody;
+        this.tr = transform;
     }
 
     private Transform getTransform()

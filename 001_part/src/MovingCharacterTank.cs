@@ -180,9 +180,9 @@ public class MovingCharacterTank : MovingCharacter {
 		return rb == null ? rigidbody : rb;
 	}
 	
-	public void SetTransform(Transform rigidbody)
+	public void SetTransform(Transform transform)
 	{
-		tr = rigidbody;
+		tr = transform;
 	}
 	
 	private Transform getTransform()
@@ -349,22 +349,22 @@ public class MovingCharacterTank : MovingCharacter {
 		SendTankPosition();
 		
 		//raycast to see if the plane os bellow a runway, a carrier or map
-    	RaycastHit[] planedistance = Physics.RaycastAll(getTransform().position, -Vector3.up, float.PositiveInfinity, 272); // 256 + 16
+    	RaycastHit[] hits = Physics.RaycastAll(getTransform().position, -Vector3.up, float.PositiveInfinity, 272); // 256 + 16
         bool rainGroundDrawn = false;
-        if (planedistance.Length > 0)
+        if (hits.Length > 0)
         {                  
             float nearestTerrainCollisionDistance = 9000000f;
 
             currentlyObjectHit = null;
-            for (int i = 0; i < planedistance.Length; i++)
+            for (int i = 0; i < hits.Length; i++)
             {
-            	GameObject go = planedistance[i].collider.gameObject;
+            	GameObject go = hits[i].collider.gameObject;
                 string goTag = go.tag;
             	if (go.CompareTag("terrain"))
                 {  
                     
                     //If hit was not water - it is visible, else depends.
-                    float distance = planedistance[i].distance;
+                    float distance = hits[i].distance;
                     if (currentlyObjectHit != null && distance < nearestTerrainCollisionDistance && currentlyObjectHit.name=="water") {
                         currentlyObjectHit = null;
                     }
@@ -378,8 +378,8 @@ public class MovingCharacterTank : MovingCharacter {
                         float dotx = 2220.2f - getTransform().position.x;
                         float doty = 848.9f - getTransform().position.z;
                         dotPosition = dotInMap.localPosition;
-                        dotPosition.x = ((dotx * ((SpriteRoot)map).width) / mapSize) + map.transform.localPosition.x;
-                        dotPosition.y = ((doty * ((SpriteRoot)map).height) / mapSize) + map.transform.localPosition.y;
+                        dotPosition.x = ((dotx * map.width) / mapSize) + map.transform.localPosition.x;
+                        dotPosition.y = ((doty * map.height) / mapSize) + map.transform.localPosition.y;
                         dotInMap.rotation = Quaternion.AngleAxis(-getTransform().eulerAngles.y + 180, Vector3.forward);
                         dotInMap.localPosition = dotPosition;
                         //red dot at the map code ends
@@ -391,8 +391,8 @@ public class MovingCharacterTank : MovingCharacter {
                             {
                                 rainGroundDrawn = true;
                                 weatherFloor.gameObject.SetActive(true);
-                                weatherFloor.position = planedistance[i].point;
-                                weatherFloor.rotation = Quaternion.FromToRotation(Vector3.up, planedistance[i].normal);                                
+                                weatherFloor.position = hits[i].point;
+                                weatherFloor.rotation = Quaternion.FromToRotation(Vector3.up, hits[i].normal);                                
                             } else
                                 weatherFloor.gameObject.SetActive(false);                                                                              
                         }
@@ -407,28 +407,28 @@ public class MovingCharacterTank : MovingCharacter {
                     {                                                
                         rainGroundDrawn = true;
                         weatherFloor.gameObject.SetActive(true);
-                        weatherFloor.position = planedistance[i].point;
-                        weatherFloor.rotation = Quaternion.FromToRotation(Vector3.up, planedistance[i].normal);                                               
+                        weatherFloor.position = hits[i].point;
+                        weatherFloor.rotation = Quaternion.FromToRotation(Vector3.up, hits[i].normal);                                               
                     }
     				currentlyObjectHit = go;
 					// raindrops at the runway, code ends
     			}
             	else if (goTag.StartsWith("carrier"))
                 {
-                    nearestTerrainCollisionDistance = Mathf.Min(Mathf.Max(planedistance[i].distance, 0.0f), nearestTerrainCollisionDistance);                       
+                    nearestTerrainCollisionDistance = Mathf.Min(Mathf.Max(hits[i].distance, 0.0f), nearestTerrainCollisionDistance);                       
 
                     if (!controlReleased && SmartFoxManager.weather == WeatherType.Rain && QualityManager.Instance.qualityLevel.sky == QualityManager.SkyQuality.Good)
                     {                                                
                         rainGroundDrawn = true;
                         weatherFloor.gameObject.SetActive(true);
-                        weatherFloor.position = planedistance[i].point;
-                        weatherFloor.rotation = Quaternion.FromToRotation(Vector3.up, planedistance[i].normal);                                               
+                        weatherFloor.position = hits[i].point;
+                        weatherFloor.rotation = Quaternion.FromToRotation(Vector3.up, hits[i].normal);                                               
                     }
                     currentlyObjectHit = go;
                 }
            		else if (go.name == "water")
                 {   
-            		float distance = planedistance[i].distance;
+            		float distance = hits[i].distance;
             		
                     if (distance < nearestTerrainCollisionDistance)
                     {
@@ -439,8 +439,8 @@ public class MovingCharacterTank : MovingCharacter {
                             {
                                 rainGroundDrawn = true;
                                 weatherFloor.gameObject.SetActive(true);
-                                weatherFloor.position = planedistance[i].point;
-                                weatherFloor.rotation = Quaternion.FromToRotation(Vector3.up, planedistance[i].normal);
+                                weatherFloor.position = hits[i].point;
+                                weatherFloor.rotation = Quaternion.FromToRotation(Vector3.up, hits[i].normal);
                             }
                         }
                         if (currentlyObjectHit == null) {

@@ -577,8 +577,8 @@ public class TankInfo
 		this.indexArray = indexArray;
 		this.idtanks = idtanks;
 		if(!menu.singlePlayer && this.idtanks != 0){
-		int airplaneIndex = SmartFoxManager.findTankIndex(idtanks);
-		this.index = airplaneIndex;
+		int tankIndex = SmartFoxManager.findTankIndex(idtanks);
+		this.index = tankIndex;
 		UpdateCharacteristics();
 		SmartFoxManager.Log("idtanks");
 		this.idtanks = characteristics.GetInt("idtanks");
@@ -1516,8 +1516,8 @@ private void LoadAirplaneFromCache(int index, bool friend){
 private GameObject LoadPlane(int idavion){
 	return GameManager.Instance().fromAvionIdToGameObject(idavion);
 }
-private GameObject LoadTank(int name){
-	return GameManager.Instance().tanks[name];
+private GameObject LoadTank(int index){
+	return GameManager.Instance().tanks[index];
 }
 
 private GameObject LoadPilot(){
@@ -1614,7 +1614,7 @@ public void SelectButton(){
 			((UIButton)g).SetControlState((myButtons[tabIndex]==g)?UIButton.CONTROL_STATE.OVER:UIButton.CONTROL_STATE.NORMAL);
 		}
 		if(myButtons[tabIndex]==g){
-			UIManager.instance.FocusObject = (IUIObject)myButtons[tabIndex];
+			UIManager.instance.FocusObject = myButtons[tabIndex];
 		}
 	}
 }

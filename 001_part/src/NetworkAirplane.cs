@@ -452,12 +452,12 @@ public class NetworkAirplane : MonoBehaviour {
 				SmartFoxManager.Instance.DecideHangar(SmartFoxManager.room,roomvariable.Name,int.Parse(roomvariable.GetStringValue()));
 			}
 		}
-		string clan2=null;
+		string myClan=null;
 		if(smartFox.MySelf.ContainsVariable("clanid") && smartFox.MySelf.GetVariable("clanid").GetIntValue()!=-1)
 		{
-			clan2=smartFox.MySelf.GetVariable("clan").GetStringValue();
+			myClan=smartFox.MySelf.GetVariable("clan").GetStringValue();
 		}
-		ChatWindow.Instance().AddPlayerJoinMessage(smartFox.MySelf.Name, clan2,true,LanguageScript.Instance.getLanguage("Joined"));
+		ChatWindow.Instance().AddPlayerJoinMessage(smartFox.MySelf.Name, myClan,true,LanguageScript.Instance.getLanguage("Joined"));
 		GameManager.Instance().unlockAchievement(Achievements.MULTIPLAYERENTRY,"Stepped into multiplayer",-1);
 	}
 	
@@ -997,9 +997,9 @@ public class NetworkAirplane : MonoBehaviour {
 			SmartFoxManager.LogError("I couldn't parse int:"+enemyId);
 		}
 	}
-        catch (Exception e2)
+        catch (Exception e)
         {
-		SmartFoxManager.LogError("exception:"+e2);
+		SmartFoxManager.LogError("exception:"+e);
 		
 	}
 	return false;	
@@ -2123,12 +2123,12 @@ public class NetworkAirplane : MonoBehaviour {
 			{
 				string achievement=data.GetUtfString("aid");
 				string aMessage=data.GetUtfString("smsg");
-				int aMessage2=-1;
+				int points=-1;
 				if(data.ContainsKey("aid2"))
 				{
-					aMessage2=data.GetInt("aid2");
+					points=data.GetInt("aid2");
 				}
-				GameManager.Instance().unlockAchievement(achievement,aMessage,aMessage2);
+				GameManager.Instance().unlockAchievement(achievement,aMessage,points);
 
 			}
 			else if (cmd == "e" || cmd == "pe" || cmd == "te")
@@ -2188,9 +2188,9 @@ public class NetworkAirplane : MonoBehaviour {
 			}
 			else if (cmd == "pong")
 			{
-				long time2=data.GetLong("t");
-				DateTime time1=new DateTime(time2);
-				if(DateTime.Now.Subtract(time1).TotalSeconds>4)
+				long sentTicks=data.GetLong("t");
+				DateTime sentTime=new DateTime(sentTicks);
+				if(DateTime.Now.Subtract(sentTime).TotalSeconds>4)
 				{
         					movingAirplane.DisplayNotification("Your internet is very slow.\nCheck your connection or\nswitch to different server\nplease.",Color.red,7);
 				}
@@ -2763,23 +2763,23 @@ public class NetworkAirplane : MonoBehaviour {
 			}
 			if(changedVars.Contains("carrier0"))
 			{
-				GetCarrierById(0).PercentageBar=room.GetVariable("carrier0").GetDoubleValue();;
+				GetCarrierById(0).PercentageBar=room.GetVariable("carrier0").GetDoubleValue();
 			}
 			if(changedVars.Contains("carrier1"))
 			{
-				GetCarrierById(1).PercentageBar=room.GetVariable("carrier1").GetDoubleValue();;
+				GetCarrierById(1).PercentageBar=room.GetVariable("carrier1").GetDoubleValue();
 			}
 			if(changedVars.Contains("zepFan1"))
 			{
-				zeppelin.rotorSmokes[0].hitsLeft=(float)room.GetVariable("zepFan1").GetDoubleValue();;
+				zeppelin.rotorSmokes[0].hitsLeft=(float)room.GetVariable("zepFan1").GetDoubleValue();
 			}
 			if(changedVars.Contains("zepFan2"))
 			{
-				zeppelin.rotorSmokes[1].hitsLeft=(float)room.GetVariable("zepFan2").GetDoubleValue();;
+				zeppelin.rotorSmokes[1].hitsLeft=(float)room.GetVariable("zepFan2").GetDoubleValue();
 			}
 			if(changedVars.Contains("zepLife"))
 			{
-				zeppelin.hitsLeft=(float)room.GetVariable("zepLife").GetDoubleValue();;
+				zeppelin.hitsLeft=(float)room.GetVariable("zepLife").GetDoubleValue();
 			}
 			if(changedVars.Contains("walkEnabled"))
 			{

@@ -618,10 +618,10 @@ public class ProfileEnter : MonoBehaviour
 		{
 			if (formMessage.HasFocus() == false && formClanMessage.HasFocus() == false)
 			{
-				POINTER_INFO pOINTER_INFO = new POINTER_INFO();
-				pOINTER_INFO.isTap = true;
-				pOINTER_INFO.evt = POINTER_INFO.INPUT_EVENT.TAP;
-				myButtons[tabIndex].OnInput(ref pOINTER_INFO); 
+				POINTER_INFO ptr = new POINTER_INFO();
+				ptr.isTap = true;
+				ptr.evt = POINTER_INFO.INPUT_EVENT.TAP;
+				myButtons[tabIndex].OnInput(ref ptr); 
 			}
 		}
 	}
@@ -906,10 +906,10 @@ public class ProfileEnter : MonoBehaviour
 		
 		reportbt = ((ChatItem)tempBt.Data).rejectBt;
 		reportbt.gameObject.SetActive(true);
-		((AutoSpriteControlBase)reportbt).Data = tempBt.Data;
+		reportbt.Data = tempBt.Data;
 		reportbt.Text = LanguageScript.Instance.getLanguage("Report");
-		((AutoSpriteControlBase)reportbt).RemoveValueChangedDelegate(reportThisGuy);
-		((AutoSpriteControlBase)reportbt).AddValueChangedDelegate(reportThisGuy);
+		reportbt.RemoveValueChangedDelegate(reportThisGuy);
+		reportbt.AddValueChangedDelegate(reportThisGuy);
 		
 		tempBt.RemoveValueChangedDelegate(displayInfo);
 		tempBt.AddValueChangedDelegate(displayInfo);
@@ -934,7 +934,7 @@ public class ProfileEnter : MonoBehaviour
 		if(obj.Data != null && !ignoringClicks)
 		{
 			ignoringClicks = true;
-			report = ((ChatItem)((AutoSpriteControlBase)tempBt).Data).userid;
+			report = ((ChatItem)tempBt.Data).userid;
 			reportInfo = string.Empty;
 		}
 	}

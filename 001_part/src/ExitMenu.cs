@@ -782,7 +782,7 @@ public class ExitMenu : MonoBehaviour
 		
 		SmartFoxManager.Instance.BeginGUI();
 		
-		Font http = myskin.font;
+		Font savedFont = myskin.font;
 		GUI.skin = myskin;
 			
 		if (admin)
@@ -1047,7 +1047,7 @@ public class ExitMenu : MonoBehaviour
 		}
 		
 		GUI.skin = null;
-		myskin.font = http;
+		myskin.font = savedFont;
 		
 		SmartFoxManager.Instance.EndGUI();
 	}

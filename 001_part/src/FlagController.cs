@@ -119,10 +119,10 @@ public class FlagController : MonoBehaviour {
 			network.SendFlagReturned(friendFlag, transform.position, transform.rotation);
 			ResetFlag(-1);
 		} else {
-			FlagController other2 = friendFlag ? network.enemyFlag : network.friendFlag;
-			if (other2 != null && other2.currentUser == myId) {
-				network.SendFlagCaptured(other2.friendFlag, other2.transform.position, other2.transform.rotation);
-				other2.ResetFlag(-1);
+			FlagController otherFlag = friendFlag ? network.enemyFlag : network.friendFlag;
+			if (otherFlag != null && otherFlag.currentUser == myId) {
+				network.SendFlagCaptured(otherFlag.friendFlag, otherFlag.transform.position, otherFlag.transform.rotation);
+				otherFlag.ResetFlag(-1);
 			}
 		}
 	}

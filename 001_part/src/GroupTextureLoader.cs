@@ -15,9 +15,9 @@ public class GroupTextureLoader : MonoBehaviour
 
     string LastWord(string path)
     {
-        string[] v3 = path.Split('/');
+        string[] parts = path.Split('/');
 
-        return v3[v3.Length - 1];
+        return parts[parts.Length - 1];
     }
 
     public Object LoadFromCache(string resource, System.Type t)

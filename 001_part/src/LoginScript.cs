@@ -124,13 +124,13 @@ public class LoginScript : MonoBehaviour
 	
 	public void SelectButton()
 	{
-		foreach(AutoSpriteControlBase ii in buttons)
+		foreach(AutoSpriteControlBase button in buttons)
 	    {
-			if(ii is UIButton)
+			if(button is UIButton)
 			{
-	        	((UIButton)ii).SetControlState((buttons[tabIndex] == ii)?UIButton.CONTROL_STATE.FOCUS:UIButton.CONTROL_STATE.NORMAL);
+	        	((UIButton)button).SetControlState((buttons[tabIndex] == button)?UIButton.CONTROL_STATE.FOCUS:UIButton.CONTROL_STATE.NORMAL);
 			}
-			if(buttons[tabIndex] == ii)
+			if(buttons[tabIndex] == button)
 			{
 				if(buttons[tabIndex] is UITextField)
 				{

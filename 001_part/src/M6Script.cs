@@ -36,18 +36,18 @@ public class M6Script : MonoBehaviour {
 				   ,s2.rigidbody.position.y
 				   ,s2.rigidbody.position.z);
 				
-				SeekSteer steer1= (SeekSteer)(s1.GetComponent(typeof(SeekSteer)));
-				steer1.targets.Add(airplane);
-				steer1.targets.Add(allied.transform);
-				steer1= (SeekSteer)(s2.GetComponent(typeof(SeekSteer)));
-				steer1.targets.Add(airplane);
-				steer1.targets.Add(allied.transform);
-				steer1= (SeekSteer)(s3.GetComponent(typeof(SeekSteer)));
-				steer1.targets.Add(airplane);
-				steer1.targets.Add(allied.transform);
-				steer1= (SeekSteer)(s4.GetComponent(typeof(SeekSteer)));
-				steer1.targets.Add(airplane);
-				steer1.targets.Add(allied.transform);
+				SeekSteer steer= (SeekSteer)(s1.GetComponent(typeof(SeekSteer)));
+				steer.targets.Add(airplane);
+				steer.targets.Add(allied.transform);
+				steer= (SeekSteer)(s2.GetComponent(typeof(SeekSteer)));
+				steer.targets.Add(airplane);
+				steer.targets.Add(allied.transform);
+				steer= (SeekSteer)(s3.GetComponent(typeof(SeekSteer)));
+				steer.targets.Add(airplane);
+				steer.targets.Add(allied.transform);
+				steer= (SeekSteer)(s4.GetComponent(typeof(SeekSteer)));
+				steer.targets.Add(airplane);
+				steer.targets.Add(allied.transform);
 			}
 			
 			if(displayed){

@@ -651,8 +651,8 @@ public class MainMenu : MonoBehaviour {
 		if (paused)
 			return;
 		SmartFoxManager.Instance.BeginGUI();
-		Font tmp = myskin.font;
-		Font tmp2 = myskin.box.font;
+		Font savedFont = myskin.font;
+		Font savedBoxFont = myskin.box.font;
 		GUI.skin = myskin;
 		if (showDisclaimer)
 		{
@@ -926,10 +926,10 @@ public class MainMenu : MonoBehaviour {
 										}
 									}
 									if (SmartFoxManager.allowFacebook){
-										int i2 = 1;
+										int facebookIndex = 1;
 										if(SmartFoxManager.allowGameCenter)
-											i2=2;
-										if (tabIndex == i2){
+											facebookIndex=2;
+										if (tabIndex == facebookIndex){
 											myskin.button.normal.background = myskin.button.active.background;
 											myskin.button.fontSize = 27;
 											myskin.button.fontStyle = FontStyle.BoldAndItalic;
@@ -938,7 +938,7 @@ public class MainMenu : MonoBehaviour {
 											myskin.button.fontSize = 25;
 											myskin.button.fontStyle = FontStyle.Normal;
 										}
-										if ((tabIndex == i2 && InputManager.selectOnGUIPressed()) || GUI.Button(new Rect(CalcWidth(300), CalcHeight(100), CalcWidth(110), CalcHeight(110)), LanguageScript.Instance.getLanguage("LoginWithFacebook"))){
+										if ((tabIndex == facebookIndex && InputManager.selectOnGUIPressed()) || GUI.Button(new Rect(CalcWidth(300), CalcHeight(100), CalcWidth(110), CalcHeight(110)), LanguageScript.Instance.getLanguage("LoginWithFacebook"))){
 											tabIndex=0;
 											SmartFoxManager.registering = false;
 											SmartFoxManager.forgotPassword = false;
@@ -1026,10 +1026,10 @@ public class MainMenu : MonoBehaviour {
 									}
 										if (SmartFoxManager.allowFacebook)
 										{
-										int i1=1;
+										int facebookIndex=1;
 											if(SmartFoxManager.allowGameCenter)	
-											i1=2;
-											if (tabIndex == i1)
+											facebookIndex=2;
+											if (tabIndex == facebookIndex)
 											{
 												myskin.button.normal.background = myskin.button.active.background;
 												myskin.button.fontSize = 27;
@@ -1039,7 +1039,7 @@ public class MainMenu : MonoBehaviour {
 												myskin.button.fontSize = 25;
 												myskin.button.fontStyle = FontStyle.Normal;
 											}
-											if ((tabIndex == i1 && InputManager.selectOnGUIPressed()) || GUI.Button(new Rect(CalcWidth(300), CalcHeight(100), CalcWidth(110), CalcHeight(110)), LanguageScript.Instance.getLanguage("RegisterUsingFb"))){
+											if ((tabIndex == facebookIndex && InputManager.selectOnGUIPressed()) || GUI.Button(new Rect(CalcWidth(300), CalcHeight(100), CalcWidth(110), CalcHeight(110)), LanguageScript.Instance.getLanguage("RegisterUsingFb"))){
 												createAccountWithFacebook=true;
 												SmartFoxManager.Instance.fbId = "0";
 												SmartFoxManager.Instance.email = string.Empty;
@@ -1155,8 +1155,8 @@ public class MainMenu : MonoBehaviour {
 				}
 			}
 		GUI.skin = null;
-		myskin.font = tmp;
-		myskin.box.font = tmp2;
+		myskin.font = savedFont;
+		myskin.box.font = savedBoxFont;
 		SmartFoxManager.Instance.EndGUI();
 	}
 	

@@ -562,7 +562,7 @@ public class MovingCharacterTank : MovingCharacter {
 
                 float vertical = InputManager.GetVertical(true) * delta;
                 setMaxSpeed(vertical);
-                setReverse ((vertical < 0)?true: false);
+                setReverse (vertical < 0);
                     rollValue = -InputManager.GetHorizontal(true) * delta;
             }
             else 
@@ -579,7 +579,7 @@ public class MovingCharacterTank : MovingCharacter {
 
                 	float vertical = leftJoystick.position.y;
                 	setMaxSpeed(vertical);
-                	setReverse ((vertical < 0)?true: false);
+                	setReverse (vertical < 0);
                 	rollValue = -leftJoystick.position.x;
             		
             	} else {
@@ -596,7 +596,7 @@ public class MovingCharacterTank : MovingCharacter {
 
                 	float vertical = InputManager.GetVertical(true) * delta;
                 	setMaxSpeed(vertical);
-                	setReverse ((vertical < 0)?true: false);
+                	setReverse (vertical < 0);
                 	rollValue = -InputManager.GetHorizontal(true)*delta;
                 }
             }

@@ -469,11 +469,11 @@ public class SetScreen : MonoBehaviour {
 					int index = UnityEngine.Random.Range(0,glassShots.Length);
 					Vector3 pos = glassShots[index].transform.localPosition;
 					pos.x = UnityEngine.Random.Range(-140f,140f);
-					GameObject gg = (GameObject) ObjectInstantiator.Instantiate(glassShots[index]);
-					gg.transform.parent = hud;
-					gg.transform.localPosition = pos;
-	                gg.active = true;
-					gunshots.Add(gg);
+					GameObject glassShot = (GameObject) ObjectInstantiator.Instantiate(glassShots[index]);
+					glassShot.transform.parent = hud;
+					glassShot.transform.localPosition = pos;
+	                glassShot.active = true;
+					gunshots.Add(glassShot);
 				}
 	            if (SmartFoxManager.Instance.listenFX) audio.Play();
 			} else if (hudManager.isTankView()) {
@@ -574,9 +574,9 @@ public class SetScreen : MonoBehaviour {
 		private void SetBrakes()
 		{
 			if (!brakesEnabled) return;
-			bool temp = movingAirplane.setBrake();
-			if (!isSimpleCockpit()) breakGears.active = temp;
-			else brakeText.SetColor (temp? myred:Color.white);
+			bool braking = movingAirplane.setBrake();
+			if (!isSimpleCockpit()) breakGears.active = braking;
+			else brakeText.SetColor (braking? myred:Color.white);
 		}
 
 		private static float nextPress;
@@ -599,7 +599,7 @@ public class SetScreen : MonoBehaviour {
 	            snowParticles[1].particleEmitter.minEmission =  emm;
 	            snowParticles[1].particleEmitter.maxEmission =  emm;
 	            int mm =  Mathf.Clamp((int)(movingAirplane.getSpeed()/50f*20f), Mathf.Min(maxsnow, 5), Mathf.Max(5, maxsnow));
-	            snowParticles[0].active = movingAirplane.getSpeed() < 70? true:false;
+	            snowParticles[0].active = movingAirplane.getSpeed() < 70;
 	            snowParticles[0].particleEmitter.minEmission =  mm;
 	            snowParticles[0].particleEmitter.maxEmission =  mm;
 	            
@@ -624,13 +624,11 @@ public class SetScreen : MonoBehaviour {
 	                }
 	                Vector3 wantedEulerAngles = target.eulerAngles;
 	                float wantedRotationAngle = wantedEulerAngles.y;
-	                float dampOne = rotationDamping;
-	                float dampTwo = heightDamping;
 	                
 	                float delta = Time.deltaTime;
 	                
-	                float currentRotationAngle = Mathf.LerpAngle(camTr.eulerAngles.y, wantedRotationAngle, dampOne * delta);
-	                float currentHeight = Mathf.Lerp(camTr.position.y, target.position.y + height, dampTwo * delta);
+	                float currentRotationAngle = Mathf.LerpAngle(camTr.eulerAngles.y, wantedRotationAngle, rotationDamping * delta);
+	                float currentHeight = Mathf.Lerp(camTr.position.y, target.position.y + height, heightDamping * delta);
 	                
 	                Quaternion currentRotation = Quaternion.Euler(0, currentRotationAngle, 0);
 	                Vector3 newCamPos = target.position-(currentRotation * Vector3.forward*distance);
@@ -862,7 +860,7 @@ public class SetScreen : MonoBehaviour {
 	                    float dir = hudManager.tankHud.leftJoystick.position.y;
 	                    //set speed to throttle up, and control direction with rotor
 	                    movingAirplane.setMaxSpeed(dir);
-	                    movingAirplane.setReverse(dir < 0? true:false);	                    
+	                    movingAirplane.setReverse(dir < 0);	                    
 	                }
 	            }
 	            if (InputManager.isBrakePressed()) {

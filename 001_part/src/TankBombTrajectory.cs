@@ -91,7 +91,7 @@ public class TankBombTrajectory : MonoBehaviour {
 	            default:
 	                break;
 	        }
-			Colisionable col2;
+			Colisionable colisionable;
 
 			if ( go.tag != "myself" && ( ignoreCollision == null || ignoreCollision == string.Empty || ( !go.tag.StartsWith("carrier") && ignoreCollision != go.tag ) ) ) {  // avoid self destruction
 				if ( rb != null && ( go.name == "engine"
@@ -101,33 +101,33 @@ public class TankBombTrajectory : MonoBehaviour {
 					|| go.name == "canope" 
 					|| go.name.StartsWith("preParachuter")
 					|| go.tag.StartsWith("carrier") )  ) {
-				    col2 = (Colisionable) rb.gameObject.GetComponent(typeof(Colisionable));
-				    if ( col2 != null ) {
+				    colisionable = (Colisionable) rb.gameObject.GetComponent(typeof(Colisionable));
+				    if ( colisionable != null ) {
 						if ( SmartFoxManager.IsInitialized() && SmartFoxManager.Connection.IsConnected ) {
-							if ( !network.IsImmune ( col2.getId() ) ) {
+							if ( !network.IsImmune ( colisionable.getId() ) ) {
 								if ( go.tag.StartsWith("carrier")) {
 									if ( ! carrierHit ) {
-										col2.gotBombed( playerId, damage );    
+										colisionable.gotBombed( playerId, damage );    
 									}
 									carrierHit = true;
 								} else {
-									col2.gotBombed( playerId, damage );
+									colisionable.gotBombed( playerId, damage );
 								}
 	        				}
 						} else {
-							col2.gotBombed( playerId, damage );
+							colisionable.gotBombed( playerId, damage );
 						}
 				        hit = true;
 				    }
 				} else {
-					col2 = (Colisionable) go.GetComponent( typeof(Colisionable) );
-					if ( col2 != null ) {
+					colisionable = (Colisionable) go.GetComponent( typeof(Colisionable) );
+					if ( colisionable != null ) {
 						if ( SmartFoxManager.IsInitialized() && SmartFoxManager.Connection.IsConnected ) {
-							if ( !network.IsImmune ( col2.getId() ) ) {
-							    col2.gotBombed( playerId, damage );
+							if ( !network.IsImmune ( colisionable.getId() ) ) {
+							    colisionable.gotBombed( playerId, damage );
 							} 
 						} else {
-							col2.gotBombed( playerId, damage );
+							colisionable.gotBombed( playerId, damage );
 						}
 					    hit = true;
 					}
@@ -142,9 +142,9 @@ public class TankBombTrajectory : MonoBehaviour {
 	       	if ( bombCamera != null ) {
 	       		bombCamera.Exploded(this);
 	       	}
-			GameObject go1 = ObjectInstantiator.Instantiate ( explosion, pos, Quaternion.identity ) as GameObject;
+			GameObject ex = ObjectInstantiator.Instantiate ( explosion, pos, Quaternion.identity ) as GameObject;
 			if ( SmartFoxManager.Instance.listenFX ) {
-				go1.audio.Play();
+				ex.audio.Play();
 			}
 	    	Destroy (gameObject );
 	    }

@@ -49,7 +49,7 @@ public class MenuScript : MonoBehaviour {
 		{
 				WWWForm form = new WWWForm ();
 				SmartFoxManager.addLoginInfo (form);
-				form.AddField ("version", (int)1);
+				form.AddField ("version", 1);
 				form.AddField ("operation", "unclaimed");
 
 

@@ -431,16 +431,16 @@ public class ProfileSearch : MonoBehaviour {
 					int wins = int.Parse(list[index++]);
 					lbWon2.Text = wins.ToString("#,0");
 					
-					int myClanId = int.Parse(list[index++]);
+					int clanId = int.Parse(list[index++]);
 					index++; // myclangrade
 					selectedUserId = userid;
-					selectedClanId = myClanId;
+					selectedClanId = clanId;
 					
-					string myClanName = list[index++];
-					if (myClanId != -1)
+					string clanName = list[index++];
+					if (clanId != -1)
 					{
-						lbSquadronName.Text = myClanName;
-						lbLastSeen.Text = calculateLastSeen(myClanId, seenDaysAgo);
+						lbSquadronName.Text = clanName;
+						lbLastSeen.Text = calculateLastSeen(clanId, seenDaysAgo);
 					}
 					else
 					{
@@ -449,7 +449,7 @@ public class ProfileSearch : MonoBehaviour {
 					}
 					selectedRankId = int.Parse(list[index++]);
 					index++; // hangareel predefinido
-					activateEditButton(canEdit(userid, myClanId));					
+					activateEditButton(canEdit(userid, clanId));					
 
 				}
 				
@@ -640,12 +640,12 @@ public class ProfileSearch : MonoBehaviour {
 						int wins = int.Parse(list[i++]);
 						bts[0].won = wins.ToString("#,0");
 
-						int myClanId = int.Parse(list[i++]);
-						bts[0].clanid = myClanId;
-						if (myClanId != -1)
+						int clanId = int.Parse(list[i++]);
+						bts[0].clanid = clanId;
+						if (clanId != -1)
 						{
-							string myClanName = list[i++];
-							bts[0].clanname = myClanName;
+							string clanName = list[i++];
+							bts[0].clanname = clanName;
 
 						}
 						else
@@ -895,7 +895,7 @@ public class ProfileSearch : MonoBehaviour {
 	}
 	
 	
-	IEnumerator sendSaveRank(string kickid, int rankid)
+	IEnumerator sendSaveRank(string userid, int rankid)
 	{
 		while (gettingMessage)
 		{
@@ -906,7 +906,7 @@ public class ProfileSearch : MonoBehaviour {
 		WWWForm form = new WWWForm();
 		form.AddField("version", 1);
 		form.AddField("iduser", SmartFoxManager.Instance.userId);
-		form.AddField("saveid", kickid);
+		form.AddField("saveid", userid);
 		form.AddField("rankid", rankid);
 		form.AddField("actiontype", "rank");
 		form.AddField("squadid", SmartFoxManager.Instance.myClanId);

@@ -259,8 +259,8 @@ public class PropellerManager : MonoBehaviour, Colisionable, EngineManager
 		textureloaded = true;
 		this.textureId = textureId;
 		
-		Renderer[] curRenderer = GetComponentsInChildren<Renderer>();
-		foreach(Renderer curr in curRenderer) {
+		Renderer[] renderers = GetComponentsInChildren<Renderer>();
+		foreach(Renderer curr in renderers) {
 			for(int i=0; i<curr.materials.Length; i++) {
 				if(curr.materials[i].name.StartsWith("id")) { 
 					curr.materials[i].mainTexture = null;
@@ -268,7 +268,7 @@ public class PropellerManager : MonoBehaviour, Colisionable, EngineManager
 			}
 		}
 		
-		foreach(Renderer curr in curRenderer) {
+		foreach(Renderer curr in renderers) {
 			LoadAirplaneTexture(curr);	
 		}
 		
@@ -336,14 +336,13 @@ public class PropellerManager : MonoBehaviour, Colisionable, EngineManager
 	public void SetElevator(float rotation) {
 		float zrotation = 35.0f * rotation;
 		for(int i=0; i<tailElevator.Length; i++) {
-			float zrotationElevator = zrotation;
 			if(!reversedAerons) {
 				tailElevator[i].localRotation = Quaternion.Lerp(tailElevator[i].localRotation, 
-					Quaternion.Euler(qTailElevator[i].x, qTailElevator[i].y - zrotationElevator, qTailElevator[i].z), 
+					Quaternion.Euler(qTailElevator[i].x, qTailElevator[i].y - zrotation, qTailElevator[i].z), 
 					Time.deltaTime * 3);
 			} else {
 				tailElevator[i].localRotation = Quaternion.Lerp(tailElevator[i].localRotation, 
-					Quaternion.Euler(qTailElevator[i].x - zrotationElevator, qTailElevator[i].y, qTailElevator[i].z), 
+					Quaternion.Euler(qTailElevator[i].x - zrotation, qTailElevator[i].y, qTailElevator[i].z), 
 					Time.deltaTime * 3);
 			}
 		}

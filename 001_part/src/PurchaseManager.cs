@@ -13,7 +13,6 @@ public class PurchaseManager : MonoBehaviour {
 	public GameObject upgrade;
 
 	private static PurchaseManager privInstance = null;
-	private static Dictionary<string, int> ee;
 	
 	// Use this for initialization
 	public void Start()

@@ -38,7 +38,7 @@ public class RepairBar : MonoBehaviour
 			reporting = true;
 			currentRepair = 0;
 			int hangarCount = SmartFoxManager.Instance.getFriendsHangarCount();
-			repairRate = repairRatePerHangar * (9f - (float)hangarCount);
+			repairRate = repairRatePerHangar * (9f - hangarCount);
 			nextRepair = Time.time+repairRate;
 			graphicBar.gameObject.SetActiveRecursively(true);
 			title.gameObject.SetActiveRecursively(true);

@@ -2,11 +2,11 @@ using UnityEngine;
 
 public class RotateAnimation : MonoBehaviour {
 
-	int v;
+	int axis;
 
 	// Update is called once per frame
 	void Update () {
-		switch(v) {
+		switch(axis) {
 		case 0:
 			transform.RotateAround(Vector3.zero, Vector3.up, 20 * Time.deltaTime);
 			break;

@@ -159,7 +159,7 @@ public class SeekProtection : MonoBehaviour , Colisionable{
 	
 	public void ReplaceLastTransforms(Transform o){
 		waypoints.RemoveAt(waypoints.Count - 1);
-		waypoints.Add((Transform)o);
+		waypoints.Add(o);
 	}
 	
 	public void AddTransforms(List<Transform> o){
@@ -167,7 +167,7 @@ public class SeekProtection : MonoBehaviour , Colisionable{
 	}
 	
 	public void AddTransforms(Transform o){
-		waypoints.Add((Transform)o);
+		waypoints.Add(o);
 	}
 	
 	public void AddOptional(Transform o,bool ignoreDistance){
@@ -179,7 +179,7 @@ public class SeekProtection : MonoBehaviour , Colisionable{
 				}
 			}
 		}
-		optional.Add((Transform)o);
+		optional.Add(o);
 	}
 	
 	public void AddOptional(Transform o){
@@ -187,7 +187,7 @@ public class SeekProtection : MonoBehaviour , Colisionable{
 	}
 	
 	public void RemoveOptional(Transform o){
-		optional.Remove((Transform)o);
+		optional.Remove(o);
 	}
 	
 	public Transform GetFirstOptional(bool ignoreDistance){

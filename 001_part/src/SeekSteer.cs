@@ -6,7 +6,7 @@ public class SeekSteer : MonoBehaviour , Colisionable
     private class NameComparer : IComparer<Transform>{
         public int Compare(Transform trA, Transform trB)
         {
-            return ((trA).gameObject).name.CompareTo(((trB).gameObject).name);
+            return trA.gameObject.name.CompareTo(trB.gameObject.name);
         }
     }
 

@@ -1,4 +1,4 @@
-// The game's own age question (panel "AgeConfirmation", brought in by MainMenu.MultiplayerButton until it is answered yes), written from its caller.
+// The age question (panel "AgeConfirmation", brought in by MainMenu.MultiplayerButton until it is answered yes).
 using UnityEngine;
 
 public class AgeConfirmation : MonoBehaviour {

@@ -1,4 +1,4 @@
-// The game's own explosion and smoke of an airplane, written from PropellerManager.
+// The explosion and smoke of an airplane.
 using UnityEngine;
 
 public class AirplaneExplosion : MonoBehaviour {

@@ -1,4 +1,4 @@
-// The game's own gun of another player's airplane: replays its shots as tracers (the hits come by the network), written from its callers.
+// The gun of another player's airplane: replays its shots as tracers (the hits come by the network).
 using UnityEngine;
 
 public class AirplaneGun : MonoBehaviour {

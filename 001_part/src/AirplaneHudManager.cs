@@ -1,4 +1,4 @@
-// The game's own airplane HUD (child of "guiManager"), written from CustomHudManager's callers.
+// The airplane HUD (child of "guiManager").
 using UnityEngine;
 
 public class AirplaneHudManager : MonoBehaviour {

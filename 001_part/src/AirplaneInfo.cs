@@ -1,4 +1,4 @@
-// The game's own hangar entry for an airplane (sibling of TankInfo and PilotInfo): stats, price, ownership and paints, written from its callers.
+// The hangar entry for an airplane (sibling of TankInfo and PilotInfo): stats, price, ownership and paints.
 using System.Collections.Generic;
 using Sfs2X.Entities.Data;
 

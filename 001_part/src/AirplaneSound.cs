@@ -1,4 +1,4 @@
-// The game's own holder of an airplane's sounds ([1] engine, [2] gun, [3] explosion), written from PropellerManager.
+// The holder of an airplane's sounds ([1] engine, [2] gun, [3] explosion).
 using UnityEngine;
 
 public class AirplaneSound : MonoBehaviour {

@@ -1,4 +1,4 @@
-// The game's own soldier animation (on parachuterPre): tilts the upper body as the player looks up and down, written from its callers.
+// The soldier animation (on parachuterPre): tilts the upper body as the player looks up and down.
 using UnityEngine;
 
 public class AnimationController : MonoBehaviour {

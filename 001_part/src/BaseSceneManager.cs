@@ -1,4 +1,4 @@
-// The game's own manager of the base scene (missions' objects, win and loss), written from its callers.
+// The manager of the base scene (missions' objects, win and loss).
 using UnityEngine;
 using System.Collections.Generic;
 

@@ -1,4 +1,4 @@
-// The game's own bomb camera: follows the last dropped bomb or shell until it explodes, written from its callers.
+// The bomb camera: follows the last dropped bomb or shell until it explodes.
 using UnityEngine;
 
 public class BombCamera : MonoBehaviour {

@@ -1,4 +1,4 @@
-// The game's own airplane bomb (on the bomb prefabs): falls, explodes on contact and damages what is near, written from its callers.
+// The airplane bomb (on the bomb prefabs): falls, explodes on contact and damages what is near.
 using UnityEngine;
 using System.Collections.Generic;
 

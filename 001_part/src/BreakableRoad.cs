@@ -1,4 +1,4 @@
-// The game's own breakable road or bridge: gone once its room variable (named after it) says it is broken, written from its callers.
+// The breakable road or bridge: gone once its room variable (named after it) says it is broken.
 using UnityEngine;
 
 public class BreakableRoad : MonoBehaviour {

@@ -1,4 +1,4 @@
-// The game's own tracer line in the cockpit view: flashes at its x offset on each shot, written from SetScreen.
+// The tracer line in the cockpit view: flashes at its x offset on each shot.
 using UnityEngine;
 
 public class BulletLine : MonoBehaviour {

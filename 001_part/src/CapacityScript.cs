@@ -1,4 +1,4 @@
-// The game's own load or ping bars of a server row: the level shows that many bars, written from its callers.
+// The load or ping bars of a server row: the level shows that many bars.
 using UnityEngine;
 
 public class CapacityScript : MonoBehaviour {

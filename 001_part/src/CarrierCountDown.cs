@@ -1,4 +1,4 @@
-// The game's own carrier countdown; the game only holds a reference to it (MovingAirplane.countDown).
+// The carrier countdown; the game only holds a reference to it (MovingAirplane.countDown).
 using UnityEngine;
 
 public class CarrierCountDown : MonoBehaviour {

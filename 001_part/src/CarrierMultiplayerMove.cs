@@ -1,4 +1,4 @@
-// The game's own aircraft carrier of the carrier modes (id 0 left, 1 right): its spawn, map icon, capture bar and life, written from its callers.
+// The aircraft carrier of the carrier modes (id 0 left, 1 right): its spawn, map icon, capture bar and life.
 using UnityEngine;
 
 public class CarrierMultiplayerMove : MonoBehaviour, Colisionable {

@@ -1,4 +1,4 @@
-// The game's own projected shadow (on the light source): keeps pointing at the shown vehicle or pilot, written from its callers.
+// The projected shadow (on the light source): keeps pointing at the shown vehicle or pilot.
 using UnityEngine;
 
 public class CharacterShadow : MonoBehaviour {

@@ -1,4 +1,4 @@
-// The game's own characteristic bars in the hangar: filled up to the level; its button asks the hangar to upgrade, written from its callers.
+// The characteristic bars in the hangar: filled up to the level; its button asks the hangar to upgrade.
 using UnityEngine;
 
 public class CharacteristicsBars : MonoBehaviour {

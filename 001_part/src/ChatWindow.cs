@@ -1,4 +1,4 @@
-// The game's own in-game chat window: the last lines of chat and game news, and a line to type (global or team chat), written from its callers.
+// The in-game chat window: the last lines of chat and game news, and a line to type (global or team chat).
 using UnityEngine;
 using System.Collections.Generic;
 using Sfs2X.Entities.Data;

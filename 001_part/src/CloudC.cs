@@ -1,4 +1,4 @@
-// The game's own cloud generator ("Cloud_Generator"): clouds drift with the wind, in step with the match's clock, written from its callers.
+// The cloud generator ("Cloud_Generator"): clouds drift with the wind, in step with the match's clock.
 using UnityEngine;
 
 public class CloudC : MonoBehaviour {

@@ -1,4 +1,4 @@
-// The game's own interface of everything bullets and bombs can hit, written from its callers.
+// The interface of everything bullets and bombs can hit.
 public interface Colisionable {
 	string getName();
 	string getId();

@@ -1,4 +1,4 @@
-// The game's own HUD switch (on "guiManager"): shows the HUD of the current vehicle, written from its callers.
+// The HUD switch (on "guiManager"): shows the HUD of the current vehicle.
 using UnityEngine;
 
 public class CustomHudManager : MonoBehaviour {

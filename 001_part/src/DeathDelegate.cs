@@ -1,2 +1,2 @@
-// The game's own delegate, raised when the soldier dies.
+// Raised when the soldier dies.
 public delegate void DeathDelegate();

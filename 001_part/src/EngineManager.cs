@@ -1,4 +1,4 @@
-// The game's own interface of a vehicle's engine (PropellerManager, TankEngineManager, ParachuteMovement), written from its callers.
+// The interface of a vehicle's engine (PropellerManager, TankEngineManager, ParachuteMovement).
 using UnityEngine;
 
 public interface EngineManager {

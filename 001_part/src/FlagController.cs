@@ -1,4 +1,4 @@
-// The game's own capture-the-flag flag: picked up, carried, dropped, returned and captured by touch, and moved by the network, written from its callers.
+// The capture-the-flag flag: picked up, carried, dropped, returned and captured by touch, and moved by the network.
 using UnityEngine;
 
 public class FlagController : MonoBehaviour {

@@ -1,4 +1,4 @@
-// The game's own friend list panel: keeps the alert dialog it shares with AlertScript, written from its callers.
+// The friend list panel: keeps the alert dialog it shares with AlertScript.
 using UnityEngine;
 
 public class FriendList : MonoBehaviour {

@@ -1,4 +1,4 @@
-// The game's own full-screen backdrop behind the hangar, written from its callers.
+// The full-screen backdrop behind the hangar.
 using UnityEngine;
 
 public class GUIBackground : MonoBehaviour {

@@ -1,4 +1,4 @@
-// The game's own flying banner (mission titles and briefings): flies in on start, out on Fly(false), written from its callers.
+// The flying banner (mission titles and briefings): flies in on start, out on Fly(false).
 using UnityEngine;
 
 public class GUIFly : MonoBehaviour {

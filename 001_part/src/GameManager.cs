@@ -1,4 +1,4 @@
-// The game's own manager (on "GameManager"): menus, music, the hangar, prefabs and cached resources, written from its callers.
+// The game manager (on "GameManager"): menus, music, the hangar, prefabs and cached resources.
 using UnityEngine;
 using System;
 using System.Collections.Generic;

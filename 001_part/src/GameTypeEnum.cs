@@ -1,2 +1,2 @@
-// The game's own multiplayer game modes, written from their callers.
+// The multiplayer game modes.
 public enum GameTypeEnum { BombHangar, AllvsAll, BombCarriers, CaptureCarriers, BringDownZep, ProtectZep, CaptureFlag }

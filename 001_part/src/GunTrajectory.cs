@@ -1,4 +1,4 @@
-// The game's own machine gun (on "enemygun", "gun" and "fpsGun"): a shot is a ray that hits the first collider in range, written from its callers.
+// The machine gun (on "enemygun", "gun" and "fpsGun"): a shot is a ray that hits the first collider in range.
 using UnityEngine;
 
 public class GunTrajectory : MonoBehaviour, Weapon {

@@ -1,4 +1,4 @@
-// The game's own hangar: a bomb destroys it (online the server decides), written from its callers.
+// The hangar: a bomb destroys it (online the server decides).
 using UnityEngine;
 
 public class HangarCollider : MonoBehaviour, Colisionable {

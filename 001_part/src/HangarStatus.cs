@@ -1,4 +1,4 @@
-// The game's own airport state (on "airport" and "airportenemy"): counts its destroyed hangars, written from its callers.
+// The airport state (on "airport" and "airportenemy"): counts its destroyed hangars.
 using UnityEngine;
 
 public class HangarStatus : MonoBehaviour {

@@ -1,3 +1,3 @@
-// The game's own description of a multiplayer mode, shown once, written from its callers.
+// The description of a multiplayer mode, shown once.
 public class HangarsDescription : TutorialDescription {
 }

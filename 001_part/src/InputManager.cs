@@ -1,4 +1,4 @@
-// The game's own input: menu presses fire once per key press, game controls read keys and axes, written from its callers.
+// The game's input: menu presses fire once per key press, game controls read keys and axes.
 using UnityEngine;
 using System;
 using System.Collections.Generic;

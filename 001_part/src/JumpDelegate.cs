@@ -1,2 +1,2 @@
-// The game's own delegate, raised when the soldier jumps.
+// Raised when the soldier jumps.
 public delegate void JumpDelegate();

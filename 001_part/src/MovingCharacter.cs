@@ -1,4 +1,4 @@
-// The game's own base of the player's vehicles (airplane, tank, parachuter, soldier), written from its subclasses and MovingAirplane.
+// The base of the player's vehicles (airplane, tank, parachuter, soldier).
 using UnityEngine;
 using System;
 

@@ -1,4 +1,4 @@
-// The game's own instantiation helper, written from its callers.
+// The instantiation helper.
 using UnityEngine;
 
 public static class ObjectInstantiator {

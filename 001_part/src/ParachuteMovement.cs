@@ -1,4 +1,4 @@
-// The game's own parachuter/soldier model (parachuterPre): its engine stand-in for the player, and the remote player's label, shots and hits, written from its callers.
+// The parachuter/soldier model (parachuterPre): its empty engine for the player, and the remote player's label, shots and hits.
 using UnityEngine;
 
 public class ParachuteMovement : MonoBehaviour, EngineManager, Colisionable {

@@ -1,4 +1,4 @@
-// The game's own graphics quality: the levels the scenes read, kept in PlayerPrefs, written from its callers.
+// The graphics quality: the levels the scenes read, kept in PlayerPrefs.
 using UnityEngine;
 
 public class QualityManager {

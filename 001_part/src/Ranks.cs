@@ -1,4 +1,4 @@
-// The game's own pilot ranks (ids 1..31): names, badges and the badges' vertical offsets, written from their callers.
+// The pilot ranks (ids 1..31): names, badges and the badges' vertical offsets.
 using UnityEngine;
 
 public class Ranks {

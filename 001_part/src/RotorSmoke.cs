@@ -1,4 +1,4 @@
-// The game's own zeppelin rotor: smokes when it has no hits left (ZeppelinMultiplayerMove.rotorSmokes), written from its callers.
+// The zeppelin rotor: smokes when it has no hits left (ZeppelinMultiplayerMove.rotorSmokes).
 using UnityEngine;
 
 public class RotorSmoke : MonoBehaviour {

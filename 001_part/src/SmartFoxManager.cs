@@ -1,4 +1,4 @@
-// The game's own hub (on "GameManager"): account, settings, catalogue, the SmartFox connection and the store, written from its callers.
+// The game's hub (on "GameManager"): account, settings, catalogue, the SmartFox connection and the store.
 using UnityEngine;
 using System;
 using System.Collections.Generic;

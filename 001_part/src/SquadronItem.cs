@@ -1,4 +1,4 @@
-// The game's own row of the squadron list, written from its callers.
+// The row of the squadron list.
 using UnityEngine;
 
 public class SquadronItem : MonoBehaviour {

@@ -1,4 +1,4 @@
-// The game's own row of a squadron's member list, written from its callers.
+// The row of a squadron's member list.
 using UnityEngine;
 
 public class SquadronMyItem : MonoBehaviour {

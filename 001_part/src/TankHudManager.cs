@@ -1,4 +1,4 @@
-// The game's own tank HUD (child of "guiManager"), written from CustomHudManager's callers.
+// The tank HUD (child of "guiManager").
 using UnityEngine;
 
 public class TankHudManager : MonoBehaviour {

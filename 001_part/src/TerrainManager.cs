@@ -1,4 +1,4 @@
-// The game's own terrain manager: the weather shown over the terrain and the sky's lights, written from its callers.
+// The terrain manager: the weather shown over the terrain and the sky's lights.
 using UnityEngine;
 
 public class TerrainManager : MonoBehaviour {

@@ -1,2 +1,2 @@
-// The game's own ground weather, written from its callers.
+// The ground weather.
 public enum TerrainWeatherType { Sun, Rain, Snow }

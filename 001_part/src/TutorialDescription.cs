@@ -1,4 +1,4 @@
-// The game's own base of the multiplayer mode descriptions: shown once (a PlayerPrefs key named after the panel), then the next one, written from their callers.
+// The base of the multiplayer mode descriptions: shown once (a PlayerPrefs key named after the panel), then the next one.
 using UnityEngine;
 
 public class TutorialDescription : MonoBehaviour {

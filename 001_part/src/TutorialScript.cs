@@ -1,4 +1,4 @@
-// The game's own tutorial note in the hangar: shows a text until Next, then tells who waits for it, written from its callers.
+// The tutorial note in the hangar: shows a text until Next, then tells who waits for it.
 using UnityEngine;
 using System;
 

@@ -1,4 +1,4 @@
-// The game's own underwater effect; the game only holds references to it (MovingAirplane.underWater, MovingCharacter.underwater).
+// The underwater effect; the game only holds references to it (MovingAirplane.underWater, MovingCharacter.underwater).
 using UnityEngine;
 
 public class Underwater : MonoBehaviour {

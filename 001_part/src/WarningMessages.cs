@@ -1,4 +1,4 @@
-// The game's own warning line (MissionManager.warnings): a coloured text for some seconds, written from its callers.
+// The warning line (MissionManager.warnings): a coloured text for some seconds.
 using UnityEngine;
 
 public class WarningMessages : MonoBehaviour {

@@ -1,4 +1,4 @@
-// The game's own interface of the player's guns (on "gun", "fpsGun" and "tankGun"), written from its callers.
+// The interface of the player's guns (on "gun", "fpsGun" and "tankGun").
 using UnityEngine;
 
 public interface Weapon {

@@ -1,2 +1,2 @@
-// The game's own sky weather, written from its callers.
+// The sky weather.
 public enum WeatherType { Sun, Rain, Snow }

@@ -1,4 +1,4 @@
-// The game's own zeppelin of the zeppelin modes: its life and its two rotors, set from the room variables, written from its callers.
+// The zeppelin of the zeppelin modes: its life and its two rotors, set from the room variables.
 using UnityEngine;
 
 public class ZeppelinMultiplayerMove : MonoBehaviour {

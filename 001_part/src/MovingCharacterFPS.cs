@@ -45,7 +45,7 @@ public class MovingCharacterFPS : MovingCharacter
 
     public bool Grounded { get { return grounded; } }
 
-    Vector3 myforwardBug = Vector3.zero;
+    Vector3 myforward = Vector3.zero;
 
     // Reset is called when the user hits the Reset button in the Inspector's
     // context menu or when adding the component the first time.
@@ -87,7 +87,7 @@ public class MovingCharacterFPS : MovingCharacter
 		{
 			myposition = aiming.position;
 		}
-        bullet.FireWithNetwork (myposition, myforwardBug, -1025, distance, damage);
+        bullet.FireWithNetwork (myposition, myforward, -1025, distance, damage);
         if (SmartFoxManager.Instance.listenFX && !gunSound.isPlaying)
             gunSound.Play();
         return numberOfFires;
@@ -304,9 +304,9 @@ public class MovingCharacterFPS : MovingCharacter
         }
 
         if (closeUp)
-            myforwardBug = headTarget.forward;
+            myforward = headTarget.forward;
         else
-            myforwardBug = aiming.forward;
+            myforward = aiming.forward;
     }
 
     float SidestepAxisInput

@@ -23,7 +23,7 @@ public sealed class GameFixture : IDisposable
 		Environment.SetEnvironmentVariable("DOGFIGHT_SFS_HOST", "localhost");
 		Environment.SetEnvironmentVariable("DOGFIGHT_SFS_PORT", Server.SfsPort.ToString());
 		Environment.SetEnvironmentVariable("DOGFIGHT_PREFS", PrefsFile);
-		string resources = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(Here()), "..", "001_part", "Resources"));
+		string resources = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(Here()), "..", "Game", "Resources"));
 		if (Directory.Exists(resources) && Environment.GetEnvironmentVariable("DOGFIGHT_RESOURCES") == null)
 			Environment.SetEnvironmentVariable("DOGFIGHT_RESOURCES", resources);
 	}
